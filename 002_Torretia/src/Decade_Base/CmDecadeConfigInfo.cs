@@ -1,0 +1,456 @@
+using System;
+using System.Xml;
+using Torretia.Torrerix.Base;
+using Torretia.CmDetectorBase;
+
+namespace Torretia.Decade_Base {
+    /// <summary>
+    /// Configuration for a Decade detector: two cell current channels, two auxiliary cell current
+    /// channels, one temperature trace, six events and one input.
+    /// </summary>
+    public class CmDecadeConfigInfo :CmDetConfigInfo {
+        public const int    ciMaxOfChannels =2;
+        public const int    ciMaxOfEvents   =6;
+        public const int    ciMaxOfInputs   =1;
+        public const int    cnDefTemperature=35;
+        public const int    ciExtPulseDataCount=15; 
+
+        /// <summary>
+        /// DecadeUnits, DecadeSignalDigits and SignalFactor are parallel arrays indexed by the same
+        /// unit position; keep them the same length and order.
+        /// </summary>
+        public static string[] DecadeUnits = new string[]
+        {
+            "pA", "nA", "uA", "mA", "A"
+        };
+        public static int[] DecadeSignalDigits=new int[]
+		{
+			0, 0, 3, 6,6
+        };
+		/// <summary>
+		/// Factors convert a value in the unit at the same index to nA, for example 2 uA times 1000
+		/// gives 2000 nA.
+		/// </summary>
+		public static double[] SignalFactor = new double[]
+        {
+			0.001, 1, 1000, 1000000,1000000000
+        }; 
+		/// <summary>
+		/// Array position is cast straight to DecadeDetectorType in DecadeType, so the order here
+		/// must match that enum.
+		/// </summary>
+		public static string[] DecadeTypes=new string[]
+         {
+             "DECADE ELITE", "DECADE LITE", "ROXY"
+         };
+
+        public DecadeDetectorType m_DetectorType;
+        public int  m_ValveInstalled;
+        public EAnOutputMode        m_AnOutputMode;
+        public int                  m_UseCheckSum; 
+        
+        // Auxilary
+        public string[]m_AuxICellChannels;
+        public bool[]  m_AuxICellChannelUsed;
+        public string[]m_AuxICellChannelUnits;
+        public double[]   m_AuxICellChannelFactor;     
+        public string m_TemperatureChannel;
+        public bool   m_TemperatureChannelUsed;
+        public string m_TemperatureChannelUnits;
+        public double   m_TemperatureChannelFactor;
+
+        public override int GetMaxOfChannels() {
+            return ciMaxOfChannels;
+        }
+        public override int GetMaxOfEvents() {
+            return ciMaxOfEvents;
+        }
+        public override int GetMaxOfInputs() {
+            return ciMaxOfInputs;
+        }
+        public override bool IsPDAChannelUsed() {
+            return false;
+        }
+        public override bool IsPDADetector()
+        {
+            return false;
+        }
+
+        public override bool IsUVDetector()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Unknown or null unit strings fall back to index 0, which is "pA".
+        /// </summary>
+        public static int GetCurrUnitsIndex(string sDecadeUnits)
+        {
+            for (int i = 0; i < DecadeUnits.Length; i++)
+            {
+                if (sDecadeUnits == DecadeUnits[i])
+                {
+                    return i;
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Out-of-range indexes fall back to "pA" instead of throwing.
+        /// </summary>
+        public static string GetCurrUnitsString(int iInd)
+        {
+            if (iInd < 0 || iInd >= DecadeUnits.Length)
+            {
+                return DecadeUnits[0];
+            }
+            else 
+            {
+                return DecadeUnits[iInd];
+            }
+        }
+        /// <summary>
+        /// The base unit is nA; for example 5 uA returns 5000. An unlisted enum value returns 0.
+        /// </summary>
+        public static double CurrentToBase(double dCurrent, eCurrentUnits CUnitsFrom)
+        {
+            switch (CUnitsFrom)
+            {
+                case eCurrentUnits.eCurrentUnits_pA:
+                    return (dCurrent * 0.001);
+                case eCurrentUnits.eCurrentUnits_nA:
+                    return (dCurrent);
+                case eCurrentUnits.eCurrentUnits_uA:
+                    return (dCurrent * 1000);
+                case eCurrentUnits.eCurrentUnits_mA:
+                    return (dCurrent * 1000000);
+                case eCurrentUnits.eCurrentUnits_A:
+                    return (dCurrent * 1000000000);
+            }
+            return 0.0;
+        }
+
+        /// <summary>
+        /// Inverse of CurrentToBase; for example 2500 nA to uA returns 2.5. An unlisted enum value
+        /// returns 0.
+        /// </summary>
+        public static double CurrentFromBase(double dCurrent_nA, eCurrentUnits CUnitsTo)
+        {
+            switch (CUnitsTo)
+            {
+                case eCurrentUnits.eCurrentUnits_pA:
+                    return (dCurrent_nA / 0.001);
+                case eCurrentUnits.eCurrentUnits_nA:
+                    return (dCurrent_nA);
+                case eCurrentUnits.eCurrentUnits_uA:
+                    return (dCurrent_nA / 1000);
+                case eCurrentUnits.eCurrentUnits_mA:
+                    return (dCurrent_nA / 1000000);
+                case eCurrentUnits.eCurrentUnits_A:
+                    return (dCurrent_nA / 1000000000);
+            }
+            return 0.0;
+        }
+
+        /// <summary>
+        /// Converts through nA, so 1 mA to uA gives 1000000 nA and then 1000 uA.
+        /// </summary>
+        public static double ConvertCurrent(double dCurrentFrom, eCurrentUnits CUnitsFrom,
+                eCurrentUnits CUnitsTo)
+        {
+            double dCurrentTemp = CurrentToBase(dCurrentFrom, CUnitsFrom);
+            double dCurrentOut = CurrentFromBase(dCurrentTemp, CUnitsTo);
+            return dCurrentOut;
+        }
+
+        /// <summary>
+        /// Out-of-range indexes fall back to the first type name.
+        /// </summary>
+        public static string DecadeTypeString(int iDetectorTypeInd)
+        {
+            if (iDetectorTypeInd<0 || iDetectorTypeInd>=DecadeTypes.Length)
+            {
+                return DecadeTypes[0];
+            }
+            return DecadeTypes[iDetectorTypeInd];
+        }
+        /// <summary>
+        /// Matching is exact and case sensitive. An unknown name asserts under the debugger and
+        /// then falls back to eElite.
+        /// </summary>
+        public static DecadeDetectorType DecadeType(string sType) {
+            for (int i = 0; i < DecadeTypes.Length; i++) {
+                if (DecadeTypes[i] == sType) {
+                    return (DecadeDetectorType)i;
+                }
+            }
+            CmDebug.DebuggerAssert(false);
+            return DecadeDetectorType.eElite;
+        }
+
+        public static DecadeDetectorType DecadeType3Id(DecadeDetectorTypeId Id)
+        {
+            switch (Id)
+            {
+                case DecadeDetectorTypeId.eElite:
+                    return DecadeDetectorType.eElite;
+                case DecadeDetectorTypeId.eLite:
+                    return DecadeDetectorType.eLite;
+                case DecadeDetectorTypeId.eRoxy:
+                    return DecadeDetectorType.eRoxy;
+            }
+            return DecadeDetectorType.eUnknown;
+        }
+
+        public static DecadeDetectorTypeId  DecadeTypeId(DecadeDetectorType Type)
+        {
+            switch (Type)
+            {
+                case DecadeDetectorType.eElite:
+                    return DecadeDetectorTypeId.eElite ;
+                case DecadeDetectorType.eLite:
+                    return DecadeDetectorTypeId.eLite;
+                case DecadeDetectorType.eRoxy:
+                    return DecadeDetectorTypeId.eRoxy;
+            }
+            return DecadeDetectorTypeId.eUnknown;
+        }
+        public static int GetDecadeUnitIndex(string sUnit)
+        {
+            for (int i = 0; i < DecadeUnits.Length; i++)
+            {
+                if (sUnit == DecadeUnits[i])
+                {
+                    return i;
+                }                
+            }
+            return 0;
+        }
+        /// <summary>
+        /// Any unit not in DecadeUnits falls back to the digits for "pA" (0).
+        /// </summary>
+        public static int GetDecadeSignalDigits(string sUnit) {
+            return DecadeSignalDigits[GetDecadeUnitIndex(sUnit)];
+		}
+		
+		/// <summary>
+		/// An unknown unit gives factor 1.0, the same as "nA".
+		/// </summary>
+		public static double GetDecadeSignalFactor(string sUnit) {
+			for (int i = 0; i < DecadeUnits.Length; i++) {
+				if (sUnit == DecadeUnits[i]) {
+					return SignalFactor[i];
+				}                
+			}
+			return 1.0;
+		}
+		
+        /// <summary>
+        /// Defaults match the Elite model code that ReadConfigurationFromXml also sets for eElite.
+        /// Only the first cell and first auxiliary channel start enabled.
+        /// </summary>
+        public CmDecadeConfigInfo()
+        {
+
+            m_uiInstrModel = 0x0FFF0245;
+            m_DetectorType = DecadeDetectorType.eElite;
+            m_ValveInstalled = 0;
+            m_AnOutputMode = EAnOutputMode.eDAC;
+            m_UseCheckSum = 0;
+            m_Channels = new string[ciMaxOfChannels];
+            m_ChannelUsed = new bool[ciMaxOfChannels];
+            m_ChannelUnits = new string[ciMaxOfChannels];
+            m_ChannelFactor =new double[ciMaxOfChannels];
+            int iChannel;
+            for (iChannel = 0; iChannel< ciMaxOfChannels; iChannel++) { 
+                m_Channels[iChannel] = "Decade_Cell" + (iChannel+1).ToString();
+                m_ChannelUsed[iChannel] = (iChannel==0);
+                m_ChannelUnits[iChannel] = "nA";
+                m_ChannelFactor[iChannel] = 1;
+            }
+            m_AuxICellChannels = new string[ciMaxOfChannels];
+            m_AuxICellChannelUsed = new bool[ciMaxOfChannels];
+            m_AuxICellChannelUnits = new string[ciMaxOfChannels];
+            m_AuxICellChannelFactor = new double[ciMaxOfChannels];
+            for (iChannel = 0; iChannel < ciMaxOfChannels; iChannel++)
+            {
+                m_AuxICellChannels[iChannel] = "Decade_ICell" + (iChannel + 1).ToString();
+                m_AuxICellChannelUsed[iChannel] = (iChannel == 0);
+                m_AuxICellChannelUnits[iChannel] = "nA";
+                m_AuxICellChannelFactor[iChannel] = 1;
+            }
+            m_TemperatureChannel = "Decade_Temperature";
+            m_TemperatureChannelUsed = true;
+            m_TemperatureChannelUnits = "°C";
+            m_TemperatureChannelFactor = 1;
+            m_Events = new string[ciMaxOfEvents];
+            m_EventsUsed = new bool[ciMaxOfEvents];
+            int i;
+            for (i = 0; i < ciMaxOfEvents; i++) {
+                m_Events[i] = "";
+                m_EventsUsed[i] = false;
+            }
+            m_Inputs = new string[ciMaxOfInputs];
+            m_InputsUsed = new bool[ciMaxOfInputs];
+            for (i = 0; i < ciMaxOfInputs; i++) {
+                m_Inputs[i] = "";
+                m_InputsUsed[i] = false;
+            }
+        }
+        /// <summary>
+        /// Appends the four Decade ints after the bytes written by the base class. iOffset is moved
+        /// past them, and the returned size is the new end offset.
+        /// </summary>
+        public override int PutToByteArray(ref byte[] btArray, ref int iOffset)
+        {
+            int size = base.PutToByteArray(ref btArray, ref iOffset);
+
+		    try 
+            {
+			    BinarySerialization bs = new  BinarySerialization();
+				
+				bs.Add ((int)m_DetectorType);	// int
+				bs.Add (m_ValveInstalled);			// int
+				bs.Add ((int)m_AnOutputMode);	// int
+				bs.Add (m_UseCheckSum);	// int
+
+			    // The array is resized to exactly iOffset plus this block, so any bytes beyond
+			    // iOffset are dropped.
+			    Array.Resize (ref btArray,  iOffset + bs.Size);
+    
+                Buffer.BlockCopy(bs.Array, 0, btArray, iOffset, bs.Size);
+
+                size = iOffset+ bs.Size;
+                iOffset = iOffset + bs.Size;
+            }
+            catch (System.ArgumentOutOfRangeException){
+            }
+
+            return size;
+        }
+        /// <summary>
+        /// Each parameter is optional, and a missing node keeps the current value. Any exception,
+        /// such as a non-boolean text, stops reading at that point and is swallowed, so earlier
+        /// values stay applied.
+        /// </summary>
+        public override void ReadConfigurationFromXml(System.Xml.XmlNode ConfigurationNode, string sDeviceName)
+        {
+            base.ReadConfigurationFromXml(ConfigurationNode, sDeviceName);
+            try
+            {
+                string sSystem = "";
+                string Path = "";
+                Path = "Driver/Device[@name=\"" + sDeviceName + "\"]/";
+                sSystem = Path + "Parameter[@name=\"Detector Type\"]";
+                XmlNode parameterChild = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild != null)
+                {
+					m_DetectorType = DecadeType(parameterChild.InnerText);
+                    // The model code follows the detector type; other types keep the previous
+                    // model code.
+                    switch (m_DetectorType) { 
+                        case DecadeDetectorType.eElite: 
+							m_uiInstrModel = 0x0FFF0245;
+							break;
+                        case DecadeDetectorType.eLite: 
+							m_uiInstrModel = 0x0FFF0246;
+							break;
+						case DecadeDetectorType.eRoxy:
+							m_uiInstrModel = 0x0FFF0247;
+							break;
+                    }
+                }
+
+                Path = "Driver/Options/";
+                sSystem = Path + "Parameter[@name=\"Valve\"]";
+                XmlNode parameterChild1 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild1 != null)
+                {
+                    // The text must parse as "True" or "False" for Convert.ToBoolean, otherwise it
+                    // throws into the catch below.
+                    m_ValveInstalled =Convert.ToBoolean( parameterChild1.InnerText) ?1:0;
+                }
+
+                sSystem = Path + "Parameter[@name=\"An. Output\"]";
+                XmlNode parameterChild2 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild2 != null)
+                {
+                    // Only the exact text "I/E" selects mode 1; any other text selects mode 0.
+                    m_AnOutputMode = (EAnOutputMode)(("I/E" == parameterChild2.InnerText) ? 1 : 0);
+                }
+
+
+                sSystem = Path + "Parameter[@name=\"Use Checksum\"]";
+                XmlNode parameterChild3 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild3 != null)
+                {
+                    m_UseCheckSum = Convert.ToBoolean(parameterChild3.InnerText) ? 1 : 0;
+                }
+
+                Path = "Driver/Channels/";
+                // Auxiliary channel settings are reset to their defaults before the XML overrides
+                // are applied, so a node missing from this file does not keep a value from an
+                // earlier read.
+                for (int iChannel = 0; iChannel < GetMaxOfChannels(); iChannel++)
+                {
+                    m_AuxICellChannels[iChannel] = "Decade_ICell" + (iChannel + 1).ToString();
+                    m_AuxICellChannelUsed[iChannel] = (iChannel == 0);
+                    m_AuxICellChannelUnits[iChannel] = "nA";
+                    m_AuxICellChannelFactor[iChannel] = 1;
+                    string Chann = "Aux_Cell"+(1 + iChannel).ToString()+ "_Current_Trace";
+                    sSystem = Path + "Parameter[@name=\"" + Chann + "\"]";
+                    XmlNode parameterChild5 = ConfigurationNode.SelectSingleNode(sSystem);
+                    if (parameterChild5 != null)
+                    {
+                        m_AuxICellChannels[iChannel] = parameterChild5.InnerText;
+                    }
+                    sSystem = Path + "Parameter[@name=\"" + Chann + "_Used\"]";
+                    XmlNode parameterChild6 = ConfigurationNode.SelectSingleNode(sSystem);
+                    if (parameterChild6 != null)
+                    {
+                        m_AuxICellChannelUsed[iChannel] = Convert.ToBoolean(parameterChild6.InnerText);
+                    }
+                    sSystem = Path + "Parameter[@name=\"" + Chann + "_Units\"]";
+                    XmlNode parameterChild7 = ConfigurationNode.SelectSingleNode(sSystem);
+                    if (parameterChild7 != null)
+                    {
+                        m_AuxICellChannelUnits[iChannel] = parameterChild7.InnerText;
+                    }
+                    sSystem = Path + "Parameter[@name=\"" + Chann + "_Factor\"]";
+                    XmlNode parameterChild8 = ConfigurationNode.SelectSingleNode(sSystem);
+                    if (parameterChild8 != null)
+                    {
+                        m_AuxICellChannelFactor[iChannel] = ParserMisc._ttod(parameterChild8.InnerText);
+                    }
+                }
+
+                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace\"]";
+                XmlNode parameterChild9 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild9 != null)
+                {
+                    m_TemperatureChannel = parameterChild9.InnerText;
+                }
+                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Used\"]";
+                XmlNode parameterChild10 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild10 != null)
+                {
+                    m_TemperatureChannelUsed = Convert.ToBoolean(parameterChild10.InnerText);
+                }
+                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Units\"]";
+                XmlNode parameterChild11 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild11 != null)
+                {
+                    m_TemperatureChannelUnits = parameterChild11.InnerText;
+                }
+                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Factor\"]";
+                // The result of this lookup is not assigned, so m_TemperatureChannelFactor keeps
+                // its current value.
+                ConfigurationNode.SelectSingleNode(sSystem);
+			}
+			catch (Exception)
+            {
+			}
+        }
+    }
+}
