@@ -574,8 +574,8 @@ namespace CmCymetraIQ
                 long lTime = Convert.ToInt64(pair[4]);
                 long lNow = IQFileProp.m_dt.ToFileTime();
                 long lDelta = lTime - lNow;
-                // timezone hour takes into account
-                if (lDelta % 3600 == 0)
+                // timezone hour takes into account (an hour is 36000000000 ticks of 100 ns)
+                if (lDelta % 36000000000 == 0)
                     return;
                 IQFileProp.m_bResult = false;
                 IQFileProp.m_FailureMsg = "bad creation time";
