@@ -215,7 +215,7 @@ namespace Torretia.Torrerix.Base
         {
             Int16 loVersion = 1;
             Int16 hiVersion = 1;
-            m_uiVersion = (UInt32)(hiVersion << 16 + loVersion);
+            m_uiVersion = (UInt32)((hiVersion << 16) + loVersion);
             m_uiInstrModel = 0;
             m_strName = "";
             m_strSerialNum = "";

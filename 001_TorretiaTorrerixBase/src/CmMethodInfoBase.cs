@@ -12,7 +12,7 @@ namespace Torretia.Torrerix.Base
         {
             Int16 loVersion = 1;
             Int16 hiVersion = 1;
-            m_uiVersion = (UInt32)(hiVersion << 16 + loVersion);
+            m_uiVersion = (UInt32)((hiVersion << 16) + loVersion);
             m_dRunTimeMin = 30.0;
             m_dDataRateHz = 1.0;
         }

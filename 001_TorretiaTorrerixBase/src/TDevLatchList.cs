@@ -92,11 +92,11 @@ namespace Torretia.Torrerix.Base
             {
                 // A Hold and a Continue cancel each other in either order, pairing with the most
                 // recent unmatched partner. Both entries are removed and all markers reset.
-                if ((m_LatchList[i].X == (int)eCmCommand.eCmCommand_Hold) ||
-                    (m_LatchList[i].X == (int)eCmCommand.eCmCommand_Continue))
+                if ((m_LatchList[i].X == (int)eCmCommand.eHold) ||
+                    (m_LatchList[i].X == (int)eCmCommand.eContinue))
                 {
                     // Block-Marker
-                    if (m_LatchList[i].X == (int)eCmCommand.eCmCommand_Hold)
+                    if (m_LatchList[i].X == (int)eCmCommand.eHold)
                     {
                         iLastListPosHoldBlock = rHoldListPos = i;
                         rMarker = iLastListPosMarker;
@@ -123,7 +123,7 @@ namespace Torretia.Torrerix.Base
             // Wavelengths
             for (int j = 0; j < m_LatchList.Count; j++)
             {
-                if (m_LatchList[j].X == (int)eCmCommand.eCmCommand_SetActWL)
+                if (m_LatchList[j].X == (int)eCmCommand.eSetWL)
                 {
                     Cmd2Param = m_LatchList[j];
                     iParam = Cmd2Param.Y;
@@ -141,7 +141,7 @@ namespace Torretia.Torrerix.Base
             //  Events
             for (int j = 0; j < m_LatchList.Count; j++)
             {
-                if (m_LatchList[j].X == (int)eCmCommand.eCmCommand_SetEvent)
+                if (m_LatchList[j].X == (int)eCmCommand.eSetEvent)
                 {
                     Cmd2Param = m_LatchList[j];
                     iParam = Cmd2Param.Y;

@@ -42,7 +42,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// <summary>
     /// Stays Unknown unless InstrumentInfo.DetectorType is found in the constructor.
     /// </summary>
-    private DecadeDetectorType m_DecadeDetectorType = DecadeDetectorType.Unknown;
+    private DecadeDetectorType m_DecadeDetectorType = DecadeDetectorType.eUnknown;
 
     /// <summary>
     /// Set while SetCurrentRangeToCmbEx or CmbBoxRangeEx_SelectedIndexChanged copies a range index,
@@ -374,7 +374,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       /////////////////////////////////////////////////////////////
 
       // Elite, other Elite or Pro?
-      if (DecadeDetectorType.DECADE_ELTREPRO == m_DecadeDetectorType) // Elite, other Elite or Pro?
+      if (DecadeDetectorType.eRoxy == m_DecadeDetectorType) // Elite, other Elite or Pro?
       {
         // The DECADE_ELTREPRO range label and the ±4.9 V potential label must be set before the
         // labels below copy PulseELabelString.
@@ -617,7 +617,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         RangeLblDCFilter.Visible = true;
         
         // Range
-        if (DecadeDetectorType.DECADE_ELTREPRO != m_DecadeDetectorType)
+        if (DecadeDetectorType.eRoxy != m_DecadeDetectorType)
           RangeLblRangeEx.Text = "[10 pA...200 µA]";
         else
           RangeLblRangeEx.Text = "[1 nA...100 mA]";
@@ -640,7 +640,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           // In constant edit mode a DECADELITE detector cannot select Pulse. Resetting to index 0
           // raises this handler again, and that run takes the DC branch and does the layout and
           // range refresh, so this call returns early.
-          if ((m_editMethod.Mode == EditMode.Constant) && (DecadeDetectorType.DECADELITE == m_DecadeDetectorType))
+          if ((m_editMethod.Mode == EditMode.Constant) && (DecadeDetectorType.eLite == m_DecadeDetectorType))
           {
             CmError.ShowError("Invalid cell mode [Pulse]. Only the DC mode is supported for DECADE LITE");
             CmbBoxCellMode.SelectedIndex = 0;
@@ -661,7 +661,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         RangeLblDCFilter.Visible = false;
 
         // Range
-        if (DecadeDetectorType.DECADE_ELTREPRO != m_DecadeDetectorType)
+        if (DecadeDetectorType.eRoxy != m_DecadeDetectorType)
           RangeLblRangeEx.Text = "[10 nA...200 µA]";
         else
           RangeLblRangeEx.Text = "[1 µA...100 mA]";
@@ -818,7 +818,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // the extended grid, then the time table, which is checked in every mode.
       int cellMode = CmbBoxCellMode.SelectedIndex;
 
-      if (1 == cellMode && DecadeDetectorType.DECADELITE == m_DecadeDetectorType)
+      if (1 == cellMode && DecadeDetectorType.eLite == m_DecadeDetectorType)
       {
         s = "Invalid cell mode [Pulse]. Only the DC mode is supported for DECADE LITE";
         e.Fail(s);
@@ -932,7 +932,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         int cellMode = CmbBoxCellMode.SelectedIndex;
 
         // Selection of the range according to the Cell Mode and Output Mode and detector type
-        if (DecadeDetectorType.DECADE_ELTREPRO == m_DecadeDetectorType) // Elite, other Elite or Pro?
+        if (DecadeDetectorType.eRoxy == m_DecadeDetectorType) // Elite, other Elite or Pro?
         {
           if (0 == cellMode)
           {
@@ -999,7 +999,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         // later.
         int RangeInd = (0 == cellMode) ? CmbBoxRange.SelectedIndex : CmbBoxPulseRange.SelectedIndex;
 
-        if (DecadeDetectorType.DECADE_ELTREPRO != m_DecadeDetectorType)
+        if (DecadeDetectorType.eRoxy != m_DecadeDetectorType)
         {
           int NumItems = CmbBoxRangeEx.Items.Count;
           // Pulse mode is recognised by list length. This works only while the non-DECADE_ELTREPRO
@@ -1041,7 +1041,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         int cellMode = CmbBoxCellMode.SelectedIndex;
         int IndexRangeEx = CmbBoxRangeEx.SelectedIndex;
 
-        if (DecadeDetectorType.DECADE_ELTREPRO != m_DecadeDetectorType)
+        if (DecadeDetectorType.eRoxy != m_DecadeDetectorType)
         {
           int NumItems = CmbBoxRangeEx.Items.Count;
           if (NumItems < 20) // pulse mode
@@ -1091,7 +1091,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       try
       {
         // ROXY DC+Pulse
-        if (DecadeDetectorType.DECADE_ELTREPRO == m_DecadeDetectorType)
+        if (DecadeDetectorType.eRoxy == m_DecadeDetectorType)
         {
           if (0 == CellModeInd)
           {
@@ -3451,7 +3451,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, dBindValue))
           {
             errorMessage = string.Format("Extended pulse grid, line {0}: invalid Potential E[V] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.",
-              row + 1, dBindValue, (m_DecadeDetectorType == DecadeDetectorType.DECADE_ELTREPRO) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.DECADE_ELTREPRO) ? 4.9 : 2.5);
+              row + 1, dBindValue, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? 4.9 : 2.5);
             return false;
           }
         }
@@ -4023,7 +4023,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       }
 
       // Row 0 exists before any data is loaded: it is the new-row placeholder.
-      FillParameterCell(0, TTActions.ExtPulse);        // Fill parameter description cells 
+      FillParameterCell(0, TTActions.None);        // Fill parameter description cells 
     }
 
     /// <summary>
@@ -4159,7 +4159,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
           switch ((TTActions)CmdIndex)
           {
-            case TTActions.ExtPulse: // w/o value [0]
+            case TTActions.None: // w/o value [0]
             {
               
               // Each action replaces the Value cell with a new cell of the right type and writes
@@ -4181,17 +4181,17 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 cbCellValues.FlatStyle = FlatStyle.Flat;
                 dataGridViewTT[(int)TTColumns.Value, nRow] = cbCellValues;
                 cbCellValues.ReadOnly = false;
-                dataGridViewTT[(int)TTColumns.Value, nRow].Value = TimeTableOperations.szTTOptionsValvePos[(int)TTActionValvePositionOptions.Superloop];
+                dataGridViewTT[(int)TTColumns.Value, nRow].Value = TimeTableOperations.szTTOptionsValvePos[(int)TTActionValvePositionOptions.Load];
                 dataGridViewTT.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 break;
             }
 
-            case TTActions.Range: // w/o value [2]
+            case TTActions.SensorRange: // w/o value [2]
             {
 
                 // Fill value by 2-state options
                 DataGridViewComboBoxCell cbCellValues = new DataGridViewComboBoxCell();
-                if (DecadeDetectorType.DECADE_ELTREPRO == m_DecadeDetectorType) // Elite, other Elite or Pro?
+                if (DecadeDetectorType.eRoxy == m_DecadeDetectorType) // Elite, other Elite or Pro?
                   cbCellValues.Items.AddRange(TimeTableOperations.szRoxyTTOptionsSensorRange);
                 else 
                   cbCellValues.Items.AddRange(TimeTableOperations.szTTOptionsSensorRange);
@@ -4200,8 +4200,8 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 dataGridViewTT[(int)TTColumns.Value, nRow] = cbCellValues;
                 cbCellValues.ReadOnly = false;
                 // Both detector types default to the F100uA entry of their own option list.
-                if (DecadeDetectorType.DECADE_ELTREPRO == m_DecadeDetectorType) // Elite, other Elite or Pro?
-                  dataGridViewTT[(int)TTColumns.Value, nRow].Value = TimeTableOperations.szRoxyTTOptionsSensorRange[(int)TTActionRangeOptions.F100uA];
+                if (DecadeDetectorType.eRoxy == m_DecadeDetectorType) // Elite, other Elite or Pro?
+                  dataGridViewTT[(int)TTColumns.Value, nRow].Value = TimeTableOperations.szRoxyTTOptionsSensorRange[(int)TTActionRangeOptions.RoxyF100uA];
                 else
                   dataGridViewTT[(int)TTColumns.Value, nRow].Value = TimeTableOperations.szTTOptionsSensorRange[(int)TTActionRangeOptions.F100uA];
 
@@ -4209,7 +4209,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 break;
             }
 
-            case TTActions.Filter: // w/o value [3]
+            case TTActions.SensorFilter: // w/o value [3]
             {
               
                 // Fill value by 2-state options
@@ -4223,7 +4223,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 break;
             }
 
-            case TTActions.ImpGain: // w/o value [4]
+            case TTActions.SensorAZ: // w/o value [4]
             {
               
                 // Fill value by 2-state options
@@ -4237,7 +4237,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 break;
             }
 
-            case TTActions.Offset: // w/o value [5]
+            case TTActions.SensorOffset: // w/o value [5]
             {
 
                 // Fill value by 2-state options
@@ -4251,7 +4251,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 break;
             }
 
-            case TTActions.E: // [6]
+            case TTActions.SensorECell: // [6]
             {
 
                 // Fill value by a numeric default
@@ -4264,10 +4264,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 break;
             }
 
-            case TTActions.OutPAux1: // w/o value [7]
-            case TTActions.OutPAux2: // w/o value [8]
-            case TTActions.OutPAux3: // w/o value [9]
-            case TTActions.OutPAux4: // w/o value [10]
+            case TTActions.SensorOutAux1: // w/o value [7]
+            case TTActions.SensorOutAux2: // w/o value [8]
+            case TTActions.SensorOutAux3: // w/o value [9]
+            case TTActions.SensorOutAux4: // w/o value [10]
             {
               
                 // Fill value by 2-state options
@@ -4281,8 +4281,8 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 break;
             }
 
-            case TTActions.OutPRelay1: // w/o value [11], sync with OutPAux1
-            case TTActions.OutPRelay2: // w/o value [12]
+            case TTActions.SensorOutRelay1: // w/o value [11], sync with OutPAux1
+            case TTActions.SensorOutRelay2: // w/o value [12]
             {
 
                 // Fill value by 2-state options
@@ -4454,7 +4454,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         {
           // This is called per row because the block RowsAdded handler prepares only the first
           // row.
-          FillParameterCell(Row, TTActions.ExtPulse); // Fill parameter description cells 
+          FillParameterCell(Row, TTActions.None); // Fill parameter description cells 
           FillRow(Row, ref TTData);
         }
 
@@ -4640,17 +4640,17 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           int Command = TimeTableOperations.Index3TTActionsString(Action);
 
           // E is DC-only and Filter is Pulse-only; other actions are allowed in both modes.
-          if (Command == (int)TTActions.E) // 'E'
+          if (Command == (int)TTActions.SensorECell) // 'E'
           {
-            if (eMode == ECellMode.Pulse)
+            if (eMode == ECellMode.ePulse)
             {
               errorMessage = string.Format("Time table, line {0}: invalid parameter '{1}' for the Pulse mode.\nThe parameter '{2}' can be used only in the DC mode.", Row + 1, Action, Action); 
               return false;
             }
           }
-          else if (Command == (int)TTActions.Filter )  // 'Filter'
+          else if (Command == (int)TTActions.SensorFilter )  // 'Filter'
           {
-            if (eMode == ECellMode.DC)
+            if (eMode == ECellMode.eDC)
             {
               errorMessage = string.Format("Time table, line {0}: invalid parameter '{1}' for the DC mode.\nThe parameter '{2}' can be used only in the Pulse mode.", Row + 1, Action, Action); 
               return false;
@@ -4690,7 +4690,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           Action = (string)Cell.Value;
           Command = TimeTableOperations.Index3TTActionsString(Action);
 
-          if (Command == (int)TTActions.E) // 'E'
+          if (Command == (int)TTActions.SensorECell) // 'E'
           {
             DataGridViewCell VCell = dataGridViewTT.Rows[Row].Cells[(int)TTColumns.Value];
             string VCellValue = (string)VCell.EditedFormattedValue;
@@ -4703,11 +4703,11 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, e))
             {
               errorMessage = string.Format("Time table, line {0}: invalid value ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.", 
-                Row + 1, e, (m_DecadeDetectorType == DecadeDetectorType.DECADE_ELTREPRO) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.DECADE_ELTREPRO) ? 4.9 : 2.5);
+                Row + 1, e, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? 4.9 : 2.5);
               return false;
             }
           }
-          else if (Command == (int)TTActions.Range) // 'Sens'
+          else if (Command == (int)TTActions.SensorRange) // 'Sens'
           {
             DataGridViewCell VCell = dataGridViewTT.Rows[Row].Cells[(int)TTColumns.Value];
             string DecadeValueString = (string)VCell.EditedFormattedValue;
@@ -4812,7 +4812,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // Runs even while TTEventsGridLocked is set, and also for the placeholder. A block add
       // prepares only its first row.
       dataGridViewTT.Rows[e.RowIndex].HeaderCell.Value = (e.RowIndex + 1).ToString();
-      FillParameterCell(e.RowIndex, TTActions.ExtPulse); // Fill parameter description cells 
+      FillParameterCell(e.RowIndex, TTActions.None); // Fill parameter description cells 
     }
 
     /// <summary>

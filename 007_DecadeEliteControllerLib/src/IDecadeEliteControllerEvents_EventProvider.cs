@@ -112,7 +112,7 @@ namespace DecadeEliteControllerLib
 
         public void Dispose()
         {
-            this.Finalize();
+            this.ReleaseSinks();
             // Cleanup has already run, so the finalizer is suppressed and does not repeat it.
             GC.SuppressFinalize(this);
         }

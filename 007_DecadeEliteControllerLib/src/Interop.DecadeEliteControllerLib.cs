@@ -184,6 +184,12 @@ namespace DecadeEliteControllerLib
         [DispId(5043)]
         [MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig)]
         public virtual extern int Disconnect([In, Out] ref int plErrCode, [MarshalAs(UnmanagedType.BStr), In, Out] ref string pstrErrMsg);
+
+        public virtual extern event IDecadeEliteControllerEvents_LogErrorEventHandler LogError;
+
+        public virtual extern event IDecadeEliteControllerEvents_FireDInsChangedEventHandler FireDInsChanged;
+
+        public virtual extern event IDecadeEliteControllerEvents_FireLogEventEventHandler FireLogEvent;
     }
 
     /// <summary>

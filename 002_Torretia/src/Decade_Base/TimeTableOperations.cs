@@ -213,7 +213,7 @@ namespace Torretia.Decade_Base
                 dValue = TOutputSettings.GetRangeDblValue(DetType, Value);
 				if (DecadeDetectorType.eRoxy == DetType)
 				{
-					if (ECellMode.eDCMode == CellMode)
+					if (ECellMode.eDC == CellMode)
 					{
 						if (dValue < TOutputSettings.m_dRoxyOutputRanges_uA[0]) return false;
 					}
@@ -224,10 +224,10 @@ namespace Torretia.Decade_Base
 				}
 				else 
 				{ 
-					if (ECellMode.eDCMode == CellMode) {
+					if (ECellMode.eDC == CellMode) {
 						if (dValue < TOutputSettings.m_dOutputRanges_uA[0]) return false;
 					}
-					else if(ECellMode.ePulseMode == CellMode){
+					else if(ECellMode.ePulse == CellMode){
 						if (dValue < TOutputSettings.m_dPulseOutputRanges_uA[0]) return false;
 					}
 				}

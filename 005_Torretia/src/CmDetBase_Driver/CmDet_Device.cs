@@ -831,7 +831,7 @@ namespace Torretia.CmDetBase_Driver
             // Packs the event index into the high 16 bits and its state (0 or 1) into the low
             // bits. Event 2 switched on gives (2 << 16) + 1 = 131073.
             int data = (iEv << 16) + iEvStatus;
-            m_DetLatchList.AddCommand(eCmCommand.ciSetDOuts, data);
+            m_DetLatchList.AddCommand(eCmCommand.eSetEvent, data);
         }
         #endregion
         #region Run-related events
@@ -1201,22 +1201,22 @@ namespace Torretia.CmDetBase_Driver
                 Point latchedCmd = m_DetLatchList.GetAt( key );
                 switch( (eCmCommand)latchedCmd.X )
                     {
-                        case eCmCommand.ciHold:
+                        case eCmCommand.eHold:
                             Hold(true);
                             break;
-                        case eCmCommand.ciUnhold:
+                        case eCmCommand.eContinue:
                             Hold(false);
                             break;
-                        case eCmCommand.ciSetWavelength:
+                        case eCmCommand.eSetWL:
                             OnSync_ProcessWL();
                             break;
-                        case eCmCommand.ciSetDOuts:
+                        case eCmCommand.eSetEvent:
                             SetDOuts(m_DetLatchList.m_btEvents);
                             break;
                         // The zero-crossing broadcast only queues this entry. The hold is released
                         // here, at sync time, and only when m_bUnholdByRetentionZeroCrossed was
                         // set for the current run.
-                        case eCmCommand.ciRetentionChange: // Process retention zero-crossed (raise) in OnSync
+                        case eCmCommand.eRetentionZeroCrossed: // Process retention zero-crossed (raise) in OnSync
                             // Retention zero-crossing check should be performed here only
                             // because program retention has a delay
                             if (m_bUnholdByRetentionZeroCrossed == true)
@@ -1299,18 +1299,18 @@ namespace Torretia.CmDetBase_Driver
                     {
                         // Hold changes are only queued here and take effect at the next sync,
                         // together with other latched commands.
-                        this.m_DetLatchList.AddCommand(eCmCommand.ciHold, 0);
+                        this.m_DetLatchList.AddCommand(eCmCommand.eHold, 0);
                         break;
                     }
                 case Broadcast.MethodOn:
                 case Broadcast.HoldOff:
                     {
-                        this.m_DetLatchList.AddCommand(eCmCommand.ciUnhold, 0);
+                        this.m_DetLatchList.AddCommand(eCmCommand.eContinue, 0);
                         break;
                     }
                 case Broadcast.ManualRunStart:
                     {
-                        this.m_DetLatchList.AddCommand( eCmCommand.ciHold, 0 );
+                        this.m_DetLatchList.AddCommand( eCmCommand.eHold, 0 );
                         break;
                     }
                 case Broadcast.BalComplete:
@@ -1331,7 +1331,7 @@ namespace Torretia.CmDetBase_Driver
                     // Process retention zero-crossed (raise) in OnSync
                     // Retention zero-crossing check should be performed in OnSync only
                     // because program retention has a delay
-                    this.m_DetLatchList.AddCommand(eCmCommand.ciRetentionChange, 0);
+                    this.m_DetLatchList.AddCommand(eCmCommand.eRetentionZeroCrossed, 0);
                     break;
                 }
                 default:
@@ -1402,7 +1402,7 @@ namespace Torretia.CmDetBase_Driver
         /// <summary>
         /// Connects the controller and starts status polling.
         /// </summary>
-        internal void OnConnect()
+        internal virtual void OnConnect()
         {
             m_LastConnectDateTime = DateTime.Now;
             m_bConfigurationChecked = false;

@@ -13,6 +13,21 @@ namespace Torretia.Decade_Driver
         private DecadeEliteController m_Controller;
         private ManagedSink m_ManagedSink;
 
+        /// <summary>
+        /// Creates the COM controller and the sink of the device, and joins the sink's handlers to
+        /// the controller's events. Creating the controller needs the component registered on
+        /// this machine; without COM the creation throws and the device gets no controller.
+        /// </summary>
+        public CmDecade_Controller(Decade_Device Device)
+        {
+            m_Device = Device;
+            m_Controller = new DecadeEliteController();
+            m_ManagedSink = new ManagedSink(m_Device);
+            m_Controller.LogError += new IDecadeEliteControllerEvents_LogErrorEventHandler(m_ManagedSink.LogError);
+            m_Controller.FireDInsChanged += new IDecadeEliteControllerEvents_FireDInsChangedEventHandler(m_ManagedSink.FireDInsChanged);
+            m_Controller.FireLogEvent += new IDecadeEliteControllerEvents_FireLogEventEventHandler(m_ManagedSink.FireLogEvent);
+        }
+
         public override void CntlTestConnect()
         {
         }
@@ -105,7 +120,7 @@ namespace Torretia.Decade_Driver
             // ignored.
             switch ((eDIn)iDIn)
             {
-                case eDIn.kDIn1: //start in (S)
+                case eDIn.DIN_START: //start in (S)
                     // The timestamp is updated on every start-input change, whatever the new state
                     // is.
                     m_Device.m_LastStartInTime = DateTime.Now;
@@ -113,7 +128,7 @@ namespace Torretia.Decade_Driver
                     m_Device.m_nDIState = (2 == iState) ? 0 : 1;
                     break;
 
-                case eDIn.kDIn2: //error-input (E)
+                case eDIn.DIN_ERROR: //error-input (E)
                     m_Device.AuditMessage(Dionex.Chromeleon.Symbols.AuditLevel.Error, "Error input activated.");
                     break;
             }

@@ -289,7 +289,7 @@ namespace Torretia.Decade_Driver
             description = "The output range for the measurement cell in the DC mode. "+
                 "The range can be also changed later as a part of the time program.";
             //currently roxy only for decade ultra
-            if (DecadeDetectorType.eULTRA == DecadeConfigInfo().m_DetectorType)
+            if (DecadeDetectorType.eRoxy == DecadeConfigInfo().m_DetectorType)
                 m_CellDCOutputRange = m_CmDevice.CreateProperty("Output_DCRange", description, TOutputRange_Roxy);
             else
                 m_CellDCOutputRange = m_CmDevice.CreateProperty("Output_DCRange", description, TOutputRange);
@@ -298,7 +298,7 @@ namespace Torretia.Decade_Driver
             
             description = "The output range for the measurement cell in the Pulse mode. " +
                 "The range can be also changed later as a part of the time program.";
-            if (DecadeDetectorType.eULTRA == DecadeConfigInfo().m_DetectorType)
+            if (DecadeDetectorType.eRoxy == DecadeConfigInfo().m_DetectorType)
                 m_CellPulseOutputRange = m_CmDevice.CreateProperty("Output_PulseRange", description, TPulseRange_Roxy);
             else
                 m_CellPulseOutputRange = m_CmDevice.CreateProperty("Output_PulseRange", description, TOutputRange);
@@ -374,7 +374,7 @@ namespace Torretia.Decade_Driver
 
             description = "The potential set on the measurement cell in the DC mode";
             // ULTRA detectors get a potential range of ±4.9 V, and the others ±2.5 V.
-            if (DecadeDetectorType.eULTRA == DecadeConfigInfo().m_DetectorType) //currently only for decade ultra 
+            if (DecadeDetectorType.eRoxy == DecadeConfigInfo().m_DetectorType) //currently only for decade ultra 
                 m_CellDCECell = m_CmDevice.CreateProperty("Potential", description, TECellTypeRoxy);
             else
                 m_CellDCECell = m_CmDevice.CreateProperty("Potential", description, TECellType);
@@ -1050,7 +1050,7 @@ namespace Torretia.Decade_Driver
                     m_CmDevice.AuditMessage(AuditLevel.Error, s); 
                 bRet = false;
             }
-            else if (eMode == ECellMode.ePulse && DecadeDetectorType.eLITE == DecadeConfigInfo().m_DetectorType)
+            else if (eMode == ECellMode.ePulse && DecadeDetectorType.eLite == DecadeConfigInfo().m_DetectorType)
             {
                 s = string.Format("Invalid cell mode [Pulse]. Only the DC mode is supported for DECADE LITE");
                 if (!bSilent)
@@ -1234,7 +1234,7 @@ namespace Torretia.Decade_Driver
                     eCurrentUnits eUnitsFrom = (eCurrentUnits)CmDecadeConfigInfo.GetCurrUnitsIndex(Unit);
                     // The range is converted to µA, which is the unit of the Output_DCRange and
                     // Output_PulseRange properties.
-                    dRangeuA = CmDecadeConfigInfo.ConvertCurrent(CymetraCommand.intValue, eUnitsFrom, eCurrentUnits.uA);
+                    dRangeuA = CmDecadeConfigInfo.ConvertCurrent(CymetraCommand.intValue, eUnitsFrom, eCurrentUnits.eCurrentUnits_uA);
                     CmLog.LOG(string.Format("Converting range to uA from {0}[{1}] {2}[{3}] (CUnitsFrom {4}): {5} uA",
                         CymetraCommand.intValue, CymetraCommand.stringValue, CymetraCommand.Unit, Unit, (int)eUnitsFrom, dRangeuA));
                 }

@@ -883,8 +883,9 @@ namespace Torretia.Decade_Driver
                 }
             }    
         }
-        public virtual void OnConnect()
+        internal override void OnConnect()
         {
+            base.OnConnect();
             if (m_OvenTempChannel != null)
             {
                 m_OvenTempChannel.AcquisitionStateProperty.Update((int)CmDecadeStatusInfo.AcquisitionStateFlag.No);

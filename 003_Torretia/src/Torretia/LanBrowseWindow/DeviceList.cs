@@ -458,15 +458,15 @@ namespace Torretia.LanBrowseWindow
                         mode = (ePumpMode)int.Parse(answerPartField[6]);
                         switch (mode)
                         {
-                            case ePumpMode.LPGquaternary:
+                            case ePumpMode.ePumpMode_LPG:
                                 break;
-                            case ePumpMode.LPGternary:
+                            case ePumpMode.ePumpMode_None:
                                 m_strVisibleModel += " [LPG]";
                                 break;
-                            case ePumpMode.LPGbinary:
+                            case ePumpMode.ePumpMode_LPGbin:
                                 m_strVisibleModel += " [LPG bin.]";
                                 break;
-                            case ePumpMode.Isobaric:
+                            case ePumpMode.ePumpMode_Isobar:
                                 m_strVisibleModel += " [isobar]";
                                 break;
                             // Any mode that is not one of the named LPG or isobaric modes counts

@@ -1,0 +1,11 @@
+namespace Torretia.Decade_Base
+{
+    /// <summary>
+    /// Indexes of TimeTableOperations.szTTOptionsSensorAZ: "---" and "On".
+    /// </summary>
+    public enum TTActionImpGainOptions
+    {
+        None = 0,
+        On = 1
+    }
+}
