@@ -33,6 +33,9 @@ ip -n "$ns_dev" addr add 10.77.0.2/24 brd + dev vdev
 ip -n "$ns_scan" addr add 10.77.0.1/24 brd + dev vscan
 ip -n "$ns_dev" link set vdev up
 ip -n "$ns_scan" link set vscan up
+# loopback up too: the Windows Forms of Mono make a loopback socket pair at start
+ip -n "$ns_dev" link set lo up
+ip -n "$ns_scan" link set lo up
 
 ip netns exec "$ns_dev" "${device[@]}" >"$log" 2>&1 &
 pid=$!

@@ -31,7 +31,6 @@ namespace Torretia.CmDetBase_Driver
         protected double m_dNoise;
         protected double m_dDataRateHz;
         protected double m_dTimeConstSec;
-        protected string m_strDriverPath;
 
         public CmDet_Simulation()
         {
@@ -42,17 +41,16 @@ namespace Torretia.CmDetBase_Driver
             m_dNoise = 0.0;
             m_dDataRateHz = 1.0;
             m_dTimeConstSec = 0.0;
-            m_strDriverPath = "";
         }
 
         /// <summary>
         /// Sets up the simulated sample: the peaks elute one after the other and get wider with
         /// their retention time, as on a column.
         /// </summary>
-        /// <param name="strDriverPath">The path of the driver assembly.</param>
+        /// <param name="strDriverPath">The path of the driver assembly; nothing is read from it,
+        /// the sample is computed.</param>
         public virtual void Create(string strDriverPath)
         {
-            m_strDriverPath = strDriverPath;
             double[] dRetentions = new double[] { 0.05, 0.30, 0.70, 1.20, 2.00 };
             double[] dHeights = new double[] { 800.0, 1500.0, 600.0, 1100.0, 400.0 };
             m_Peaks = new TSimPeak[dRetentions.Length];

@@ -1412,8 +1412,7 @@ namespace Torretia.Decade_Driver
                     AuditMessage(AuditLevel.Information, sErr);
                 bValid = false;
             }
-            // Each used channel overwrites bValid, so a result of false from the advanced settings
-            // check or an earlier channel can be replaced by a later channel's true.
+            // The program is valid only if the advanced settings and every used channel are.
             for(int iDigChn=0;iDigChn<GetMaxOfChannels();iDigChn++)
             {
                 if(GetConfigInfo().m_ChannelUsed[iDigChn])
@@ -1421,7 +1420,8 @@ namespace Torretia.Decade_Driver
                     DecadeDigitalChannel pDigChn = (DecadeDigitalChannel)m_DecadeDriver.GetChannel(iDigChn);
                     if (pDigChn != null)
                     {
-                        bValid = pDigChn.ValidateProgramLists(ProgramSteps, ref bAnyDetCommandFound, bSilent);
+                        if (!pDigChn.ValidateProgramLists(ProgramSteps, ref bAnyDetCommandFound, bSilent))
+                            bValid = false;
                     }
                 }
             }
