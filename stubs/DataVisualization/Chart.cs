@@ -16,8 +16,9 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         public Chart()
         {
-            ChartAreas = new ChartAreaCollection();
-            Series = new SeriesCollection();
+            // Like the framework's chart, it redraws whenever its areas, series or points change.
+            ChartAreas = new ChartAreaCollection() { Changed = Invalidate };
+            Series = new SeriesCollection() { Changed = Invalidate };
             BackColor = Color.White;
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
         }

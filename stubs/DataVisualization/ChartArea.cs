@@ -127,7 +127,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public Cursor CursorX { get; private set; }
     }
 
-    public class ChartAreaCollection : Collection<ChartArea>
+    public class ChartAreaCollection : ChartElementCollection<ChartArea>
     {
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the framework's chart control (System.Windows.Forms.DataVisualization.Charting):
 // a series of data points, drawn as a line.
-using System.Collections.ObjectModel;
 using System.Drawing;
 
 namespace System.Windows.Forms.DataVisualization.Charting
@@ -23,7 +22,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public double[] YValues { get; set; }
     }
 
-    public class DataPointCollection : Collection<DataPoint>
+    public class DataPointCollection : ChartElementCollection<DataPoint>
     {
         public DataPoint AddXY(double xValue, double yValue)
         {
@@ -54,7 +53,13 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public DataPointCollection Points { get; private set; }
     }
 
-    public class SeriesCollection : Collection<Series>
+    public class SeriesCollection : ChartElementCollection<Series>
     {
+        protected override void InsertItem(int index, Series item)
+        {
+            // The chart also redraws when the points of a series it holds change.
+            item.Points.Changed = Changed;
+            base.InsertItem(index, item);
+        }
     }
 }
