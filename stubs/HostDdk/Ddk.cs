@@ -120,15 +120,7 @@ namespace Dionex.Chromeleon.DDK
         /// </summary>
         public Symbol Child(string path)
         {
-            string[] parts = path.Split(new char[] { '.' }, 2);
-            foreach (Symbol symbol in m_Symbols)
-            {
-                if (symbol.Name == parts[0])
-                {
-                    return (parts.Length == 1) ? symbol : symbol.Child(parts[1]);
-                }
-            }
-            return null;
+            return Symbol.Find(m_Symbols, path);
         }
 
         public IDevice CreateDevice(string name, string helpText)

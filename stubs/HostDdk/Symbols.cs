@@ -251,12 +251,20 @@ namespace Dionex.Chromeleon.Symbols
         /// </summary>
         public Symbol Child(string path)
         {
+            return Find(m_Children, path);
+        }
+
+        /// <summary>
+        /// Finds a symbol among the given ones by its dotted path, the first part naming one of them.
+        /// </summary>
+        internal static Symbol Find(IEnumerable<Symbol> symbols, string path)
+        {
             string[] parts = path.Split(new char[] { '.' }, 2);
-            foreach (Symbol child in m_Children)
+            foreach (Symbol symbol in symbols)
             {
-                if (child.Name == parts[0])
+                if (symbol.Name == parts[0])
                 {
-                    return (parts.Length == 1) ? child : child.Child(parts[1]);
+                    return (parts.Length == 1) ? symbol : symbol.Child(parts[1]);
                 }
             }
             return null;
