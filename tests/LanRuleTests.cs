@@ -46,6 +46,9 @@ namespace Torretia.Tests
             Assert.True(read.Parse(device.ToString()));
             Assert.Equal(device.ToString(), read.ToString());
             Assert.False(new DeviceInfo().Parse("3;10.1.2.3;10002"));
+            Assert.True(read.Parse(device.ToString().Replace("10.1.2.3", "")));
+            Assert.Equal(IPAddress.None, read.m_IpAdress);
+            Assert.StartsWith("3;255.255.255.255;10002;", read.ToString());
         }
 
         [Theory]
@@ -163,6 +166,13 @@ namespace Torretia.Tests
             LanLookUp.DecodeDecadeResponse(ref response, ref sensorId, ref cmdType, ref cmdId, ref value, ref units);
             Assert.Equal(decoded ? new object[] { (byte)'1', (byte)'1', "84", "5         ", "mA  " } : new object[] { (byte)0, (byte)0, "", "", "" },
                 new object[] { sensorId, cmdType, cmdId, value, units });
+        }
+
+        [Fact]
+        public void ParseXPortAnswer_ShortReplyIsNoAnswer()
+        {
+            object info = Activator.CreateInstance(typeof(LanLookUp).Assembly.GetType("Torretia.LanBrowseWindow.SXPortFirmwareInfo"));
+            Assert.False((bool)info.GetType().GetMethod("ParseXPortAnswer").Invoke(info, new object[] { new byte[] { 0, 0, 0, 0xf7, 1 } }));
         }
 
         private static int FreePort()

@@ -552,9 +552,11 @@ namespace Torretia.LanBrowseWindow
             // The TryParse results are ignored, so a bad number is stored as 0 or false and the
             // method still returns true.
             int.TryParse(paramArray[0], out m_ComInterface);
-            // A bad address leaves m_IpAdress null, not IPAddress.None, and ToString then throws
-            // on the null reference.
-            IPAddress.TryParse(paramArray[1], out m_IpAdress);
+            // A bad address is stored as IPAddress.None.
+            if (!IPAddress.TryParse(paramArray[1], out m_IpAdress))
+            {
+                m_IpAdress = IPAddress.None;
+            }
             int.TryParse(paramArray[2], out m_IpPort);
             int.TryParse(paramArray[3], out m_ComPort);
             m_strIdentify = paramArray[4];

@@ -659,6 +659,7 @@ namespace Torretia.LanBrowseWindow
             {
                 LanLookUp browseWindow = new LanLookUp();
                 deviceList = browseWindow.Scan(inFilter);
+                browseWindow.Dispose();
             }
             else if ((int)SerialInterface.RS232 == inFilter.m_ComInterface)
             {
@@ -700,10 +701,11 @@ namespace Torretia.LanBrowseWindow
         /// <summary>
         /// Sends a command on an already open stream and reads whatever one Read returns after a
         /// 100 ms pause. A reply split over several packets is therefore only partly read.
-        /// ResponseLen keeps its old value if the write or read throws.
+        /// ResponseLen is 0 if the write or read throws.
         /// </summary>
         public static void SendTcpCommand(NetworkStream stream, string Cmd, ref byte[] Response, ref int ResponseLen)
         {
+            ResponseLen = 0;
             try
             {
                 Byte[] writeArray = System.Text.Encoding.ASCII.GetBytes(Cmd);
@@ -746,6 +748,7 @@ namespace Torretia.LanBrowseWindow
         public static void SendTcpCommand(IPAddress IpAdress, int IpPort, string Cmd, ref byte[] Response, ref int ResponseLen)
         {
             TcpClient client = new TcpClient();
+            ResponseLen = 0;
             try
             {
                 client.Connect(IpAdress.ToString(), IpPort);
@@ -1164,7 +1167,7 @@ namespace Torretia.LanBrowseWindow
             // the method returns before the type is read.
             string strCmd = StringToDecadeCmd("1215");
             SendTcpCommand(devInfo.m_IpAdress, devInfo.m_IpPort, strCmd, ref response, ref responseLen);
-            if (1 != responseLen && ACK != response[0])
+            if (1 != responseLen || ACK != response[0])
                 return;
 
             lastResponse = System.Text.Encoding.Default.GetString(response);

@@ -40,11 +40,13 @@ namespace Torretia.LanBrowseWindow
         /// <returns></returns>
         public bool ParseXPortAnswer( byte[] inData)
         {
-            // check incoming data first
+            // check incoming data first: the reply must be at least 30 bytes long
+            if(inData.Length < 30)
+            {
+                return false;
+            }
             for(int btIndex = this.abtFunction.Length - 1; btIndex > -1; btIndex--)
             {
-                // The reply must be at least 30 bytes long. A shorter array throws here or in the
-                // copies below, since no length check is made.
                 if(this.abtFunction[btIndex] != inData[btIndex])
                 {
                     return false;

@@ -204,7 +204,7 @@ namespace Torretia.LanBrowseWindow
 
         private void OnReceive(IPEndPoint remote, byte[] data)
         {
-            if (m_iXPortUdpPort == remote.Port && data.Length >= 30)
+            if (m_iXPortUdpPort == remote.Port)
             {
                 SXPortFirmwareInfo info = new SXPortFirmwareInfo();
                 if (info.ParseXPortAnswer(data))
@@ -241,7 +241,6 @@ namespace Torretia.LanBrowseWindow
                 {
                     return;
                 }
-                responseLen = 0;
                 LanLookUp.SendTcpCommand(stream, LanLookUp.StringToDecadeCmd("117A"), ref response, ref responseLen);
                 if (responseLen < 30)
                 {
@@ -251,7 +250,6 @@ namespace Torretia.LanBrowseWindow
 
                 int iVersion = 0;
                 string strModification = "";
-                responseLen = 0;
                 LanLookUp.SendTcpCommand(stream, LanLookUp.StringToDecadeCmd("1177"), ref response, ref responseLen);
                 if (responseLen > 1)
                 {

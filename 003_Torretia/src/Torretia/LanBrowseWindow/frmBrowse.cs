@@ -110,6 +110,7 @@ namespace Torretia.LanBrowseWindow
 				{
 					stBar.Items[0].Text = "0 device(s) found";
                     // This blocks the UI thread for half a second before the bar is hidden.
+                    stBar.Refresh();
                     Thread.Sleep(500);            // so the users sees that we are done 
                     progressBar.Visible = false; 
 					return;
@@ -132,6 +133,7 @@ namespace Torretia.LanBrowseWindow
 			if (null == m_deviceList || 0 == m_deviceList.Count) 
 			{
 				stBar.Items[0].Text = "0 device(s) found"; 
+                stBar.Refresh();
                 Thread.Sleep(500);            // so the users sees that we are done 
                 progressBar.Visible = false; 
 				return;
