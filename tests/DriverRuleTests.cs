@@ -1,9 +1,10 @@
 // The rules the driver's (005) online path rests on, run without the device: the 5F settings reply,
 // the status block and its unit conversion, the configuration check, the PAD replies of a channel,
-// the program check over all cells and the licence check.
+// the program check over all cells, the controller's alive state and the licence check.
 using System.Collections.Generic;
 using System.Linq;
 using Dionex.Chromeleon.Symbols;
+using Torretia.CmDetBase_Driver;
 using Torretia.Decade_Base;
 using Torretia.Decade_Driver;
 using Xunit;
@@ -133,6 +134,24 @@ namespace Torretia.Tests
                 Assert.True(Host.Dev.IsAcqRunning());
                 Assert.Equal(ECellMode.ePulse, ((CmDecadeMethodInfo)Host.Dev.GetMethodInfo()).m_CellSettings[0].m_eCellMode);
                 Host.Device.RaiseBroadcast(Broadcast.RunStop);
+            }
+        }
+
+        [Fact]
+        public void Controller_IsMarkedDeadByTheFourthFailureOrAnRPCError()
+        {
+            CmDet_Controller Controller = new CmDet_Controller();
+            for (int i = 0; i < 4; i++)
+            {
+                Controller.ProcessFailure(false);
+            }
+            Assert.True(Controller.IsAlive());
+            Assert.False(Controller.IsRPCError(0x80004005));
+            Assert.True(Controller.IsRPCError(CmDet_Controller.cuiRPCError));
+            for (int i = 0; i < 4; i++)
+            {
+                Controller.ProcessFailure(true);
+                Assert.Equal(i < 3, Controller.IsAlive());
             }
         }
 

@@ -37,16 +37,16 @@ namespace Torretia.CmDetBase_Driver
         }
         
         /// <summary>
-        /// Counts ProcessFailure calls for the life of the object; no member of this class resets
-        /// it, not even SetAlive(true).
+        /// Counts failed ProcessFailure calls for the life of the object; no member of this class
+        /// resets it, not even SetAlive(true).
         /// </summary>
         private int m_iFailureCount;
         
         public void ProcessFailure(bool bFailed)
         {
-            // The increment happens before the comparison: calls one to three leave the device
-            // alive, and the fourth and every later call mark it dead.
-            if (++m_iFailureCount > 3)
+            // Only failures are counted, and the increment happens before the comparison: failures
+            // one to three leave the device alive, and the fourth and every later one mark it dead.
+            if (bFailed && ++m_iFailureCount > 3)
                 m_bAlive = false;
         }
 
@@ -177,7 +177,7 @@ namespace Torretia.CmDetBase_Driver
 
         public bool IsRPCError(uint uiErrCode)
         {
-            return true;
+            return cuiRPCError == uiErrCode;
         }
 
 

@@ -229,14 +229,12 @@ namespace Torretia.CmDetBase_Driver
         {
             if (m_Timer != null)
             {
-                // Waits up to 5 s for a running timer callback to signal it has finished; if that
-                // times out the timer stays alive, but the flags below are still cleared.
-                if (m_autoEvent.WaitOne(new TimeSpan(0, 0, 5), false))
-                {
-                    m_Timer.Enabled = false;
-                    m_Timer = null;
-                    m_ChannelTimeProperty.Update(null);
-                }
+                // Waits up to 5 s for a running timer callback to signal it has finished; the timer
+                // is stopped either way.
+                m_autoEvent.WaitOne(new TimeSpan(0, 0, 5), false);
+                m_Timer.Enabled = false;
+                m_Timer = null;
+                m_ChannelTimeProperty.Update(null);
             }
 
             m_bAcqOn = false;
@@ -311,30 +309,34 @@ namespace Torretia.CmDetBase_Driver
 
         private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs args)
         {
-            // Holds the event unset while data is sent, so DestroyAcquisitionTimer waits until
-            // this callback ends.
-            m_autoEvent.Reset(); // false -> so other threads can't do anything w/chromeleon
+            // One callback at a time: a slow device read must not overlap the next timer tick.
+            lock (m_autoEvent)
+            {
+                // Holds the event unset while data is sent, so DestroyAcquisitionTimer waits until
+                // this callback ends.
+                m_autoEvent.Reset(); // false -> so other threads can't do anything w/chromeleon
 
-            TimeSpan DeltaTime = System.DateTime.Now - m_AcquisitionOnTime;
-            TimeSpan DeltaReport = System.DateTime.Now - m_LastReportTime;
-            if (DeltaReport.TotalMilliseconds > 10000.0 && DeltaTime.TotalMilliseconds > 1000.0)
-            {
-                m_LastReportTime = System.DateTime.Now;
-            }
-            // A packet is only fetched once elapsed time passes the end of the next packet slot,
-            // e.g. slot 3 with 1000 ms packets needs more than 4000 ms.
-            if (null != m_DataPacket && DeltaTime.TotalMilliseconds > ((m_PacketInterval.TotalMilliseconds) * (m_PacketIndex+1)))
-            {
-                if (m_DetDevice.GetController() != null)
+                TimeSpan DeltaTime = System.DateTime.Now - m_AcquisitionOnTime;
+                TimeSpan DeltaReport = System.DateTime.Now - m_LastReportTime;
+                if (DeltaReport.TotalMilliseconds > 10000.0 && DeltaTime.TotalMilliseconds > 1000.0)
                 {
-                    GetChannelData();
+                    m_LastReportTime = System.DateTime.Now;
                 }
-                else
+                // A packet is only fetched once elapsed time passes the end of the next packet slot,
+                // e.g. slot 3 with 1000 ms packets needs more than 4000 ms.
+                if (null != m_DataPacket && DeltaTime.TotalMilliseconds > ((m_PacketInterval.TotalMilliseconds) * (m_PacketIndex+1)))
                 {
-                    GetChannelSimulatedData();
+                    if (m_DetDevice.GetController() != null)
+                    {
+                        GetChannelData();
+                    }
+                    else
+                    {
+                        GetChannelSimulatedData();
+                    }
                 }
+                m_autoEvent.Set();
             }
-            m_autoEvent.Set();
         }
 
         public virtual void GetChannelData()
@@ -473,6 +475,7 @@ namespace Torretia.CmDetBase_Driver
             }
             catch (Exception e1)
             {
+                m_DetDevice.AuditMessage(AuditLevel.Error, e1.Message);
                 Debugger.Log(0, Debugger.DefaultCategory, e1.Message);
             }
             return;

@@ -201,9 +201,9 @@ namespace Torretia.CmDetBase_Driver
         }
         public virtual void Disconnect()
         {
-            // Stop only clears the flag; the thread may still run one more poll after the channels
-            // disconnect.
+            // Stop clears the flag; the thread's last poll ends before the channels disconnect.
             m_worker.Stop();
+            m_workerThread.Join();
             for (int iChn = 0; iChn < GetDetDevice().GetMaxOfChannels(); iChn++)
             {
                 if (m_DigitalChannels[iChn] != null)
@@ -306,7 +306,7 @@ namespace Torretia.CmDetBase_Driver
     }
     internal class WorkerThread
     {
-        private bool m_keepgoing = false;
+        private volatile bool m_keepgoing = false;
         private CmDet_Driver m_driver = null;
         public WorkerThread( CmDet_Driver driver)
         {
@@ -321,8 +321,8 @@ namespace Torretia.CmDetBase_Driver
 
         public void PropertyUpdateThread()
         {
-            // Any exception breaks into an attached debugger and ends polling for good; a later
-            // Connect starts a new thread.
+            // Any exception is reported in the audit trail, breaks into an attached debugger and
+            // ends polling for good; a later Connect starts a new thread.
             while (m_keepgoing)
             {
                 try
@@ -330,18 +330,21 @@ namespace Torretia.CmDetBase_Driver
                     m_driver.UpdateInputPortState();
                     Thread.Sleep(10); // 10ms
                 }
-                catch (NotSupportedException)
+                catch (NotSupportedException e)
                 {
+                    m_driver.GetDetDevice().AuditMessage(AuditLevel.Error, e.Message);
                     Debugger.Break();
                     Stop();
                 }
-                catch (System.Runtime.InteropServices.SEHException)
+                catch (System.Runtime.InteropServices.SEHException e)
                 {
+                    m_driver.GetDetDevice().AuditMessage(AuditLevel.Error, e.Message);
                     Debugger.Break();
                     Stop();
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    m_driver.GetDetDevice().AuditMessage(AuditLevel.Error, e.Message);
                     Debugger.Break();
                     Stop();
                 }

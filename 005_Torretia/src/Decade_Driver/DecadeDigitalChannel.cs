@@ -500,8 +500,9 @@ namespace Torretia.Decade_Driver
                             string s = string.Format("DetChannel {0} -------------->SendDCCommand eCmCmd_SetTTOperation: {1}", GetChannelId(), index);
                             CmLog.LOG(s);
                         }
-                        catch (ArgumentOutOfRangeException)
+                        catch (ArgumentOutOfRangeException e)
                         {
+                            m_CmDevice.AuditMessage(AuditLevel.Error, e.Message);
                         }
                     }
                 }

@@ -579,7 +579,7 @@ namespace Torretia.Decade_Driver
             }
             catch (Exception Ex)
             {
-                AuditMessage(AuditLevel.Information, Ex.Message);
+                AuditMessage(AuditLevel.Error, Ex.Message);
             }
             TraceSteps(ProgramSteps);
         }
@@ -638,7 +638,7 @@ namespace Torretia.Decade_Driver
             }
             catch (Exception Ex)
             {
-                AuditMessage(AuditLevel.Information, Ex.Message);
+                AuditMessage(AuditLevel.Error, Ex.Message);
             }
 
         }
@@ -1380,7 +1380,7 @@ namespace Torretia.Decade_Driver
             {
                 return false;
             }
-            return false;
+            return true;
         }
         protected override bool ValidateTConst(double dTConst, bool bSilent)
         {
