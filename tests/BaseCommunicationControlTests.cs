@@ -73,6 +73,7 @@ namespace Torretia.Tests
                 c.SetIPAddress("127.0.0.300");
                 Assert.False(ValidateClosingError(c, form, ref iBoxes));
                 Assert.Equal(1, iBoxes);
+                c.Controls.Find("txtbIPAddress", true)[0].Text = "10.0.0.5";
 
                 c.SelectInterface(sSerial);
                 c.SelectComPort(3);
@@ -85,6 +86,8 @@ namespace Torretia.Tests
                 Assert.Equal(sSerial, Doc.SelectSingleNode("//Parameter[@name='Interface']").InnerText);
                 Assert.Equal("COM3", Doc.SelectSingleNode("//Parameter[@name='Port']").InnerText);
                 Assert.Equal("115200", Doc.SelectSingleNode("//Parameter[@name='Baud Rate']").InnerText);
+                c.SelectInterface(sLan);
+                Assert.Equal("10.0.0.5", c.GetIPAddress());
 
                 UserRequestEventArgs Request = null;
                 c.OnUserRequest += (s, e) => Request = (UserRequestEventArgs)e;

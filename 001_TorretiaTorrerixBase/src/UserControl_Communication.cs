@@ -134,6 +134,11 @@ namespace Torretia.Torrerix.Base
 				this.txtbIPAddress.Text = this.chbUseSNasId.Checked ? "Obtained using S/N" : m_sIpAddress;
 				this.txtbIPAddress.Enabled = !this.chbUseSNasId.Checked;
 			}
+			else if (!this.chbUseSNasId.Checked)
+			{
+				// The typed address is kept so that it comes back with the LAN controls.
+				m_sIpAddress = this.txtbIPAddress.Text;
+			}
 
 			this.txtbIPAddress.Visible = bShow;
 			this.txtbIPPort.Visible = bShow && m_bShowIPPort;
@@ -249,9 +254,9 @@ namespace Torretia.Torrerix.Base
 				else
 				{
 					int val = 0;
-					if (!int.TryParse(this.txtbIPPort.Text, out val) || val < 0)
+					if (!int.TryParse(this.txtbIPPort.Text, out val) || val < 1 || val > 65535)
 					{
-						sError = "The IP port is invalid.\nPlease enter a positive value.";
+						sError = "The IP port is invalid.\nPlease enter a value from 1 to 65535.";
 					}
 				}
 			}
