@@ -502,6 +502,7 @@ namespace CmCymetraIQ
 
                 sIQChkData[iLineCnt - 1] = sLine;
             }
+            txtData.Close();
 
             return (sIQChkData);
         }
@@ -774,7 +775,7 @@ namespace CmCymetraIQ
                         else if (sLine.Contains("Home Cymetra ECD.panx") == true)
                         {
                             sCmInstallPath = GetCmInstallPath();
-                            sCurFilePath = sCmInstallPath + "Bin\\ePanelTemplates\\Cymetra ECD.panx";
+                            sCurFilePath = sCmInstallPath + "Bin\\ePanelTemplates\\Home Cymetra ECD.panx";
                             IQFileProp = Program.GetFileProperties(sLine, sCurFilePath);
                             if (IQChkWriter != null)
                                IQChkWriter.WriteLine(IQFileProp.GetFormattedTextDummy());
@@ -782,7 +783,7 @@ namespace CmCymetraIQ
                         else if (sLine.Contains("Cymetra ECD.panx") == true)
                         {
                             sCmInstallPath = GetCmInstallPath();
-                            sCurFilePath = sCmInstallPath + "Bin\\ePanelTemplates\\Home Cymetra ECD.panx";
+                            sCurFilePath = sCmInstallPath + "Bin\\ePanelTemplates\\Cymetra ECD.panx";
                             IQFileProp = Program.GetFileProperties(sLine, sCurFilePath);
                             if (IQChkWriter != null)
                                 IQChkWriter.WriteLine(IQFileProp.GetFormattedTextDummy());
@@ -870,9 +871,11 @@ namespace CmCymetraIQ
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                if (txtData != null)
+                    txtData.Close();
+                return (false);
             }
             
-            // If IQ.list cannot be opened, txtData is null here and this line throws.
             txtData.Close();
             return (true);
         }
@@ -932,8 +935,8 @@ namespace CmCymetraIQ
                 if (ChkFileMode == eMode.eAnalyseInstallation)
                 {
                     string fileIQResult = sIQHTMLDir + "\\IQ.html";
-                    ProcessIQListFile(eMode.eAnalyseInstallation);
-                    Process.Start(fileIQResult);
+                    if (ProcessIQListFile(eMode.eAnalyseInstallation))
+                        Process.Start(fileIQResult);
                 }
                 else
                     CreateIQChkFile();
