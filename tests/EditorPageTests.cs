@@ -54,6 +54,10 @@ namespace Torretia.Tests
                 Series Trace = h.Find<Chart>(0, "chart1").Series[0];
                 Assert.Equal(0.30, Trace.Points[4].YValues[0], 6);
                 Assert.Equal(12, Trace.Points.Count);
+                // A row without a time before the marks leaves the red segment from mark to mark.
+                Grid.Rows[1].Cells[0].Value = "";
+                Series Integration = h.Find<Chart>(0, "chart1").Series[1];
+                Assert.Equal(new[] { 0.21, 0.56 }, new[] { Integration.Points.First().XValue, Integration.Points.Last().XValue });
             }
         }
 

@@ -771,6 +771,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     private void ShowHelpEvent(object sender, HandledEventArgs e)
     {
       ShowHelp();
+      e.Handled = true;
     }
 
     /// <summary>
@@ -803,6 +804,8 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // needs no step here, because every edit already updated the PAD1 string.
       StoreExtPulseDataFromGrid();  
       StoreTimeTableDataFromGrid();
+
+      ParentForm.HelpButtonClicked -= DetectorCombiPage_HelpButtonClicked;
     }
 
     /// <summary>
@@ -3176,14 +3179,14 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           if (M)
           {
             // The first mark becomes Begin and every later mark overwrites End, so with three
-            // marks End is the last.
+            // marks End is the last. Both are indexes into PotentialTrace.
             if (SamplingBeg == -1)
             {
-              SamplingBeg = Row;
+              SamplingBeg = PotentialTrace.Count - 1;
             }
             else
             {
-              SamplingEnd = Row;
+              SamplingEnd = PotentialTrace.Count - 1;
             }
           }
         }
@@ -3193,9 +3196,8 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
       // Refresh the red integration trace
       IntegrationTrace.Clear();
-      // SamplingBeg and SamplingEnd are grid rows, but they index PotentialTrace, which skips rows
-      // without a time. The red segment matches the grid only while no row up to the end mark
-      // lacks a time. No overlay is drawn unless End lies after Begin.
+      // SamplingBeg and SamplingEnd index PotentialTrace, which skips rows without a time. No
+      // overlay is drawn unless End lies after Begin.
       if (SamplingBeg >= 0 && SamplingEnd > SamplingBeg)
       {
         for (int i = SamplingBeg; i <= SamplingEnd; i++)
@@ -3696,46 +3698,57 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           GetTraceFromGrid(ref TraceData);
 
           StreamWriter outfile = null;
-          outfile = File.CreateText(sout);
-          // The header lines mirror what btnOpenPulseTable skips: magic line, description,
-          // coordinate count, blank line.
-          outfile.Write(MagicString + "\r\n");
-          outfile.Write("Description: " + "\r\n");
-          outfile.Write("Waveform coordinates " + TraceData.Count.ToString() + "\r\n");
-          outfile.Write("\r\n");
-
-          String Line3 = "";
-
-          // Save the PAD2 wave form in ms, mV
-          List<PointDM> PotentialTrace = new List<PointDM>();
-          // This local list hides the PotentialTrace field, so saving never changes the chart
-          // data. TraceData above only supplies the count.
-          GetTraceFromGrid(ref PotentialTrace);
-
-          // Sort potential trace by t ascending
-          ListComparerDM comparer = new ListComparerDM();
-          // Rows are written in the order ListComparerDM gives, not in grid order.
-          PotentialTrace.Sort(comparer);
-
-          for (int i = 0; i < PotentialTrace.Count; i++)
+          try
           {
-            PointDM point = PotentialTrace[i];
-            if (point.M)
+            outfile = File.CreateText(sout);
+            // The header lines mirror what btnOpenPulseTable skips: magic line, description,
+            // coordinate count, blank line.
+            outfile.Write(MagicString + "\r\n");
+            outfile.Write("Description: " + "\r\n");
+            outfile.Write("Waveform coordinates " + TraceData.Count.ToString() + "\r\n");
+            outfile.Write("\r\n");
+
+            String Line3 = "";
+
+            // Save the PAD2 wave form in ms, mV
+            List<PointDM> PotentialTrace = new List<PointDM>();
+            // This local list hides the PotentialTrace field, so saving never changes the chart
+            // data. TraceData above only supplies the count.
+            GetTraceFromGrid(ref PotentialTrace);
+
+            // Sort potential trace by t ascending
+            ListComparerDM comparer = new ListComparerDM();
+            // Rows are written in the order ListComparerDM gives, not in grid order.
+            PotentialTrace.Sort(comparer);
+
+            for (int i = 0; i < PotentialTrace.Count; i++)
             {
-              // Values are written in ms and mV with two decimals in the current culture. For
-              // example, 0.21 s, 0 V, marked gives '210.00\t0.00\t1', or '210,00' under a comma
-              // locale; the reader accepts both.
-              Line3 = string.Format("{0:F2}\t{1:F2}\t1\r\n", CmMisc.RoundValue(PotentialTrace[i].X * 1000), CmMisc.RoundValue(PotentialTrace[i].Y * 1000));
-            }
-            else
-            {
-              Line3 = string.Format("{0:F2}\t{1:F2}\r\n", CmMisc.RoundValue(PotentialTrace[i].X * 1000), CmMisc.RoundValue(PotentialTrace[i].Y * 1000));
+              PointDM point = PotentialTrace[i];
+              if (point.M)
+              {
+                // Values are written in ms and mV with two decimals in the current culture. For
+                // example, 0.21 s, 0 V, marked gives '210.00\t0.00\t1', or '210,00' under a comma
+                // locale; the reader accepts both.
+                Line3 = string.Format("{0:F2}\t{1:F2}\t1\r\n", CmMisc.RoundValue(PotentialTrace[i].X * 1000), CmMisc.RoundValue(PotentialTrace[i].Y * 1000));
+              }
+              else
+              {
+                Line3 = string.Format("{0:F2}\t{1:F2}\r\n", CmMisc.RoundValue(PotentialTrace[i].X * 1000), CmMisc.RoundValue(PotentialTrace[i].Y * 1000));
+              }
+
+              outfile.Write(Line3);
             }
 
-            outfile.Write(Line3);
           }
-
-          outfile.Close();
+          catch (Exception ex)
+          {
+            CmError.ShowError(ex.Message);
+          }
+          finally
+          {
+            if (outfile != null)
+              outfile.Close();
+          }
         }
       }
     }

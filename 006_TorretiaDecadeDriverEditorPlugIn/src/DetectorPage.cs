@@ -116,6 +116,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         {
             String strHelpTopic = "Method1.htm";
             Help.ShowHelp(this, CmHelp.GetUIHelpPath(GetDriverPath()), strHelpTopic);
+            e.Handled = true;
         }
 
     }
