@@ -444,9 +444,11 @@ namespace Torretia.Decade_Base {
                     m_TemperatureChannelUnits = parameterChild11.InnerText;
                 }
                 sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Factor\"]";
-                // The result of this lookup is not assigned, so m_TemperatureChannelFactor keeps
-                // its current value.
-                ConfigurationNode.SelectSingleNode(sSystem);
+                XmlNode parameterChild12 = ConfigurationNode.SelectSingleNode(sSystem);
+                if (parameterChild12 != null)
+                {
+                    m_TemperatureChannelFactor = ParserMisc._ttod(parameterChild12.InnerText);
+                }
 			}
 			catch (Exception)
             {
