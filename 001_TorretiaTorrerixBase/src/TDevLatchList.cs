@@ -55,7 +55,7 @@ namespace Torretia.Torrerix.Base
             }
             for (int i = 0; i < m_btEvents.Length; i++)
             {
-                m_btEvents[i] = 3;
+                m_btEvents[i] = DigEvents.FilledInByte;
             }
         }
 
