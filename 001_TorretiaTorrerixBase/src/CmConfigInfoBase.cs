@@ -405,7 +405,7 @@ namespace Torretia.Torrerix.Base
                 {
                     // The interface name is looked up in sCommunicationTypes, and an unknown name
                     // stores eCommType_None.
-                    m_uiInterface = (UInt32)(int)CmConfigInfoBase.GetCommTypeIndex(xnCommType.InnerText);
+                    m_uiInterface = (UInt32)CmConfigInfoBase.GetCommTypeIndex(xnCommType.InnerText);
                 }
 
                 sPath = "Driver/Communication/RS232Communication[@name=\"RS232Communication\"]/";

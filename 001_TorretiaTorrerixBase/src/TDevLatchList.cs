@@ -131,9 +131,9 @@ namespace Torretia.Torrerix.Base
                     // Example: channel 1 with wavelength 254 gives Y = 65790. The channel must be
                     // below iMaxOfChannels or indexing throws, and a later command for the same
                     // channel overwrites an earlier one.
-                    Int32 lowWL = (Int32)iParam & 0xffff;
+                    Int32 lowWL = iParam & 0xffff;
                     iParam = m_LatchList[j].Y >> 16;
-                    iChannel = (int)iParam & 0xffff;
+                    iChannel = iParam & 0xffff;
                     m_iWLs[iChannel] = lowWL;
                 }
             }
@@ -147,9 +147,9 @@ namespace Torretia.Torrerix.Base
                     iParam = Cmd2Param.Y;
                     // Same packing with the event number in the high half. Only the low 8 bits of
                     // the value survive the byte cast.
-                    Int32 lowEvent = (Int32)iParam & 0xffff;
+                    Int32 lowEvent = iParam & 0xffff;
                     iParam = m_LatchList[j].Y >> 16;
-                    iEvNo = (int)iParam & 0xffff;
+                    iEvNo = iParam & 0xffff;
                     m_btEvents[iEvNo] = (byte)lowEvent;
                 }
             }
