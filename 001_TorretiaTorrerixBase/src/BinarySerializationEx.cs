@@ -175,8 +175,7 @@ namespace Torretia.Torrerix.Base
         {
             // Returns a fresh eight byte array and leaves no offset to track, for callers that
             // build their own buffer.
-            Byte[] btSrcArray = BitConverter.GetBytes(dVal);
-            return (btSrcArray);
+            return BitConverter.GetBytes(dVal);
         }
 
         /// <summary>Deserialize one double from an array</summary>

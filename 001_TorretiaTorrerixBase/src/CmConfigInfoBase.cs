@@ -203,8 +203,7 @@ namespace Torretia.Torrerix.Base
         public static double ConvertPressure(double dPressureFrom, ePressureUnits PUnitsFrom, ePressureUnits PUnitsTo)
         {
             double dPressureBar = PressureToBase(dPressureFrom, PUnitsFrom);
-            double dPressureTo = PressureFromBase(dPressureBar, PUnitsTo);
-            return dPressureTo;
+            return PressureFromBase(dPressureBar, PUnitsTo);
         }
 
         /// <summary>
