@@ -70,14 +70,14 @@ namespace Torretia.Torrerix.Base
         }
         // check if the it will hit the current size of the array
         // it will increase by the grow up the size
-        private void CheckSize(int iGrowUp)
+        private void CheckSize(int iItemSize)
         {
             // Grows only when the next item would pass capacity. For example, offset 98 and an 8
             // byte double give 106 > 100, so capacity becomes 100 + 8 + 100 = 208.
-            if ((m_iOffset + iGrowUp) > m_iMaxSize)
+            if ((m_iOffset + iItemSize) > m_iMaxSize)
             {
                 // grow up the array
-                m_iMaxSize += (iGrowUp + m_iGrowUp);
+                m_iMaxSize += (iItemSize + m_iGrowUp);
                 // Resize keeps the existing bytes and zero-fills the new tail.
                 System.Array.Resize(ref m_btArray, m_iMaxSize);
             }

@@ -370,7 +370,7 @@ namespace Torretia.Torrerix.Base
                 XmlNode InitialParameter = ConfigurationNode.SelectSingleNode(sParamNameXPath);
                 if (InitialParameter != null)
                 {
-                    bool iInitial = Convert.ToBoolean(InitialParameter.InnerText);
+                    bool bInitial = Convert.ToBoolean(InitialParameter.InnerText);
                 }
 
                 // Device
