@@ -474,7 +474,7 @@ namespace Torretia.Torrerix.Base
         /// <summary>
         /// Communication server names defines
         /// </summary>
-        public static string sAS39950CommId = "S3950";
+        public static string sAS3950CommId = "S3950";
         public static string sAS1CommId = "AS-1";
         public static string sAS61CommId = "AS6.1L";
         public static string sP21LCommId = "P21L";
@@ -508,9 +508,8 @@ namespace Torretia.Torrerix.Base
             // Maps each model to its communication server id.
             switch (ModelType)
             {
-                // The eS3950AS model maps to sAS39950CommId.
                 case eModelType.eS3950AS:
-                    return sAS39950CommId;
+                    return sAS3950CommId;
                 case eModelType.eAS1AS:
                     return sAS1CommId;
                 case eModelType.eAS61LAS:
