@@ -313,7 +313,7 @@ namespace Torretia.LanBrowseWindow
             string strIdentier;
             string strManufacturer; 
             string strSerial;
-            string strFullIdentify;
+            string strFullVersion;
 
             // The answer must hold at least five comma-separated fields: category, manufacturer,
             // model, serial and a dotted version.
@@ -336,8 +336,8 @@ namespace Torretia.LanBrowseWindow
             m_strVisibleModel = strIdentier;
             strSerial = answerPartField[3];
             m_strSerial = strSerial;
-            strFullIdentify = answerPartField[4];
-            strVersions = strFullIdentify.Split('.');
+            strFullVersion = answerPartField[4];
+            strVersions = strFullVersion.Split('.');
             if(strVersions.Length < 4)
             {
                 return false;
@@ -418,8 +418,8 @@ namespace Torretia.LanBrowseWindow
                 // But sometimes the version string will send i.e. KXPort2-firmware-information.
                 if (answerPartField[4].Contains("."))
                 {
-                    string strFullIdentify = answerPartField[4];
-                    string[] strVersions = strFullIdentify.Split('.');
+                    string strFullVersion = answerPartField[4];
+                    string[] strVersions = strFullVersion.Split('.');
                     if (strVersions.Length < 4)
                     {
                         return false;

@@ -657,9 +657,9 @@ namespace Torretia.LanBrowseWindow
             DeviceList deviceList = null;
             if ((int)SerialInterface.LAN == inFilter.m_ComInterface)
             {
-                LanLookUp browseWindow = new LanLookUp();
-                deviceList = browseWindow.Scan(inFilter);
-                browseWindow.Dispose();
+                LanLookUp lookUp = new LanLookUp();
+                deviceList = lookUp.Scan(inFilter);
+                lookUp.Dispose();
             }
             else if ((int)SerialInterface.RS232 == inFilter.m_ComInterface)
             {
@@ -799,14 +799,13 @@ namespace Torretia.LanBrowseWindow
                 IPEndPoint serverEnd = new IPEndPoint(IpAdress, IpPort);
                 socket = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
                 socket.ReceiveTimeout = 2500;
-                Byte[] readArray = new Byte[64];
-                readArray = System.Text.Encoding.ASCII.GetBytes(Cmd);
+                Byte[] writeArray = System.Text.Encoding.ASCII.GetBytes(Cmd);
 
                 IPEndPoint clientEnd = new IPEndPoint(IPAddress.Any, IpPort);
-                EndPoint tmpRemote = (EndPoint)clientEnd;
+                EndPoint tmpRemote = clientEnd;
                 //Send
                 SyslogB.LOG(String.Format("Send UDP[{0}:{1}]: '{2}'", IpAdress.ToString(), IpPort, Cmd));
-                socket.SendTo(readArray, readArray.Length, SocketFlags.None, (EndPoint)serverEnd);
+                socket.SendTo(writeArray, writeArray.Length, SocketFlags.None, serverEnd);
                 try
                 {
                     ResponseLen = socket.ReceiveFrom(Response, SocketFlags.None, ref tmpRemote);
@@ -1067,9 +1066,9 @@ namespace Torretia.LanBrowseWindow
             {
                 port.DiscardOutBuffer();
                 port.DiscardInBuffer();
-                byte[] receivedCmdId = System.Text.Encoding.ASCII.GetBytes(CmdId);
-                byte[] sendBytes = new byte[receivedCmdId.Length + 2];
-                System.Buffer.BlockCopy(receivedCmdId, 0, sendBytes, 1, receivedCmdId.Length);
+                byte[] cmdIdBytes = System.Text.Encoding.ASCII.GetBytes(CmdId);
+                byte[] sendBytes = new byte[cmdIdBytes.Length + 2];
+                System.Buffer.BlockCopy(cmdIdBytes, 0, sendBytes, 1, cmdIdBytes.Length);
                 sendBytes[0] = STX;
                 sendBytes[sendBytes.Length - 1] = ETX;
                 port.Write(sendBytes, 0, sendBytes.Length);

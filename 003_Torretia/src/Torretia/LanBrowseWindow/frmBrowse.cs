@@ -196,8 +196,7 @@ namespace Torretia.LanBrowseWindow
 			bool bClose = true;
 			if( 0 < lvNetDev.SelectedItems.Count )
 			{
-                ListViewItem li = new ListViewItem(); 
-                li = lvNetDev.SelectedItems[0];
+                ListViewItem li = lvNetDev.SelectedItems[0];
 				// This index lookup works only while row i of lvNetDev shows m_deviceList[i]. Both
 				// fill paths append to the list and to the list view in the same order, and
 				// nothing sorts or removes rows.
