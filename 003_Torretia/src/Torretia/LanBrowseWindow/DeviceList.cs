@@ -17,8 +17,8 @@ namespace Torretia.LanBrowseWindow
         /// </summary>
         public ScanFilter()
         {
-            m_instCategory = 0;             // All
-            m_ComInterface = 3;
+            m_instCategory = (int)InstCategory.NotDefined;             // All
+            m_ComInterface = (int)SerialInterface.LAN;
             m_IpPort = 10001;               // <- LAN default port.
             m_ComPort = 1;                  // COM1
             m_BaudRate = 9600;
@@ -194,7 +194,7 @@ namespace Torretia.LanBrowseWindow
         /// <summary>
         /// Communication interface of the device.
         /// </summary>
-        public int m_ComInterface = 3;
+        public int m_ComInterface = (int)SerialInterface.LAN;
         ///----------------------------------------------------------------------------------
         /// <summary>
         /// Set IP4 address as string. If the address doesn't valid set the address to None.
@@ -399,7 +399,7 @@ namespace Torretia.LanBrowseWindow
                 m_strModel = strIdentier;
                 m_strVisibleModel = strIdentier;
                 // Special Identify-String for device models with RID21L-Interface-0.
-                if ((2 == m_btCategory) && (CmDeviceCommIds.sRID21LCommId == m_strModel))
+                if (((int)InstCategory.UV == m_btCategory) && (CmDeviceCommIds.sRID21LCommId == m_strModel))
                 {
                     return ParseIdentifyAnswerRID21L(inAnswer);
                 }
@@ -435,7 +435,7 @@ namespace Torretia.LanBrowseWindow
                     }
                     m_strVersionModification = answerPartField[5];
                 }
-                if (1 == m_btCategory)
+                if ((int)InstCategory.PumpI == m_btCategory)
                 {
                     // Pumps
                     if ((CmDeviceCommIds.sP1CommId == m_strModel) ||
@@ -491,13 +491,13 @@ namespace Torretia.LanBrowseWindow
 
                 // The UVD and Decade checks below run after the pump handling, but they only apply
                 // to category 2, so they never overwrite the pump label.
-                if ((2 == m_btCategory) && (CmDeviceCommIds.sUVD21LCommId == m_strModel))
+                if (((int)InstCategory.UV == m_btCategory) && (CmDeviceCommIds.sUVD21LCommId == m_strModel))
                 {
                     m_strVisibleModel = "UVD2.1L";
                 }
 
                 // Add Decade-Device.
-                else if ((2 == m_btCategory) && (CmDeviceCommIds.sDecadeCommId == m_strModel))
+                else if (((int)InstCategory.UV == m_btCategory) && (CmDeviceCommIds.sDecadeCommId == m_strModel))
                 {
                     // The MAC is optional for this model and is taken only when a seventh field is
                     // present.
@@ -507,7 +507,7 @@ namespace Torretia.LanBrowseWindow
                     }
                 }
                 // Add VU41-Device
-                else if ((7 == m_btCategory) && (CmDeviceCommIds.sVU41ValveCommId == m_strModel))
+                else if (((int)InstCategory.KValve == m_btCategory) && (CmDeviceCommIds.sVU41ValveCommId == m_strModel))
                 {
                     string[] offsetArray;
                     // Splitting the stored identify string gives the same fields as

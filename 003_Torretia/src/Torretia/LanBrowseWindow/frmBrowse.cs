@@ -35,7 +35,7 @@ namespace Torretia.LanBrowseWindow
 
             InitializeComponent();
 			// Interface 1 lists COM ports, matching the "COM" text written into each row.
-			if( 1 == m_deviceFilter.m_ComInterface )
+			if( (int)SerialInterface.RS232 == m_deviceFilter.m_ComInterface )
 			{
 				lvNetDev.Columns[0].Text = "COM Port";
 			}
@@ -143,13 +143,13 @@ namespace Torretia.LanBrowseWindow
 			foreach( DeviceInfo info in m_deviceList )
 			{
 				String sIP = "";
-				if (3 == info.m_ComInterface )
+				if ((int)SerialInterface.LAN == info.m_ComInterface )
 				{
 					sIP = info.m_IpAdress.ToString();
 					if( info.m_bShowIpPort)
 						sIP = String.Format( "{0}:{1}", info.m_IpAdress, info.m_IpPort );
 				}
-				else if( 1 == info.m_ComInterface )
+				else if( (int)SerialInterface.RS232 == info.m_ComInterface )
 				{
 					sIP = "COM" + info.m_ComPort.ToString();
 				}
