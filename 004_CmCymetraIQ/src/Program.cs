@@ -23,7 +23,7 @@ namespace CmCymetraIQ
         public OSProperties()
         {
             ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_OperatingSystem");
-            ManagementObject oRet = (ManagementObject)searcher.Get().Cast<ManagementObject>().First();
+            ManagementObject oRet = searcher.Get().Cast<ManagementObject>().First();
 
             m_sOSArchitecture = (string)oRet["OSArchitecture"];
             m_sOSName = ((string)oRet["Caption"]).Trim();     // get OS name/edition
@@ -576,7 +576,7 @@ namespace CmCymetraIQ
                 long lNow = IQFileProp.m_dt.ToFileTime();
                 long lDelta = lTime - lNow;
                 // timezone hour takes into account (an hour is 36000000000 ticks of 100 ns)
-                if (lDelta % 36000000000 == 0)
+                if (lDelta % TimeSpan.TicksPerHour == 0)
                     return;
                 IQFileProp.m_bResult = false;
                 IQFileProp.m_FailureMsg = "bad creation time";
