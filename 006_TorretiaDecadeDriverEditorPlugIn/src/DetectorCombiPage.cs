@@ -2875,7 +2875,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       Res = NumSteps.ToString() + "!";
 
       double dTimeSec = 0;
-      double dVoltageSec = 0;
+      double dVoltage = 0;
 
       int SamplingBeg = -1;
       int SamplingEnd = -1;
@@ -2894,9 +2894,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
           TBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Potential]) as DataGridViewTextBoxCell;
           EditedFormattedValue = (string)TBCell.EditedFormattedValue;
-          if (false == double.TryParse(EditedFormattedValue, out dVoltageSec)) return string.Empty;  // Incorrect potential string
-          int VoltageMS = CmMisc.RoundValue(dVoltageSec * 1000.0);  // mV
-          RowRes += VoltageMS.ToString();  // t(ms)#E(mV)
+          if (false == double.TryParse(EditedFormattedValue, out dVoltage)) return string.Empty;  // Incorrect potential string
+          int VoltageMV = CmMisc.RoundValue(dVoltage * 1000.0);  // mV
+          RowRes += VoltageMV.ToString();  // t(ms)#E(mV)
 
           DataGridViewCheckBoxCell CBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Integration]) as DataGridViewCheckBoxCell;
           bool Selected = (CBCell.Value != CBCell.FalseValue);
@@ -3119,7 +3119,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       int NumRow = ExtPulseGridView.Rows.Count;
       bool M = false;
       double dTime = 0.0;
-      double dVoltageSec = 0.0;
+      double dVoltage = 0.0;
 
       for (int Row = 0; Row < NumRow; Row++)
       {
@@ -3131,12 +3131,12 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
           TBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Potential]) as DataGridViewTextBoxCell;
           EditedFormattedValue = (string)TBCell.EditedFormattedValue;
-          double.TryParse(EditedFormattedValue, out dVoltageSec);
+          double.TryParse(EditedFormattedValue, out dVoltage);
 
           DataGridViewCheckBoxCell CBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Integration]) as DataGridViewCheckBoxCell;
           M = (CBCell.Value != CBCell.FalseValue);
 
-          PointDM p = new PointDM(dTime, dVoltageSec, M);
+          PointDM p = new PointDM(dTime, dVoltage, M);
           Trace.Add(p);
         }
       }
@@ -3153,8 +3153,8 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
       int NumRow = ExtPulseGridView.Rows.Count;
       bool M = false;
-      double d = 0.0;
-      double v = 0.0; // Initialize v
+      double dTime = 0.0;
+      double dVoltage = 0.0;
 
       int SamplingBeg = -1;
       int SamplingEnd = -1;
@@ -3165,16 +3165,16 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         String EditedFormattedValue = (string)TBCell.EditedFormattedValue;
         if (EditedFormattedValue != string.Empty)
         {
-          double.TryParse(EditedFormattedValue, out d);
+          double.TryParse(EditedFormattedValue, out dTime);
 
           TBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Potential]) as DataGridViewTextBoxCell;
           EditedFormattedValue = (string)TBCell.EditedFormattedValue;
-          double.TryParse(EditedFormattedValue, out v);
+          double.TryParse(EditedFormattedValue, out dVoltage);
 
           DataGridViewCheckBoxCell CBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Integration]) as DataGridViewCheckBoxCell;
           M = (CBCell.Value != CBCell.FalseValue);
 
-          PointDM p = new PointDM(d, v, M);
+          PointDM p = new PointDM(dTime, dVoltage, M);
           PotentialTrace.Add(p);
           if (M)
           {
@@ -3583,9 +3583,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                   // Both '.' and ',' become the current culture's separator before parsing, so
                   // files from either locale read the same. A value may therefore contain no
                   // grouping separator.
-                  string wrong_decimal_separator = numberformatinfo.NumberDecimalSeparator;
-                  parts[i] = parts[i].Replace(".", wrong_decimal_separator);
-                  parts[i] = parts[i].Replace(",", wrong_decimal_separator);
+                  string decimal_separator = numberformatinfo.NumberDecimalSeparator;
+                  parts[i] = parts[i].Replace(".", decimal_separator);
+                  parts[i] = parts[i].Replace(",", decimal_separator);
 
                   // Fields are tab-separated: time in ms, potential in mV, and an optional third
                   // field '1' that marks an integration point. Unparsable numbers become 0.
@@ -3611,9 +3611,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 NumLines = NumLines - Datastartlineindex;
 
                 List<PointDM> TraceDataList = new List<PointDM>();
-                for (int queue = 0; queue < NumLines; queue++)
+                for (int i = 0; i < NumLines; i++)
                 {
-                  TraceDataList.Add(TraceData[queue]);
+                  TraceDataList.Add(TraceData[i]);
                 }
 
                 int NumRows = NumLines;
