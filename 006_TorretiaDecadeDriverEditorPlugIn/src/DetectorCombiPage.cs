@@ -107,9 +107,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// <summary>
     /// Range label texts. PulseELabelString switches to ±4.90 V for DECADE_ELTREPRO in Initialize.
     /// </summary>
-    String PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -2.5, 2.5);
-    String PulseTLabelString = string.Format("[{0:F2}...{1:F2} s]", 0.0, 2.0);
-    String PulseT1LabelString = string.Format("[{0:F2}...{1:F2} s]", 0.1, 2.0);
+    String PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -TCellSettings.cdPotentialLimit, TCellSettings.cdPotentialLimit);
+    String PulseTLabelString = string.Format("[{0:F2}...{1:F2} s]", 0.0, TPulseSettings.cdTMaxSec);
+    String PulseT1LabelString = string.Format("[{0:F2}...{1:F2} s]", TPulseSettings.cdT1MinSec, TPulseSettings.cdTMaxSec);
 
     private bool EnablePotentialTraceRefresh = true;
 
@@ -379,7 +379,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         // The DECADE_ELTREPRO range label and the ±4.9 V potential label must be set before the
         // labels below copy PulseELabelString.
         RangeLblRangeEx.Text = "[1 nA...100 mA]";
-        PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -4.9, 4.9);
+        PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -TCellSettings.cdRoxyPotentialLimit, TCellSettings.cdRoxyPotentialLimit);
       }
 
       // All five potential labels share one range. t1 has its own lower limit of 0.1 s, while the
@@ -864,7 +864,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         }
 
         // Max value of sampling time = t1 * 1000 - 60
-        int TsMax = (int)(t1Sec * 1000.0 + 0.5) - 60;
+        int TsMax = (int)(t1Sec * 1000.0 + 0.5) - TPulseSettings.ciTsMarginmSec;
 
         // TsMax is t1 in ms minus 60. t1 = 0.10 s gives 40 ms, so ts may be 20 or 40; t1 = 0.50 s
         // gives 440 ms.
@@ -876,7 +876,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         }
 
         // ts must be a whole multiple of 20 ms.
-        if (dts % 20.0 != 0.0)
+        if (dts % TPulseSettings.ciTsStepmSec != 0.0)
         {
           s = string.Format("Invalid ts value. Please enter the value for ts between 20 and {0} ms with the step of 20 ms.", TsMax);
           e.Fail(s);
@@ -1316,10 +1316,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (double.TryParse(TxtBoxT1_Pulse.Text, out dBindValue))
       {
         // Below 0.1 s, or when t1 does not parse, the label keeps its previous text.
-        if (dBindValue < 0.1) // Min limit for t1 is 100 ms
+        if (dBindValue < TPulseSettings.cdT1MinSec) // Min limit for t1 is 100 ms
           return;
         // Max value of sampling time = t1 * 1000 - 60
-        int TsMax = (int)(dBindValue * 1000.0 + 0.5) - 60;
+        int TsMax = (int)(dBindValue * 1000.0 + 0.5) - TPulseSettings.ciTsMarginmSec;
 
         // For example, t1 = 0.25 s gives [20...190 ms].
         RangeLblExTs_Pulse.Text = "[20..." + TsMax.ToString() + " ms]";
@@ -3432,9 +3432,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           }
           // Each time must lie in 0..4 s. Rows need not be in time order, since the file save
           // sorts them.
-          if (dTimeDuration < 0.0 || dTimeDuration > 4)
+          if (dTimeDuration < 0.0 || dTimeDuration > TPulseSettingsEx.cdTMaxSec)
           {
-            errorMessage = string.Format("Extended pulse grid, line {0}: invalid time t[s] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} sec.", row + 1, dTimeDuration, 0.0, 4.0);
+            errorMessage = string.Format("Extended pulse grid, line {0}: invalid time t[s] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} sec.", row + 1, dTimeDuration, 0.0, TPulseSettingsEx.cdTMaxSec);
             return false;
           }
 
@@ -3453,7 +3453,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, dBindValue))
           {
             errorMessage = string.Format("Extended pulse grid, line {0}: invalid Potential E[V] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.",
-              row + 1, dBindValue, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? 4.9 : 2.5);
+              row + 1, dBindValue, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -TCellSettings.cdRoxyPotentialLimit : -TCellSettings.cdPotentialLimit, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? TCellSettings.cdRoxyPotentialLimit : TCellSettings.cdPotentialLimit);
             return false;
           }
         }
@@ -3476,7 +3476,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             cellBindValue = (string)CurrentCell.EditedFormattedValue;
             double.TryParse(cellBindValue, out nextRowTime);
 
-            if (Math.Abs(nextRowTime - nowRowTime) < 0.001)
+            if (Math.Abs(nextRowTime - nowRowTime) < TPulseSettingsEx.cdTMinDiffSec)
             {
               errorMessage = string.Format("Invalid extended pulse grid.\nTwo or more lines have same time.\nThe minimum time difference between two lines must be {0:F2} sec.", 0.01);
               return false;
@@ -4716,7 +4716,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, e))
             {
               errorMessage = string.Format("Time table, line {0}: invalid value ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.", 
-                Row + 1, e, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? 4.9 : 2.5);
+                Row + 1, e, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -TCellSettings.cdRoxyPotentialLimit : -TCellSettings.cdPotentialLimit, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? TCellSettings.cdRoxyPotentialLimit : TCellSettings.cdPotentialLimit);
               return false;
             }
           }
