@@ -105,7 +105,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     private System.Windows.Forms.Timer m_timer;
 
     /// <summary>
-    /// Range label texts. PulseELabelString switches to ±4.90 V for DECADE_ELTREPRO in Initialize.
+    /// Range label texts. PulseELabelString switches to ±4.90 V for ROXY in Initialize.
     /// </summary>
     String PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -TCellSettings.cdPotentialLimit, TCellSettings.cdPotentialLimit);
     String PulseTLabelString = string.Format("[{0:F2}...{1:F2} s]", 0.0, TPulseSettings.cdTMaxSec);
@@ -264,7 +264,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       CmLog.LOGUI(string.Format("EnumerateSymbol: ------------------------<"));
 
       // When InstrumentInfo.DetectorType is absent, the type stays Unknown. Every check below
-      // treats Unknown as neither DECADE_ELTREPRO nor DECADELITE, so the narrower ranges apply and
+      // treats Unknown as neither ROXY nor DECADE LITE, so the narrower ranges apply and
       // Pulse mode is not blocked.
       ISymbol symbolDecadeDetectorType = m_EditorPlugIn.Symbol.Child("InstrumentInfo.DetectorType");
       if (symbolDecadeDetectorType != null)
@@ -376,7 +376,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // Elite, other Elite or Pro?
       if (DecadeDetectorType.eRoxy == m_DecadeDetectorType) // Elite, other Elite or Pro?
       {
-        // The DECADE_ELTREPRO range label and the ±4.9 V potential label must be set before the
+        // The ROXY range label and the ±4.9 V potential label must be set before the
         // labels below copy PulseELabelString.
         RangeLblRangeEx.Text = "[1 nA...100 mA]";
         PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -TCellSettings.cdRoxyPotentialLimit, TCellSettings.cdRoxyPotentialLimit);
@@ -634,10 +634,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       else
       {
         // m_editMethod is null until Initialize runs, so a mode change before then skips the
-        // DECADELITE check.
+        // DECADE LITE check.
         if (null != m_editMethod) // This can happen at start of the Message Log, but not during the user is working with GUI
         {
-          // In constant edit mode a DECADELITE detector cannot select Pulse. Resetting to index 0
+          // In constant edit mode a DECADE LITE detector cannot select Pulse. Resetting to index 0
           // raises this handler again, and that run takes the DC branch and does the layout and
           // range refresh, so this call returns early.
           if ((m_editMethod.Mode == EditMode.Constant) && (DecadeDetectorType.eLite == m_DecadeDetectorType))
@@ -923,7 +923,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// </summary>
     private void RefreshRangeCmbEx()
     {
-      // Rebuilds the range list from scratch. DECADE_ELTREPRO uses its own DC and pulse tables;
+      // Rebuilds the range list from scratch. ROXY uses its own DC and pulse tables;
       // the other types share m_dOutputRanges_uA and m_dPulseOutputRanges_uA. An exception stops
       // the fill and leaves a partial list.
       try
@@ -998,14 +998,14 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       {
         int cellMode = CmbBoxCellMode.SelectedIndex;
         // The CmbBoxRange/CmbBoxPulseRange index counts positions in the full list. For
-        // non-DECADE_ELTREPRO pulse mode, the proxy list starts DcPulseOutputRangesOffset entries
+        // non-ROXY pulse mode, the proxy list starts DcPulseOutputRangesOffset entries
         // later.
         int RangeInd = (0 == cellMode) ? CmbBoxRange.SelectedIndex : CmbBoxPulseRange.SelectedIndex;
 
         if (DecadeDetectorType.eRoxy != m_DecadeDetectorType)
         {
           int NumItems = CmbBoxRangeEx.Items.Count;
-          // Pulse mode is recognised by list length. This works only while the non-DECADE_ELTREPRO
+          // Pulse mode is recognised by list length. This works only while the non-ROXY
           // DC list has at least 20 entries and the pulse list has fewer.
           if (NumItems < 20) // pulse mode
           {
@@ -3449,7 +3449,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           }
 
           // The potential limit comes from IsPotentialValid for the detector type. The message
-          // quotes ±4.9 V for DECADE_ELTREPRO and ±2.5 V otherwise.
+          // quotes ±4.9 V for ROXY and ±2.5 V otherwise.
           if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, dBindValue))
           {
             errorMessage = string.Format("Extended pulse grid, line {0}: invalid Potential E[V] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.",
