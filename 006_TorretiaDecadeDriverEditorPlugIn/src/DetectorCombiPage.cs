@@ -4166,9 +4166,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           DataGridViewComboBoxCell cbCell = dataGridViewTT.Rows[nRow].Cells[nCol] as DataGridViewComboBoxCell;
           DataGridViewCell ValueCell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Value];
 
-          string instance = (string)cbCell.Value;
+          string Action = (string)cbCell.Value;
           // An index that matches no case below leaves the Value cell unchanged.
-          int CmdIndex = TimeTableOperations.Index3TTActionsString(instance);
+          int CmdIndex = TimeTableOperations.Index3TTActionsString(Action);
 
           switch ((TTActions)CmdIndex)
           {
@@ -4439,13 +4439,13 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             // Steps of other channels are skipped by the name of the parent symbol.
             if (SymbolStep.Symbol.Parent.Name != m_ChannelName) continue;
 
-            IPropertyStep cs = SymbolStep as IPropertyStep;
+            IPropertyStep stringStep = SymbolStep as IPropertyStep;
   
 
             if (SymbolStep.Symbol.Name == SymbolTTLine.Name)
             {
               p.X = (float)TimeStep.Time.Minutes;
-              p.Y = cs.SymbolValue.BindingValue;
+              p.Y = stringStep.SymbolValue.BindingValue;
               OpFound = true;
             }
           }
@@ -4672,9 +4672,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           else if (Command == (int)TTActions.ValvePos) // Valve
           {
             // Get valve symbol
-            ISymbol SymbolI = m_EditorComponent.Symbol.Child("ValvePosition");
+            ISymbol SymbolValve = m_EditorComponent.Symbol.Child("ValvePosition");
             // The valve action is valid only when the device symbol has a ValvePosition child.
-            if (SymbolI == null)
+            if (SymbolValve == null)
             {
               // Check the warning state  
               errorMessage = String.Format("Time table, line {0}: invalid parameter '{1}'.\nThe electric valve is not installed and cannot be used in the time table.", Row + 1, Action);
