@@ -105,11 +105,11 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     private System.Windows.Forms.Timer m_timer;
 
     /// <summary>
-    /// Range label texts. PulseELabelString switches to ±4.90 V for DECADE_ELTREPRO in Initialize.
+    /// Range label texts. PulseELabelString switches to ±4.90 V for ROXY in Initialize.
     /// </summary>
-    String PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -2.5, 2.5);
-    String PulseTLabelString = string.Format("[{0:F2}...{1:F2} s]", 0.0, 2.0);
-    String PulseT1LabelString = string.Format("[{0:F2}...{1:F2} s]", 0.1, 2.0);
+    String PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -TCellSettings.cdPotentialLimit, TCellSettings.cdPotentialLimit);
+    String PulseTLabelString = string.Format("[{0:F2}...{1:F2} s]", 0.0, TPulseSettings.cdTMaxSec);
+    String PulseT1LabelString = string.Format("[{0:F2}...{1:F2} s]", TPulseSettings.cdT1MinSec, TPulseSettings.cdTMaxSec);
 
     private bool EnablePotentialTraceRefresh = true;
 
@@ -264,7 +264,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       CmLog.LOGUI(string.Format("EnumerateSymbol: ------------------------<"));
 
       // When InstrumentInfo.DetectorType is absent, the type stays Unknown. Every check below
-      // treats Unknown as neither DECADE_ELTREPRO nor DECADELITE, so the narrower ranges apply and
+      // treats Unknown as neither ROXY nor DECADE LITE, so the narrower ranges apply and
       // Pulse mode is not blocked.
       ISymbol symbolDecadeDetectorType = m_EditorPlugIn.Symbol.Child("InstrumentInfo.DetectorType");
       if (symbolDecadeDetectorType != null)
@@ -376,10 +376,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // Elite, other Elite or Pro?
       if (DecadeDetectorType.eRoxy == m_DecadeDetectorType) // Elite, other Elite or Pro?
       {
-        // The DECADE_ELTREPRO range label and the ±4.9 V potential label must be set before the
+        // The ROXY range label and the ±4.9 V potential label must be set before the
         // labels below copy PulseELabelString.
         RangeLblRangeEx.Text = "[1 nA...100 mA]";
-        PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -4.9, 4.9);
+        PulseELabelString = string.Format("[{0:F2}...{1:F2} V]", -TCellSettings.cdRoxyPotentialLimit, TCellSettings.cdRoxyPotentialLimit);
       }
 
       // All five potential labels share one range. t1 has its own lower limit of 0.1 s, while the
@@ -634,10 +634,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       else
       {
         // m_editMethod is null until Initialize runs, so a mode change before then skips the
-        // DECADELITE check.
+        // DECADE LITE check.
         if (null != m_editMethod) // This can happen at start of the Message Log, but not during the user is working with GUI
         {
-          // In constant edit mode a DECADELITE detector cannot select Pulse. Resetting to index 0
+          // In constant edit mode a DECADE LITE detector cannot select Pulse. Resetting to index 0
           // raises this handler again, and that run takes the DC branch and does the layout and
           // range refresh, so this call returns early.
           if ((m_editMethod.Mode == EditMode.Constant) && (DecadeDetectorType.eLite == m_DecadeDetectorType))
@@ -864,7 +864,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         }
 
         // Max value of sampling time = t1 * 1000 - 60
-        int TsMax = (int)(t1Sec * 1000.0 + 0.5) - 60;
+        int TsMax = (int)(t1Sec * 1000.0 + 0.5) - TPulseSettings.ciTsMarginmSec;
 
         // TsMax is t1 in ms minus 60. t1 = 0.10 s gives 40 ms, so ts may be 20 or 40; t1 = 0.50 s
         // gives 440 ms.
@@ -876,7 +876,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         }
 
         // ts must be a whole multiple of 20 ms.
-        if (dts % 20.0 != 0.0)
+        if (dts % TPulseSettings.ciTsStepmSec != 0.0)
         {
           s = string.Format("Invalid ts value. Please enter the value for ts between 20 and {0} ms with the step of 20 ms.", TsMax);
           e.Fail(s);
@@ -923,7 +923,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// </summary>
     private void RefreshRangeCmbEx()
     {
-      // Rebuilds the range list from scratch. DECADE_ELTREPRO uses its own DC and pulse tables;
+      // Rebuilds the range list from scratch. ROXY uses its own DC and pulse tables;
       // the other types share m_dOutputRanges_uA and m_dPulseOutputRanges_uA. An exception stops
       // the fill and leaves a partial list.
       try
@@ -998,14 +998,14 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       {
         int cellMode = CmbBoxCellMode.SelectedIndex;
         // The CmbBoxRange/CmbBoxPulseRange index counts positions in the full list. For
-        // non-DECADE_ELTREPRO pulse mode, the proxy list starts DcPulseOutputRangesOffset entries
+        // non-ROXY pulse mode, the proxy list starts DcPulseOutputRangesOffset entries
         // later.
         int RangeInd = (0 == cellMode) ? CmbBoxRange.SelectedIndex : CmbBoxPulseRange.SelectedIndex;
 
         if (DecadeDetectorType.eRoxy != m_DecadeDetectorType)
         {
           int NumItems = CmbBoxRangeEx.Items.Count;
-          // Pulse mode is recognised by list length. This works only while the non-DECADE_ELTREPRO
+          // Pulse mode is recognised by list length. This works only while the non-ROXY
           // DC list has at least 20 entries and the pulse list has fewer.
           if (NumItems < 20) // pulse mode
           {
@@ -1316,10 +1316,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (double.TryParse(TxtBoxT1_Pulse.Text, out dBindValue))
       {
         // Below 0.1 s, or when t1 does not parse, the label keeps its previous text.
-        if (dBindValue < 0.1) // Min limit for t1 is 100 ms
+        if (dBindValue < TPulseSettings.cdT1MinSec) // Min limit for t1 is 100 ms
           return;
         // Max value of sampling time = t1 * 1000 - 60
-        int TsMax = (int)(dBindValue * 1000.0 + 0.5) - 60;
+        int TsMax = (int)(dBindValue * 1000.0 + 0.5) - TPulseSettings.ciTsMarginmSec;
 
         // For example, t1 = 0.25 s gives [20...190 ms].
         RangeLblExTs_Pulse.Text = "[20..." + TsMax.ToString() + " ms]";
@@ -2875,7 +2875,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       Res = NumSteps.ToString() + "!";
 
       double dTimeSec = 0;
-      double dVoltageSec = 0;
+      double dVoltage = 0;
 
       int SamplingBeg = -1;
       int SamplingEnd = -1;
@@ -2894,9 +2894,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
           TBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Potential]) as DataGridViewTextBoxCell;
           EditedFormattedValue = (string)TBCell.EditedFormattedValue;
-          if (false == double.TryParse(EditedFormattedValue, out dVoltageSec)) return string.Empty;  // Incorrect potential string
-          int VoltageMS = CmMisc.RoundValue(dVoltageSec * 1000.0);  // mV
-          RowRes += VoltageMS.ToString();  // t(ms)#E(mV)
+          if (false == double.TryParse(EditedFormattedValue, out dVoltage)) return string.Empty;  // Incorrect potential string
+          int VoltageMV = CmMisc.RoundValue(dVoltage * 1000.0);  // mV
+          RowRes += VoltageMV.ToString();  // t(ms)#E(mV)
 
           DataGridViewCheckBoxCell CBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Integration]) as DataGridViewCheckBoxCell;
           bool Selected = (CBCell.Value != CBCell.FalseValue);
@@ -3119,7 +3119,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       int NumRow = ExtPulseGridView.Rows.Count;
       bool M = false;
       double dTime = 0.0;
-      double dVoltageSec = 0.0;
+      double dVoltage = 0.0;
 
       for (int Row = 0; Row < NumRow; Row++)
       {
@@ -3131,12 +3131,12 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
           TBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Potential]) as DataGridViewTextBoxCell;
           EditedFormattedValue = (string)TBCell.EditedFormattedValue;
-          double.TryParse(EditedFormattedValue, out dVoltageSec);
+          double.TryParse(EditedFormattedValue, out dVoltage);
 
           DataGridViewCheckBoxCell CBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Integration]) as DataGridViewCheckBoxCell;
           M = (CBCell.Value != CBCell.FalseValue);
 
-          PointDM p = new PointDM(dTime, dVoltageSec, M);
+          PointDM p = new PointDM(dTime, dVoltage, M);
           Trace.Add(p);
         }
       }
@@ -3153,8 +3153,8 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
       int NumRow = ExtPulseGridView.Rows.Count;
       bool M = false;
-      double d = 0.0;
-      double v = 0.0; // Initialize v
+      double dTime = 0.0;
+      double dVoltage = 0.0;
 
       int SamplingBeg = -1;
       int SamplingEnd = -1;
@@ -3165,16 +3165,16 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         String EditedFormattedValue = (string)TBCell.EditedFormattedValue;
         if (EditedFormattedValue != string.Empty)
         {
-          double.TryParse(EditedFormattedValue, out d);
+          double.TryParse(EditedFormattedValue, out dTime);
 
           TBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Potential]) as DataGridViewTextBoxCell;
           EditedFormattedValue = (string)TBCell.EditedFormattedValue;
-          double.TryParse(EditedFormattedValue, out v);
+          double.TryParse(EditedFormattedValue, out dVoltage);
 
           DataGridViewCheckBoxCell CBCell = (ExtPulseGridView.Rows[Row].Cells[(int)EPGColumns.Integration]) as DataGridViewCheckBoxCell;
           M = (CBCell.Value != CBCell.FalseValue);
 
-          PointDM p = new PointDM(d, v, M);
+          PointDM p = new PointDM(dTime, dVoltage, M);
           PotentialTrace.Add(p);
           if (M)
           {
@@ -3432,9 +3432,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           }
           // Each time must lie in 0..4 s. Rows need not be in time order, since the file save
           // sorts them.
-          if (dTimeDuration < 0.0 || dTimeDuration > 4)
+          if (dTimeDuration < 0.0 || dTimeDuration > TPulseSettingsEx.cdTMaxSec)
           {
-            errorMessage = string.Format("Extended pulse grid, line {0}: invalid time t[s] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} sec.", row + 1, dTimeDuration, 0.0, 4.0);
+            errorMessage = string.Format("Extended pulse grid, line {0}: invalid time t[s] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} sec.", row + 1, dTimeDuration, 0.0, TPulseSettingsEx.cdTMaxSec);
             return false;
           }
 
@@ -3449,11 +3449,11 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           }
 
           // The potential limit comes from IsPotentialValid for the detector type. The message
-          // quotes ±4.9 V for DECADE_ELTREPRO and ±2.5 V otherwise.
+          // quotes ±4.9 V for ROXY and ±2.5 V otherwise.
           if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, dBindValue))
           {
             errorMessage = string.Format("Extended pulse grid, line {0}: invalid Potential E[V] ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.",
-              row + 1, dBindValue, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? 4.9 : 2.5);
+              row + 1, dBindValue, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -TCellSettings.cdRoxyPotentialLimit : -TCellSettings.cdPotentialLimit, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? TCellSettings.cdRoxyPotentialLimit : TCellSettings.cdPotentialLimit);
             return false;
           }
         }
@@ -3476,7 +3476,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             cellBindValue = (string)CurrentCell.EditedFormattedValue;
             double.TryParse(cellBindValue, out nextRowTime);
 
-            if (Math.Abs(nextRowTime - nowRowTime) < 0.001)
+            if (Math.Abs(nextRowTime - nowRowTime) < TPulseSettingsEx.cdTMinDiffSec)
             {
               errorMessage = string.Format("Invalid extended pulse grid.\nTwo or more lines have same time.\nThe minimum time difference between two lines must be {0:F2} sec.", 0.01);
               return false;
@@ -3583,9 +3583,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                   // Both '.' and ',' become the current culture's separator before parsing, so
                   // files from either locale read the same. A value may therefore contain no
                   // grouping separator.
-                  string wrong_decimal_separator = numberformatinfo.NumberDecimalSeparator;
-                  parts[i] = parts[i].Replace(".", wrong_decimal_separator);
-                  parts[i] = parts[i].Replace(",", wrong_decimal_separator);
+                  string decimal_separator = numberformatinfo.NumberDecimalSeparator;
+                  parts[i] = parts[i].Replace(".", decimal_separator);
+                  parts[i] = parts[i].Replace(",", decimal_separator);
 
                   // Fields are tab-separated: time in ms, potential in mV, and an optional third
                   // field '1' that marks an integration point. Unparsable numbers become 0.
@@ -3611,9 +3611,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 NumLines = NumLines - Datastartlineindex;
 
                 List<PointDM> TraceDataList = new List<PointDM>();
-                for (int queue = 0; queue < NumLines; queue++)
+                for (int i = 0; i < NumLines; i++)
                 {
-                  TraceDataList.Add(TraceData[queue]);
+                  TraceDataList.Add(TraceData[i]);
                 }
 
                 int NumRows = NumLines;
@@ -4166,9 +4166,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           DataGridViewComboBoxCell cbCell = dataGridViewTT.Rows[nRow].Cells[nCol] as DataGridViewComboBoxCell;
           DataGridViewCell ValueCell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Value];
 
-          string instance = (string)cbCell.Value;
+          string Action = (string)cbCell.Value;
           // An index that matches no case below leaves the Value cell unchanged.
-          int CmdIndex = TimeTableOperations.Index3TTActionsString(instance);
+          int CmdIndex = TimeTableOperations.Index3TTActionsString(Action);
 
           switch ((TTActions)CmdIndex)
           {
@@ -4439,13 +4439,13 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             // Steps of other channels are skipped by the name of the parent symbol.
             if (SymbolStep.Symbol.Parent.Name != m_ChannelName) continue;
 
-            IPropertyStep cs = SymbolStep as IPropertyStep;
+            IPropertyStep stringStep = SymbolStep as IPropertyStep;
   
 
             if (SymbolStep.Symbol.Name == SymbolTTLine.Name)
             {
               p.X = (float)TimeStep.Time.Minutes;
-              p.Y = cs.SymbolValue.BindingValue;
+              p.Y = stringStep.SymbolValue.BindingValue;
               OpFound = true;
             }
           }
@@ -4672,9 +4672,9 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           else if (Command == (int)TTActions.ValvePos) // Valve
           {
             // Get valve symbol
-            ISymbol SymbolI = m_EditorComponent.Symbol.Child("ValvePosition");
+            ISymbol SymbolValve = m_EditorComponent.Symbol.Child("ValvePosition");
             // The valve action is valid only when the device symbol has a ValvePosition child.
-            if (SymbolI == null)
+            if (SymbolValve == null)
             {
               // Check the warning state  
               errorMessage = String.Format("Time table, line {0}: invalid parameter '{1}'.\nThe electric valve is not installed and cannot be used in the time table.", Row + 1, Action);
@@ -4716,7 +4716,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             if (false == TCellSettings.IsPotentialValid(m_DecadeDetectorType, e))
             {
               errorMessage = string.Format("Time table, line {0}: invalid value ('{1:F2}').\nPlease enter the value between {2:F2} and {3:F2} V.", 
-                Row + 1, e, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -4.9 : -2.5, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? 4.9 : 2.5);
+                Row + 1, e, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? -TCellSettings.cdRoxyPotentialLimit : -TCellSettings.cdPotentialLimit, (m_DecadeDetectorType == DecadeDetectorType.eRoxy) ? TCellSettings.cdRoxyPotentialLimit : TCellSettings.cdPotentialLimit);
               return false;
             }
           }
