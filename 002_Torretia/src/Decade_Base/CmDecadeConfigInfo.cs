@@ -339,14 +339,14 @@ namespace Torretia.Decade_Base {
             base.ReadConfigurationFromXml(ConfigurationNode, sDeviceName);
             try
             {
-                string sSystem = "";
+                string sParamNameXPath = "";
                 string Path = "";
                 Path = "Driver/Device[@name=\"" + sDeviceName + "\"]/";
-                sSystem = Path + "Parameter[@name=\"Detector Type\"]";
-                XmlNode parameterChild = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Detector Type\"]";
+                XmlNode xnDetectorType = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnDetectorType != null)
                 {
-					m_DetectorType = DecadeType(parameterChild.InnerText);
+					m_DetectorType = DecadeType(xnDetectorType.InnerText);
                     // The model code follows the detector type; other types keep the previous
                     // model code.
                     switch (m_DetectorType) { 
@@ -363,29 +363,29 @@ namespace Torretia.Decade_Base {
                 }
 
                 Path = "Driver/Options/";
-                sSystem = Path + "Parameter[@name=\"Valve\"]";
-                XmlNode parameterChild1 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild1 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Valve\"]";
+                XmlNode xnValve = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnValve != null)
                 {
                     // The text must parse as "True" or "False" for Convert.ToBoolean, otherwise it
                     // throws into the catch below.
-                    m_ValveInstalled =Convert.ToBoolean( parameterChild1.InnerText) ?1:0;
+                    m_ValveInstalled =Convert.ToBoolean( xnValve.InnerText) ?1:0;
                 }
 
-                sSystem = Path + "Parameter[@name=\"An. Output\"]";
-                XmlNode parameterChild2 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild2 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"An. Output\"]";
+                XmlNode xnAnOutput = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnAnOutput != null)
                 {
                     // Only the exact text "I/E" selects mode 1; any other text selects mode 0.
-                    m_AnOutputMode = (EAnOutputMode)(("I/E" == parameterChild2.InnerText) ? 1 : 0);
+                    m_AnOutputMode = (EAnOutputMode)(("I/E" == xnAnOutput.InnerText) ? 1 : 0);
                 }
 
 
-                sSystem = Path + "Parameter[@name=\"Use Checksum\"]";
-                XmlNode parameterChild3 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild3 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Use Checksum\"]";
+                XmlNode xnUseCheckSum = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnUseCheckSum != null)
                 {
-                    m_UseCheckSum = Convert.ToBoolean(parameterChild3.InnerText) ? 1 : 0;
+                    m_UseCheckSum = Convert.ToBoolean(xnUseCheckSum.InnerText) ? 1 : 0;
                 }
 
                 Path = "Driver/Channels/";
@@ -399,55 +399,55 @@ namespace Torretia.Decade_Base {
                     m_AuxICellChannelUnits[iChannel] = "nA";
                     m_AuxICellChannelFactor[iChannel] = 1;
                     string Chann = "Aux_Cell"+(1 + iChannel).ToString()+ "_Current_Trace";
-                    sSystem = Path + "Parameter[@name=\"" + Chann + "\"]";
-                    XmlNode parameterChild5 = ConfigurationNode.SelectSingleNode(sSystem);
-                    if (parameterChild5 != null)
+                    sParamNameXPath = Path + "Parameter[@name=\"" + Chann + "\"]";
+                    XmlNode xnAuxCell = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                    if (xnAuxCell != null)
                     {
-                        m_AuxICellChannels[iChannel] = parameterChild5.InnerText;
+                        m_AuxICellChannels[iChannel] = xnAuxCell.InnerText;
                     }
-                    sSystem = Path + "Parameter[@name=\"" + Chann + "_Used\"]";
-                    XmlNode parameterChild6 = ConfigurationNode.SelectSingleNode(sSystem);
-                    if (parameterChild6 != null)
+                    sParamNameXPath = Path + "Parameter[@name=\"" + Chann + "_Used\"]";
+                    XmlNode xnAuxCellUsed = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                    if (xnAuxCellUsed != null)
                     {
-                        m_AuxICellChannelUsed[iChannel] = Convert.ToBoolean(parameterChild6.InnerText);
+                        m_AuxICellChannelUsed[iChannel] = Convert.ToBoolean(xnAuxCellUsed.InnerText);
                     }
-                    sSystem = Path + "Parameter[@name=\"" + Chann + "_Units\"]";
-                    XmlNode parameterChild7 = ConfigurationNode.SelectSingleNode(sSystem);
-                    if (parameterChild7 != null)
+                    sParamNameXPath = Path + "Parameter[@name=\"" + Chann + "_Units\"]";
+                    XmlNode xnAuxCellUnits = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                    if (xnAuxCellUnits != null)
                     {
-                        m_AuxICellChannelUnits[iChannel] = parameterChild7.InnerText;
+                        m_AuxICellChannelUnits[iChannel] = xnAuxCellUnits.InnerText;
                     }
-                    sSystem = Path + "Parameter[@name=\"" + Chann + "_Factor\"]";
-                    XmlNode parameterChild8 = ConfigurationNode.SelectSingleNode(sSystem);
-                    if (parameterChild8 != null)
+                    sParamNameXPath = Path + "Parameter[@name=\"" + Chann + "_Factor\"]";
+                    XmlNode xnAuxCellFactor = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                    if (xnAuxCellFactor != null)
                     {
-                        m_AuxICellChannelFactor[iChannel] = ParserMisc._ttod(parameterChild8.InnerText);
+                        m_AuxICellChannelFactor[iChannel] = ParserMisc._ttod(xnAuxCellFactor.InnerText);
                     }
                 }
 
-                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace\"]";
-                XmlNode parameterChild9 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild9 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Aux_Temperature_Trace\"]";
+                XmlNode xnTemperature = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnTemperature != null)
                 {
-                    m_TemperatureChannel = parameterChild9.InnerText;
+                    m_TemperatureChannel = xnTemperature.InnerText;
                 }
-                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Used\"]";
-                XmlNode parameterChild10 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild10 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Aux_Temperature_Trace_Used\"]";
+                XmlNode xnTemperatureUsed = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnTemperatureUsed != null)
                 {
-                    m_TemperatureChannelUsed = Convert.ToBoolean(parameterChild10.InnerText);
+                    m_TemperatureChannelUsed = Convert.ToBoolean(xnTemperatureUsed.InnerText);
                 }
-                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Units\"]";
-                XmlNode parameterChild11 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild11 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Aux_Temperature_Trace_Units\"]";
+                XmlNode xnTemperatureUnits = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnTemperatureUnits != null)
                 {
-                    m_TemperatureChannelUnits = parameterChild11.InnerText;
+                    m_TemperatureChannelUnits = xnTemperatureUnits.InnerText;
                 }
-                sSystem = Path + "Parameter[@name=\"Aux_Temperature_Trace_Factor\"]";
-                XmlNode parameterChild12 = ConfigurationNode.SelectSingleNode(sSystem);
-                if (parameterChild12 != null)
+                sParamNameXPath = Path + "Parameter[@name=\"Aux_Temperature_Trace_Factor\"]";
+                XmlNode xnTemperatureFactor = ConfigurationNode.SelectSingleNode(sParamNameXPath);
+                if (xnTemperatureFactor != null)
                 {
-                    m_TemperatureChannelFactor = ParserMisc._ttod(parameterChild12.InnerText);
+                    m_TemperatureChannelFactor = ParserMisc._ttod(xnTemperatureFactor.InnerText);
                 }
 			}
 			catch (Exception)
