@@ -50,7 +50,7 @@ namespace Torretia.CmDetectorBase
         /// </summary>
         public int PutToByteArray(ref byte[] btArray, ref int iOffset)
         {
-            int iStart = 0;
+            int iEnd = 0;
             try
             {
                 BinarySerialization s = new BinarySerialization();
@@ -66,14 +66,14 @@ namespace Torretia.CmDetectorBase
                 // are dropped.
                 Array.Resize(ref btArray, iOffset + s.Size);
                 Buffer.BlockCopy(s.Array, 0, btArray, iOffset, s.Size);
-                iStart = iOffset + s.Size;
+                iEnd = iOffset + s.Size;
                 iOffset += s.Size;
             }
             catch (ArgumentOutOfRangeException ex)
             {
                 Debugger.Log(0, Debugger.DefaultCategory, ex.Message);
             }
-            return iStart;
+            return iEnd;
         }
 
         public bool GetFromByteArray(byte[] btArray, ref int iOffset)

@@ -159,9 +159,8 @@ namespace Torretia.Decade_Base {
         public static double ConvertCurrent(double dCurrentFrom, eCurrentUnits CUnitsFrom,
                 eCurrentUnits CUnitsTo)
         {
-            double dCurrentTemp = CurrentToBase(dCurrentFrom, CUnitsFrom);
-            double dCurrentOut = CurrentFromBase(dCurrentTemp, CUnitsTo);
-            return dCurrentOut;
+            double dCurrent_nA = CurrentToBase(dCurrentFrom, CUnitsFrom);
+            return CurrentFromBase(dCurrent_nA, CUnitsTo);
         }
 
         /// <summary>

@@ -168,11 +168,9 @@ namespace Torretia.Decade_Base
                     iValue = IndexOf(Value, szTTOptionsSensorOffset);
                     return iValue >= 0;
                 case TTActions.SensorECell:
-                    bool bRes;
                     // Uses the current culture for number parsing, unlike the option lists, which
                     // accept either decimal separator.
-                    bRes =  (Double.TryParse(Value, out dValue));
-                    return bRes;
+                    return Double.TryParse(Value, out dValue);
 					
 				case TTActions.SensorOutAux1:
 					iValue = IndexOf(Value, szTTOptionsSensorOutAux);
