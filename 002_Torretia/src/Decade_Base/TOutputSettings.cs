@@ -233,17 +233,15 @@ namespace Torretia.Decade_Base {
             }
             return 0;
         }
-		private bool IsEqual(TOutputSettings obj)
+		private bool IsEqual(TOutputSettings Other)
 		{
 			double err=0.000000000001; 
-			bool equal = (m_Polarity == obj.m_Polarity) &&(m_iDataRateHz == obj.m_iDataRateHz)
-				&& (m_bAZOn == obj.m_bAZOn) && (m_iRange == obj.m_iRange) 
-				&& (m_sRangeUnit == obj.m_sRangeUnit) 
-				&& (m_iOffset == obj.m_iOffset)
-				&& CmMisc.IsEqual(m_dFilter, obj.m_dFilter, err)
-                && (m_iIfFilter == obj.m_iIfFilter);
-
-			return equal;
+			return (m_Polarity == Other.m_Polarity) &&(m_iDataRateHz == Other.m_iDataRateHz)
+				&& (m_bAZOn == Other.m_bAZOn) && (m_iRange == Other.m_iRange) 
+				&& (m_sRangeUnit == Other.m_sRangeUnit) 
+				&& (m_iOffset == Other.m_iOffset)
+				&& CmMisc.IsEqual(m_dFilter, Other.m_dFilter, err)
+                && (m_iIfFilter == Other.m_iIfFilter);
 		}
 		public TOutputSettings() {
             m_Polarity = EPolarity.ePositivePolarity;
