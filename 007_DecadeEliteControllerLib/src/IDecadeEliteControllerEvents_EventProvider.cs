@@ -23,7 +23,7 @@ namespace DecadeEliteControllerLib
                 0x5c, 0x98, 0x9e, 190, 0x74, 0x75, 0x9a, 0x42, 170, 0xe0, 0x34, 0x17, 0xf1, 180, 0xdb, 9
              });
             this.m_ConnectionPointContainer.FindConnectionPoint(ref iID, out ppCP);
-            this.m_ConnectionPoint = (IConnectionPoint)ppCP;
+            this.m_ConnectionPoint = ppCP;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 

@@ -30,11 +30,11 @@ namespace DecadeEliteControllerLib
         /// Forwards the device's error event. The message is passed by reference, so a handler may
         /// change the string seen by the caller. With no handler attached the event is dropped.
         /// </summary>
-        public void LogError(int a, ref string b)
+        public void LogError(int lErrCode, ref string pstrErrMsg)
         {
             if (this.m_LogErrorDelegate != null)
             {
-                this.m_LogErrorDelegate(a, ref b);
+                this.m_LogErrorDelegate(lErrCode, ref pstrErrMsg);
                 return;
             }
         }
@@ -43,11 +43,11 @@ namespace DecadeEliteControllerLib
         /// Forwards a digital-input change, passing the input and its new state. Nothing happens
         /// when no handler is attached.
         /// </summary>
-        public void FireDInsChanged(int a, int b)
+        public void FireDInsChanged(int lDIn, int lState)
         {
             if (this.m_FireDInsChangedDelegate != null)
             {
-                this.m_FireDInsChangedDelegate(a, b);
+                this.m_FireDInsChangedDelegate(lDIn, lState);
                 return;
             }
         }
@@ -55,11 +55,11 @@ namespace DecadeEliteControllerLib
         /// <summary>
         /// Forwards a log event code; dropped when no handler is attached.
         /// </summary>
-        public void FireLogEvent(int a)
+        public void FireLogEvent(int lEvent)
         {
             if (this.m_FireLogEventDelegate != null)
             {
-                this.m_FireLogEventDelegate(a);
+                this.m_FireLogEventDelegate(lEvent);
                 return;
             }
         }
