@@ -375,8 +375,8 @@ namespace Torretia.Decade_Base {
                 XmlNode xnAnOutput = ConfigurationNode.SelectSingleNode(sParamNameXPath);
                 if (xnAnOutput != null)
                 {
-                    // Only the exact text "I/E" selects mode 1; any other text selects mode 0.
-                    m_AnOutputMode = (EAnOutputMode)(("I/E" == xnAnOutput.InnerText) ? 1 : 0);
+                    // Only the exact text "I/E" selects eIE; any other text selects eDAC.
+                    m_AnOutputMode = ("I/E" == xnAnOutput.InnerText) ? EAnOutputMode.eIE : EAnOutputMode.eDAC;
                 }
 
 
