@@ -827,7 +827,7 @@ namespace Torretia.CmDetBase_Driver
             m_EvChangeEvents[iEv].Set();
             SetIntPropertyEventArgs intArgs = args as SetIntPropertyEventArgs;
 
-            int iEvStatus = (int)intArgs.NewValue.Value; // Can be 0 or 1
+            int iEvStatus = intArgs.NewValue.Value; // Can be 0 or 1
             // Packs the event index into the high 16 bits and its state (0 or 1) into the low
             // bits. Event 2 switched on gives (2 << 16) + 1 = 131073.
             int data = (iEv << 16) + iEvStatus;
@@ -1238,8 +1238,8 @@ namespace Torretia.CmDetBase_Driver
             }
             // True only when the program has at least two steps and runs from a negative retention
             // of its first step to a positive retention of its last step.
-            if (((ProgramSteps[0] as IProgramStep).Retention.Minutes < 0.0) &&
-                ((ProgramSteps[(ProgramSteps.Count - 1)] as IProgramStep).Retention.Minutes > 0.0))
+            if ((ProgramSteps[0].Retention.Minutes < 0.0) &&
+                (ProgramSteps[(ProgramSteps.Count - 1)].Retention.Minutes > 0.0))
             {
                 return true;
             }
@@ -2125,14 +2125,14 @@ namespace Torretia.CmDetBase_Driver
             for (int i = 0; i < this.GetConfigInfo().m_Events.Length; i++)
             {
                 // Events that the program does not set keep the FilledInByte placeholder.
-                btOutDigEvents[i] = ((byte)DigEvents.FilledInByte);
+                btOutDigEvents[i] = DigEvents.FilledInByte;
             }
 
             bool bEvFound = false;
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 IPropertyAssignmentStep propertyStep = ProgramSteps[i] as IPropertyAssignmentStep;
                 if (propertyStep != null)
                 {
@@ -2183,7 +2183,7 @@ namespace Torretia.CmDetBase_Driver
             }
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 double dRetMin = programStep.Retention.Minutes;
 
                 #region IPropertyAssignmentStep
@@ -2195,11 +2195,11 @@ namespace Torretia.CmDetBase_Driver
                         // rate
                         if (propertyStep.Property.Name == "Sampling_Rate")
                         {
-                            MethodInfo.m_dDataRateHz = (double)(propertyStep.Value as IDoublePropertyValue).Value.Value;
+                            MethodInfo.m_dDataRateHz = (propertyStep.Value as IDoublePropertyValue).Value.Value;
                         }
                         else if (propertyStep.Property.Name == "Time_Constant")
                         {
-                            MethodInfo.m_dTimeConst = (double)(propertyStep.Value as IDoublePropertyValue).Value.Value;
+                            MethodInfo.m_dTimeConst = (propertyStep.Value as IDoublePropertyValue).Value.Value;
                         }
                     }
               
@@ -2388,7 +2388,7 @@ namespace Torretia.CmDetBase_Driver
                 // time.
                 for( int iAllEv = 0; iAllEv < this.GetConfigInfo().m_Events.Length; iAllEv++ )
                 {
-                    btMethEv[ iAllEv ] = (byte)( DigEvents.FilledInByte );
+                    btMethEv[ iAllEv ] = DigEvents.FilledInByte;
                 }
 
                 btMethEv[ iEv ] = (byte)(Ev.Y);// Add or modify
@@ -2592,7 +2592,7 @@ namespace Torretia.CmDetBase_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 double dRetMin = programStep.Retention.Minutes;
                 if (i == 0)
                 {
@@ -2709,7 +2709,7 @@ namespace Torretia.CmDetBase_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 double dRetMin = programStep.Retention.Minutes;
 
                 #region IPropertyAssignmentStep
@@ -2725,7 +2725,7 @@ namespace Torretia.CmDetBase_Driver
                             bIsRate = true;
                             dDataRateMin = dRetMin;
                             // Validate Rate
-                            if (ValidateDataRate((double)(propertyStep.Value as IDoublePropertyValue).Value.Value,
+                            if (ValidateDataRate((propertyStep.Value as IDoublePropertyValue).Value.Value,
                                                                 bSilent) == false)
                             {
                                 bValid = false;
@@ -2737,7 +2737,7 @@ namespace Torretia.CmDetBase_Driver
                                 bIsTConst = true;
                                 dTConstMin = dRetMin;
                                 // Validate Time Constant
-                                if (ValidateTConst((double)(propertyStep.Value as IDoublePropertyValue).Value.Value,
+                                if (ValidateTConst((propertyStep.Value as IDoublePropertyValue).Value.Value,
                                                                        bSilent) == false)
                                 {
                                     bValid = false;
@@ -2871,7 +2871,7 @@ namespace Torretia.CmDetBase_Driver
                     // entries in ChnToHold.
                     if (ChnToHold[i] != null && ChnToHold[i].Count > 0)
                     {
-                        List< PointDI > toHold = ChnToHold[i] as List<PointDI>;
+                        List< PointDI > toHold = ChnToHold[i];
 
                         // Sampling rate must be set before AcqOn timed
                         if (bIsAcqOn[i] && (dDataRateMin > dAcqOnMin[i]))

@@ -298,7 +298,7 @@ namespace Torretia.CmDetBase_Driver
             if (0 == m_CmDevice.AcquisitionStateProperty.Value)
             {
                 int iChannelId = GetChannelId();
-                (m_CmDevice.SignalProperty as IDoubleProperty).Update(StatusInfo.m_dSignals[iChannelId] * m_dFactor);
+                m_CmDevice.SignalProperty.Update(StatusInfo.m_dSignals[iChannelId] * m_dFactor);
             }
         }
 

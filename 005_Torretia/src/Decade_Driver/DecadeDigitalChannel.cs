@@ -351,10 +351,10 @@ namespace Torretia.Decade_Driver
             AZCommand.OnCommand += new CommandEventHandler(this.AZCommand_OnCommand);
 
             // Time step factor and divisor are limited to 1–10000.
-            m_CmDevice.TimeStepFactorProperty.DataType.Minimum = (int)1;
-            m_CmDevice.TimeStepFactorProperty.DataType.Maximum = (int)10000;
-            m_CmDevice.TimeStepDivisorProperty.DataType.Minimum = (int)1;
-            m_CmDevice.TimeStepDivisorProperty.DataType.Maximum = (int)10000; 
+            m_CmDevice.TimeStepFactorProperty.DataType.Minimum = 1;
+            m_CmDevice.TimeStepFactorProperty.DataType.Maximum = 10000;
+            m_CmDevice.TimeStepDivisorProperty.DataType.Minimum = 1;
+            m_CmDevice.TimeStepDivisorProperty.DataType.Maximum = 10000; 
 
             ITypeDouble TChannelTime = cmDDK.CreateDouble(0, 1000.0, 3);
             TChannelTime.Unit = "min";
@@ -786,7 +786,7 @@ namespace Torretia.Decade_Driver
             // The signal property is fed from status only while acquisition is off. During
             // acquisition GetChannelData supplies the data.
             if (m_CmDevice.AcquisitionStateProperty.Value == 0)
-                (m_CmDevice.SignalProperty as IDoubleProperty).Update(StatusInfo.m_dSignal * m_dFactor);
+                m_CmDevice.SignalProperty.Update(StatusInfo.m_dSignal * m_dFactor);
 
             TCellStatus cellstatus = CmDecStatus.m_CellStatus[iChannelID];
             m_CellMode.Update(cellstatus.iMode);
@@ -856,7 +856,7 @@ namespace Torretia.Decade_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -985,7 +985,7 @@ namespace Torretia.Decade_Driver
             ECellMode eCellMode = ECellMode.eNone;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -1013,7 +1013,7 @@ namespace Torretia.Decade_Driver
             bool bCellPulseExModeOn = false; //by default PAD2 is off
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -1061,7 +1061,7 @@ namespace Torretia.Decade_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;

@@ -236,7 +236,7 @@ namespace Torretia.Decade_Driver
             {
                 if (m_Events[iEvent] != null)
                 {
-                    bool bEventOn = (((int)(iEvStat & Mask[iEvent])) != 0);
+                    bool bEventOn = ((iEvStat & Mask[iEvent]) != 0);
                     m_Events[iEvent].Update(bEventOn ? 1 : 0);
                 }
             }
@@ -1334,7 +1334,7 @@ namespace Torretia.Decade_Driver
             double dTimeMin = -1000000.0;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep step = ProgramSteps[i] as IProgramStep;
+                IProgramStep step = ProgramSteps[i];
                 if (null != step)
                 {
                     double dStepRetentionMin = step.Retention.Minutes;
