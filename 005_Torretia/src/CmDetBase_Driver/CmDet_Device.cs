@@ -506,8 +506,6 @@ namespace Torretia.CmDetBase_Driver
             ITypeDouble rateType = cmDDK.CreateDouble(GetMinDataRate(), GetMaxDataRate(), 2);
             rateType.Unit = "Hz";
 
-            double[] daa = GetDataRatesArr();
-
             // The rate property is created only when the driver supplies a list of rates.
             // Otherwise m_RateProperty stays null, which later code checks for.
             if( GetDataRatesArr() != null )
@@ -2257,7 +2255,6 @@ namespace Torretia.CmDetBase_Driver
                     IPropertyAssignmentStep propertyStep = programStep as IPropertyAssignmentStep;
                     if( propertyStep != null )
                     {
-                        IPropertyValue PropValue = propertyStep.Value;
                         IIntPropertyValue intMethodVal = propertyStep.Value as IIntPropertyValue;
                         {
                             // Any assignment that is not the integer Connected property clears the

@@ -385,7 +385,6 @@ namespace Torretia.CmDetBase_Driver
                 }
             }
             m_LastDataReportTime = System.DateTime.Now;
-            int iChannelId = GetChannelId();
         }
 
         public virtual void GetChannelSimulatedData()

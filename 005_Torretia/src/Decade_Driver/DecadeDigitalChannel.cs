@@ -460,7 +460,6 @@ namespace Torretia.Decade_Driver
             SetStringPropertyEventArgs argsString = args as SetStringPropertyEventArgs;
             if (argsString != null)
             {
-                IProperty prop = args.Property;
                 string newValue = argsString.NewValue;
                 m_CellTTLine.Update(newValue);
                 // Lines that are not exactly "action:value", or that have an unknown action or an
@@ -517,7 +516,6 @@ namespace Torretia.Decade_Driver
             SetStringPropertyEventArgs argsString = args as SetStringPropertyEventArgs;
             if (argsString != null)
             {
-                IProperty prop = args.Property;
                 string newValue = argsString.NewValue;
                 CmLog.LOG(String.Format("OnSetPAD1String: '{0}'", newValue));
                 m_PAD1SettingsString.Update(newValue);
@@ -532,7 +530,6 @@ namespace Torretia.Decade_Driver
             SetStringPropertyEventArgs argsString = args as SetStringPropertyEventArgs;
             if (argsString != null)
             {
-                IProperty prop = args.Property;
                 string newValue = argsString.NewValue;
                 CmLog.LOG(String.Format("OnSetPAD2String: '{0}'", newValue));
                 m_PAD2SettingsString.Update(newValue);
@@ -1252,8 +1249,7 @@ namespace Torretia.Decade_Driver
         public override int GetCurrentSimulatedData(double dCurrentTimeMin)
         {
             // Simulated data comes from the device's simulator for this channel's coordinate.
-            int val = ((Decade_Device)m_DetDevice).m_Decade_Simulation.GetCurrentData(dCurrentTimeMin, GetCoordinateForSimulation());
-            return val;
+            return ((Decade_Device)m_DetDevice).m_Decade_Simulation.GetCurrentData(dCurrentTimeMin, GetCoordinateForSimulation());
         }
 
         public override void OnSetDataRate(double dNewDataRate)
@@ -1344,7 +1340,6 @@ namespace Torretia.Decade_Driver
                 }
 
                 m_LastDataReportTime = DateTime.Now;
-                int iChannelID = GetChannelId();
             }
         }
     }
