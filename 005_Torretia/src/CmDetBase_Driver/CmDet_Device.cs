@@ -858,23 +858,23 @@ namespace Torretia.CmDetBase_Driver
             if (m_bManualRunOn == false)
                 return;
 
-            // Despite its name, the flag is true while any channel or the PDA is still acquiring.
+            // The flag is true while any channel or the PDA is still acquiring.
             // The manual run is stopped only when all of them are off.
-            bool bStopManualRun = false;
+            bool bAnyAcqOn = false;
             // If at least one channel is used the run is not stopped by acquisition off
             for (int i = 0; i < m_bChnAcqOn.Length; i++)
             {
                 if (m_bChnAcqOn[i] == true)
                 {
-                    bStopManualRun = true;
+                    bAnyAcqOn = true;
                 }
             }
             if (m_bPDAChnAcqOn)
             {
-                bStopManualRun = true;
+                bAnyAcqOn = true;
             }
 
-            if (bStopManualRun == false)
+            if (bAnyAcqOn == false)
             {
                 AbortRun();
 
@@ -917,11 +917,11 @@ namespace Torretia.CmDetBase_Driver
 
                     int iTriggerType = 0;
 
-                    bool bAnyAcqOnOnly = false;
+                    bool bAnyAcqOn = false;
                     bool bAnyAcqOff = false;
 
                     // AcqOn/AcqOff is scanned only when no run is active. During a run
-                    // bAnyAcqOnOnly stays false, so only a timed or manual run can start
+                    // bAnyAcqOn stays false, so only a timed or manual run can start
                     // acquisition.
                     if (!m_bRunOn)
                     {
@@ -935,19 +935,19 @@ namespace Torretia.CmDetBase_Driver
                         bool bIs3DAcqOn = false;
                         bool bIs3DAcqOff = false;
 
-                        CheckAcqOnOff(ProgramSteps, ref bAnyAcqOnOnly, ref bAnyAcqOff, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
+                        CheckAcqOnOff(ProgramSteps, ref bAnyAcqOn, ref bAnyAcqOff, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
 
                     }
                     m_bManualRunOn = bManualRun;
                     // Prepare event for timed or for manual run or if Autozero and then run acquisition were called after wavelength setting.
-                    if (bAnyTimedOrManualRun || (bAnyAcqOnOnly && !m_bAcqOn))
+                    if (bAnyTimedOrManualRun || (bAnyAcqOn && !m_bAcqOn))
                     {
                         m_bAcqOn = true;
                         // If sequence ini needed and something is programmed it should be run
                         bIniSequence = false;
 
                         // Validate whether program does not contain anything inappropriate
-                        if (!bAnyAcqOnOnly)
+                        if (!bAnyAcqOn)
                         {
                             // An invalid program turns acquisition and run off again and downloads
                             // nothing.
@@ -1081,8 +1081,8 @@ namespace Torretia.CmDetBase_Driver
                     }
                 }
 
-                bool bAnyAcqOnOff = false;
-                bool bAnyAcqOnOnly = false;
+                bool bAnyAcqOn = false;
+                bool bAnyAcqOff = false;
 
                 bool bIs3DAcqOn = false;
                 bool bIs3DAcqOff = false;
@@ -1095,12 +1095,12 @@ namespace Torretia.CmDetBase_Driver
                     bIsChnAcqOffs[i] = false;
                 }
 
-                CheckAcqOnOff(ProgramSteps, ref bAnyAcqOnOff, ref bAnyAcqOnOnly, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
+                CheckAcqOnOff(ProgramSteps, ref bAnyAcqOn, ref bAnyAcqOff, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
 
                 // In a manual run that is already acquiring, any further AcqOn is refused.
                 if (m_bAcqOn)
                 {
-                    if (bAnyAcqOnOff || bIs3DAcqOn)
+                    if (bAnyAcqOn || bIs3DAcqOn)
                     {
                         AuditMessage(AuditLevel.Error, "Acquisition is already running.");
                         return;
