@@ -441,10 +441,10 @@ namespace Torretia.CmDetBase_Driver
 
         protected void OnSetIntProperty(SetPropertyEventArgs args)
         {
-            SetIntPropertyEventArgs args1 = args as SetIntPropertyEventArgs;
-            int iNewVal = args1.NewValue.Value;
-            string sPropertyName = args1.Property.Name;
-            string sOwnerName = args1.Property.Symbol.Owner.Name;
+            SetIntPropertyEventArgs intArgs = args as SetIntPropertyEventArgs;
+            int iNewVal = intArgs.NewValue.Value;
+            string sPropertyName = intArgs.Property.Name;
+            string sOwnerName = intArgs.Property.Symbol.Owner.Name;
 
             int iChannelId = GetChannelId();
             if (m_bDbgTraceOn)
@@ -472,10 +472,10 @@ namespace Torretia.CmDetBase_Driver
                     UpdateIntProperty(sPropertyName, iNewVal);
                 }
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                m_DetDevice.AuditMessage(AuditLevel.Error, e1.Message);
-                Debugger.Log(0, Debugger.DefaultCategory, e1.Message);
+                m_DetDevice.AuditMessage(AuditLevel.Error, e.Message);
+                Debugger.Log(0, Debugger.DefaultCategory, e.Message);
             }
             return;
         }

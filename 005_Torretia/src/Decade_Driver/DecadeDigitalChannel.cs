@@ -825,7 +825,7 @@ namespace Torretia.Decade_Driver
 
         public void MethodFromProgramSteps(IProgramSteps ProgramSteps, ref CmMethodInfoDetBase MethodInfo, ref List<PointDI>[] ev_steps, ref List<PointDI> hold_steps)
         {
-            CmDecadeMethodInfo m = (CmDecadeMethodInfo)MethodInfo;
+            CmDecadeMethodInfo DecadeMethodInfo = (CmDecadeMethodInfo)MethodInfo;
             if (DecadeConfigInfo() == null || DecadeConfigInfo().m_Channels == null)
                 return;
             int iChannelID = 0;
@@ -840,10 +840,10 @@ namespace Torretia.Decade_Driver
                 }
             }
 
-            TCellSettings CellSetting = m.m_CellSettings[iChannelID];
-            TOutputSettings OutputSetting = m.m_CellSettings[iChannelID].m_OutputSettings;
-            TPulseSettings PulseSetting = m.m_CellSettings[iChannelID].m_PulseSettings;
-            TPulseSettingsEx PulseSettingEx = m.m_CellSettings[iChannelID].m_PulseSettingsEx;
+            TCellSettings CellSetting = DecadeMethodInfo.m_CellSettings[iChannelID];
+            TOutputSettings OutputSetting = DecadeMethodInfo.m_CellSettings[iChannelID].m_OutputSettings;
+            TPulseSettings PulseSetting = DecadeMethodInfo.m_CellSettings[iChannelID].m_PulseSettings;
+            TPulseSettingsEx PulseSettingEx = DecadeMethodInfo.m_CellSettings[iChannelID].m_PulseSettingsEx;
 
             // The mode must be known before the step loop, because the mode-specific branches
             // below depend on it.
@@ -1293,7 +1293,7 @@ namespace Torretia.Decade_Driver
                 // This is the number of samples that fall before this channel's acquisition-on
                 // time. Example: 0.5 min * 60 * 10 Hz + 0.5 gives 300, so the first 300 samples
                 // are counted but not reported.
-                int iMinVectorSize = (int)(m_DetDevice.GetChnAcqOnTimeMin(GetChannelId()) * 60 * m_dDataRateHz + 0.5);
+                int iDataToSkipPoints = (int)(m_DetDevice.GetChnAcqOnTimeMin(GetChannelId()) * 60 * m_dDataRateHz + 0.5);
                 var TimeFromAZCommand = DateTime.Now - m_DetDevice.m_LastAZCommandTime;
 
                 // The first batch after acquisition starts is zeroed when an autozero was sent
@@ -1318,7 +1318,7 @@ namespace Torretia.Decade_Driver
                     double dDataTimeMin = m_AcquisitionOnRetention + m_DataIndex0 / m_dDataRateHz / 60.0;
                     m_ChannelTimeProperty.Update(dDataTimeMin);
 
-                    if (m_DataIndex0 >= iMinVectorSize)
+                    if (m_DataIndex0 >= iDataToSkipPoints)
                     {
                         // DataPointEx takes the time in milliseconds (minutes * 60000) and the
                         // value scaled by m_dFactor.

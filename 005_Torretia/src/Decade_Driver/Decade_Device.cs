@@ -563,11 +563,11 @@ namespace Torretia.Decade_Driver
                 // PutToByteArray returns the used length; only that many bytes are copied so the
                 // downloaded buffer has no trailing space.
                 iArrayLen = m_CmMethodInfo.PutToByteArray(ref btArray, ref iIndx);
-                byte[] BtArr5000 = new byte[iArrayLen];
-                Buffer.BlockCopy(btArray, 0, BtArr5000, 0, iArrayLen);
+                byte[] BtArr = new byte[iArrayLen];
+                Buffer.BlockCopy(btArray, 0, BtArr, 0, iArrayLen);
                 string sMethodInfoName = ""; int iNumberOfMethod = 0;
 
-                Object BufferInfoObj = new VariantWrapper(BtArr5000);
+                Object BufferInfoObj = new VariantWrapper(BtArr);
                 // download the method
                 if ((m_Controller != null) && m_CommunicationStatus.CommunicationOn)
                 {
@@ -1165,16 +1165,16 @@ namespace Torretia.Decade_Driver
             int iLen = CmdIdIntValArr.Length;
             string[] sArr = CmdIdIntValArr[0].Split(' ');
             CmdIdIntValArr[0] = sArr[1];
-            string[] ary = null;
+            string[] sIdValArr = null;
             int iHexInt = 0;
             string sVal = "";
             for (int i = 0; i < iLen-1; i++)
             {
-                ary = CmdIdIntValArr[i].Split('#');
+                sIdValArr = CmdIdIntValArr[i].Split('#');
                 // An id that does not parse as hex is left at 0 by TryParse and stored under id 0;
                 // it is not rejected.
-                int.TryParse(ary[0], System.Globalization.NumberStyles.HexNumber, null, out iHexInt);
-                sVal = ary[1];
+                int.TryParse(sIdValArr[0], System.Globalization.NumberStyles.HexNumber, null, out iHexInt);
+                sVal = sIdValArr[1];
                 int iSensor = 1;
                 // Items from index 105 onward belong to sensor 2, so the list layout must put
                 // exactly 105 sensor 1 items first.
@@ -1283,36 +1283,36 @@ namespace Torretia.Decade_Driver
             CmDecadeMethodInfo DecadeMethodInfo = (CmDecadeMethodInfo)MethodInfo;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IPropertyAssignmentStep step1 = ProgramSteps[i] as IPropertyAssignmentStep;
-                if (step1 != null && "Oven" == step1.Property.Owner.Name)
+                IPropertyAssignmentStep propertyStep = ProgramSteps[i] as IPropertyAssignmentStep;
+                if (propertyStep != null && "Oven" == propertyStep.Property.Owner.Name)
                 {
                     TOvenSettings TS = DecadeMethodInfo.m_OvenSettings;
-                    if (step1.Property.Name == m_NominalTemp.Name)
+                    if (propertyStep.Property.Name == m_NominalTemp.Name)
                     {
                         // Oven steps are matched by property name under the "Oven" struct and
                         // copied into the method's oven settings; the tolerance is truncated to
                         // whole degrees.
-                        TS.m_iTemperatureC = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_iTemperatureC = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_WaitTolerance.Name)
+                    else if (propertyStep.Property.Name == m_WaitTolerance.Name)
                     {
-                        TS.m_iToleranceC = (int)(step1.Value as IDoublePropertyValue).Value.Value;
+                        TS.m_iToleranceC = (int)(propertyStep.Value as IDoublePropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_TempControlOn.Name)
+                    else if (propertyStep.Property.Name == m_TempControlOn.Name)
                     {
-                        TS.m_bUseTemperatureControl = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_bUseTemperatureControl = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }                    
-                    else if (step1.Property.Name == m_WaitDuration.Name)
+                    else if (propertyStep.Property.Name == m_WaitDuration.Name)
                     {
-                        TS.m_dEqDurationMin = (step1.Value as IDoublePropertyValue).Value.Value;
+                        TS.m_dEqDurationMin = (propertyStep.Value as IDoublePropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_LowerLimit.Name)
+                    else if (propertyStep.Property.Name == m_LowerLimit.Name)
                     {
-                        TS.m_iLowerLimitC = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_iLowerLimitC = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_UpperLimit.Name)
+                    else if (propertyStep.Property.Name == m_UpperLimit.Name)
                     {
-                        TS.m_iUpperLimitC = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_iUpperLimitC = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }
                 }
             }
