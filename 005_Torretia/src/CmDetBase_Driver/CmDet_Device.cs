@@ -685,7 +685,7 @@ namespace Torretia.CmDetBase_Driver
             // still recorded.
             if( MethodDownloadTimeIsOver(2000) == true )
             {
-                CmCommandInfoBase CommandInfo = new CmCommandInfoBase(2, 0);
+                CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_Autozero, 0);
                 this.SendDCCommand(ref CommandInfo);
             }
         }
@@ -699,12 +699,12 @@ namespace Torretia.CmDetBase_Driver
                 AuditMessage( AuditLevel.Warning, "This operation is not available during a run.");
                 return;
             }
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase(7,0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_Standby,0);
             SendDCCommand(ref CommandInfo);
         }
         public virtual void OnCommand_ResetError( CommandEventArgs args )
         {
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase(12,0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_ResetError,0);
             SendDCCommand(ref CommandInfo);
         }
         public void OnCommand_PowerUp( CommandEventArgs args )
@@ -714,7 +714,7 @@ namespace Torretia.CmDetBase_Driver
                 AuditMessage( AuditLevel.Warning, "This operation is not available during a run.");
                 return;
             }
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase( 8, 0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase( (int)eCmCommands.eCmCmd_PowerUp, 0);
             SendDCCommand(ref CommandInfo);
             // Resets the 40 s window in which communication failures are not counted.
             m_LastPowerUpDateTime = DateTime.Now;
@@ -1499,7 +1499,7 @@ namespace Torretia.CmDetBase_Driver
             byte[] btGLPData = null;
             try
             {
-                CmCommandInfoBase CommandInfo = new CmCommandInfoBase(3, 0);
+                CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_GetGLP, 0);
                 if( !SendRequest(ref CommandInfo, ref btGLPData) )
                 {
                     return false;
@@ -1528,7 +1528,7 @@ namespace Torretia.CmDetBase_Driver
         /// </summary>
         protected virtual void SetInitialConditions()
         {
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase(2, 0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_Autozero, 0);
             SendDCCommand(ref CommandInfo);
         }
         /// <summary>
