@@ -831,7 +831,7 @@ namespace Torretia.Decade_Driver
             int iChannelID = 0;
             // Only the first two configured channel names are searched. If none matches this
             // channel, the settings of channel 0 are filled.
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < CmDecadeConfigInfo.ciMaxOfChannels; i++)
             {
                 if (this.m_CmDevice.Name == DecadeConfigInfo().m_Channels[i])
                 {

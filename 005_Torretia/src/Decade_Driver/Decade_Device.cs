@@ -95,20 +95,20 @@ namespace Torretia.Decade_Driver
             m_CmConfigInfo = new CmDecadeConfigInfo();
             m_CmStatusInfo = new CmDecadeStatusInfo();
             m_CmMethodInfo = new CmDecadeMethodInfo();
-            m_CurrentSignal = new IDoubleProperty[2];
-            m_AuxICellChannels = new IChannel[2];
-            m_AuxICellAcquisitionOnTime = new DateTime[2];
-            m_AuxICellTime_mSec = new int[2];
-            m_bAuxICellAcqOn = new bool[2];
-            m_AuxICellPoints = new int[2];
-            m_dLastAuxICellValue = new double[2];
-            m_IUnits = new eCurrentUnits[2];
+            m_CurrentSignal = new IDoubleProperty[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellChannels = new IChannel[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellAcquisitionOnTime = new DateTime[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellTime_mSec = new int[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_bAuxICellAcqOn = new bool[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellPoints = new int[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_dLastAuxICellValue = new double[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_IUnits = new eCurrentUnits[CmDecadeConfigInfo.ciMaxOfChannels];
             LastUpdateAuxSignalsTime = DateTime.MinValue;
 
-            m_Events = new IIntProperty[6];
-            m_dChnAcqOnTimeMin = new double[2];
-            m_dChnAcqOffTimeMin = new double[2];
-            m_bChnAcqOn = new bool[2];
+            m_Events = new IIntProperty[CmDecadeConfigInfo.ciMaxOfEvents];
+            m_dChnAcqOnTimeMin = new double[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_dChnAcqOffTimeMin = new double[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_bChnAcqOn = new bool[CmDecadeConfigInfo.ciMaxOfChannels];
             for(int iChn=0;iChn<m_bChnAcqOn.Length;iChn++)
             {
                 m_bChnAcqOn[iChn] = false;
@@ -167,7 +167,7 @@ namespace Torretia.Decade_Driver
             m_CmStatusInfo = GetStatusInfoFromByteArray(btArr);
             // Only channels created in OnCreate are converted; the others keep the raw device
             // value and unit.
-            for (int iChn = 0; iChn < 2; iChn++)
+            for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
             {
                 if (m_AuxICellChannels[iChn] != null)
                 {
@@ -276,13 +276,13 @@ namespace Torretia.Decade_Driver
             ITypeDouble dType = cmDDK.CreateDouble(0, 70, 1);
             dType.Unit = "°C";
             m_CurrentTemp = m_TempCtrlStruct.CreateProperty("Temperature", "The current temperature of the Decade detector.", dType);
-            m_CurrentTemp.Update(35);
+            m_CurrentTemp.Update(CmDecadeConfigInfo.cnDefTemperature);
             ITypeInt iType = cmDDK.CreateInt(14, 60);
             iType.Unit = "°C";
             iType.AddNamedValue("Off", 14);
             m_NominalTemp = m_TempCtrlStruct.CreateStandardProperty(StandardPropertyID.DefaultTemperature, iType);
             m_NominalTemp.OnSetProperty += new SetPropertyEventHandler(this.OnSetTemp);
-            m_NominalTemp.Update(35);
+            m_NominalTemp.Update(CmDecadeConfigInfo.cnDefTemperature);
             m_TempControlOn = m_TempCtrlStruct.CreateProperty("Temperature_Control", "The state of the temperature management.", Type);
             m_TempControlOn.OnSetProperty += new SetPropertyEventHandler(this.OnSetTempControlOnOff);
             m_TempControlOn.Update(0);
@@ -331,7 +331,7 @@ namespace Torretia.Decade_Driver
             m_bOvenTempAcqOn = false;
 
             // create auxiliary channels
-            for (int iChn = 0; iChn < 2; iChn++)
+            for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
             {
                 if (m_CmConfigInfo.m_AuxICellChannelUsed[iChn])
                 {
@@ -509,8 +509,8 @@ namespace Torretia.Decade_Driver
                 base.CreateMethodFromCurrentSettings();
                 List<PointDI>[] wl_steps = new List<PointDI>[1];
                 wl_steps[0] = new List<PointDI>();
-                List<PointDI>[] ev_steps = new List<PointDI>[6];
-                for (int i = 0; i < 6; i++)
+                List<PointDI>[] ev_steps = new List<PointDI>[CmDecadeConfigInfo.ciMaxOfEvents];
+                for (int i = 0; i < CmDecadeConfigInfo.ciMaxOfEvents; i++)
                 {
                     ev_steps[i] = new List<PointDI>();
                 }
@@ -708,7 +708,7 @@ namespace Torretia.Decade_Driver
                 }
 
                 // update auxiliary channels
-                for (int iChn = 0; iChn < 2; iChn++)
+                for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
                 {
                     if ((m_AuxICellChannels[iChn] != null) && m_bAuxICellAcqOn[iChn])
                     {
@@ -890,7 +890,7 @@ namespace Torretia.Decade_Driver
             {
                 m_OvenTempChannel.AcquisitionStateProperty.Update((int)CmDecadeStatusInfo.AcquisitionStateFlag.No);
             }
-            for(int iChn=0;iChn<2;iChn++)
+            for(int iChn=0;iChn<CmDecadeConfigInfo.ciMaxOfChannels;iChn++)
             {
                 if (m_AuxICellChannels[iChn] != null)
                 {
@@ -1317,7 +1317,7 @@ namespace Torretia.Decade_Driver
                 }
             }
 
-            for (int iChn = 0; iChn < 2; iChn++)
+            for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
             {
                 DecadeDigitalChannel pDigChn = (DecadeDigitalChannel)GetDetDriver().GetChannel(iChn);
                 if (pDigChn != null)

@@ -113,7 +113,7 @@ namespace Torretia.Decade_Driver
             CmLog.m_bLogOn = CmLog.IsLogOn();
             // Exactly two digital channel slots are reserved here; CreateDigChannel fills them by
             // channel ID.
-            m_DigitalChannels = new DecadeDigitalChannel[2];
+            m_DigitalChannels = new DecadeDigitalChannel[CmDecadeConfigInfo.ciMaxOfChannels];
         }
 
         /// <summary>
