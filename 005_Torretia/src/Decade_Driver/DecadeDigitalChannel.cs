@@ -71,7 +71,7 @@ namespace Torretia.Decade_Driver
         
         protected override bool NoMoreDataCommandAllowed()
         {
-            // Returning false means this channel never blocks a further data command.
+            // Returning false means this channel gets no NoMoreData command.
             return false;
         }
 
@@ -400,8 +400,7 @@ namespace Torretia.Decade_Driver
         {
             // -1 means no property of this channel maps to a command id through this path. The
             // setters choose their commands directly.
-            int iCmdId = -1;
-            return iCmdId;
+            return -1;
         }
         
         private void OnSetCellMode(Dionex.Chromeleon.Symbols.SetPropertyEventArgs args)
