@@ -506,8 +506,6 @@ namespace Torretia.CmDetBase_Driver
             ITypeDouble rateType = cmDDK.CreateDouble(GetMinDataRate(), GetMaxDataRate(), 2);
             rateType.Unit = "Hz";
 
-            double[] daa = GetDataRatesArr();
-
             // The rate property is created only when the driver supplies a list of rates.
             // Otherwise m_RateProperty stays null, which later code checks for.
             if( GetDataRatesArr() != null )
@@ -687,7 +685,7 @@ namespace Torretia.CmDetBase_Driver
             // still recorded.
             if( MethodDownloadTimeIsOver(2000) == true )
             {
-                CmCommandInfoBase CommandInfo = new CmCommandInfoBase(2, 0);
+                CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_Autozero, 0);
                 this.SendDCCommand(ref CommandInfo);
             }
         }
@@ -701,12 +699,12 @@ namespace Torretia.CmDetBase_Driver
                 AuditMessage( AuditLevel.Warning, "This operation is not available during a run.");
                 return;
             }
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase(7,0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_Standby,0);
             SendDCCommand(ref CommandInfo);
         }
         public virtual void OnCommand_ResetError( CommandEventArgs args )
         {
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase(12,0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_ResetError,0);
             SendDCCommand(ref CommandInfo);
         }
         public void OnCommand_PowerUp( CommandEventArgs args )
@@ -716,7 +714,7 @@ namespace Torretia.CmDetBase_Driver
                 AuditMessage( AuditLevel.Warning, "This operation is not available during a run.");
                 return;
             }
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase( 8, 0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase( (int)eCmCommands.eCmCmd_PowerUp, 0);
             SendDCCommand(ref CommandInfo);
             // Resets the 40 s window in which communication failures are not counted.
             m_LastPowerUpDateTime = DateTime.Now;
@@ -827,7 +825,7 @@ namespace Torretia.CmDetBase_Driver
             m_EvChangeEvents[iEv].Set();
             SetIntPropertyEventArgs intArgs = args as SetIntPropertyEventArgs;
 
-            int iEvStatus = (int)intArgs.NewValue.Value; // Can be 0 or 1
+            int iEvStatus = intArgs.NewValue.Value; // Can be 0 or 1
             // Packs the event index into the high 16 bits and its state (0 or 1) into the low
             // bits. Event 2 switched on gives (2 << 16) + 1 = 131073.
             int data = (iEv << 16) + iEvStatus;
@@ -860,23 +858,23 @@ namespace Torretia.CmDetBase_Driver
             if (m_bManualRunOn == false)
                 return;
 
-            // Despite its name, the flag is true while any channel or the PDA is still acquiring.
+            // The flag is true while any channel or the PDA is still acquiring.
             // The manual run is stopped only when all of them are off.
-            bool bStopManualRun = false;
+            bool bAnyAcqOn = false;
             // If at least one channel is used the run is not stopped by acquisition off
             for (int i = 0; i < m_bChnAcqOn.Length; i++)
             {
                 if (m_bChnAcqOn[i] == true)
                 {
-                    bStopManualRun = true;
+                    bAnyAcqOn = true;
                 }
             }
             if (m_bPDAChnAcqOn)
             {
-                bStopManualRun = true;
+                bAnyAcqOn = true;
             }
 
-            if (bStopManualRun == false)
+            if (bAnyAcqOn == false)
             {
                 AbortRun();
 
@@ -919,11 +917,11 @@ namespace Torretia.CmDetBase_Driver
 
                     int iTriggerType = 0;
 
-                    bool bAnyAcqOnOnly = false;
+                    bool bAnyAcqOn = false;
                     bool bAnyAcqOff = false;
 
                     // AcqOn/AcqOff is scanned only when no run is active. During a run
-                    // bAnyAcqOnOnly stays false, so only a timed or manual run can start
+                    // bAnyAcqOn stays false, so only a timed or manual run can start
                     // acquisition.
                     if (!m_bRunOn)
                     {
@@ -937,19 +935,19 @@ namespace Torretia.CmDetBase_Driver
                         bool bIs3DAcqOn = false;
                         bool bIs3DAcqOff = false;
 
-                        CheckAcqOnOff(ProgramSteps, ref bAnyAcqOnOnly, ref bAnyAcqOff, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
+                        CheckAcqOnOff(ProgramSteps, ref bAnyAcqOn, ref bAnyAcqOff, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
 
                     }
                     m_bManualRunOn = bManualRun;
                     // Prepare event for timed or for manual run or if Autozero and then run acquisition were called after wavelength setting.
-                    if (bAnyTimedOrManualRun || (bAnyAcqOnOnly && !m_bAcqOn))
+                    if (bAnyTimedOrManualRun || (bAnyAcqOn && !m_bAcqOn))
                     {
                         m_bAcqOn = true;
                         // If sequence ini needed and something is programmed it should be run
                         bIniSequence = false;
 
                         // Validate whether program does not contain anything inappropriate
-                        if (!bAnyAcqOnOnly)
+                        if (!bAnyAcqOn)
                         {
                             // An invalid program turns acquisition and run off again and downloads
                             // nothing.
@@ -1083,8 +1081,8 @@ namespace Torretia.CmDetBase_Driver
                     }
                 }
 
-                bool bAnyAcqOnOff = false;
-                bool bAnyAcqOnOnly = false;
+                bool bAnyAcqOn = false;
+                bool bAnyAcqOff = false;
 
                 bool bIs3DAcqOn = false;
                 bool bIs3DAcqOff = false;
@@ -1097,12 +1095,12 @@ namespace Torretia.CmDetBase_Driver
                     bIsChnAcqOffs[i] = false;
                 }
 
-                CheckAcqOnOff(ProgramSteps, ref bAnyAcqOnOff, ref bAnyAcqOnOnly, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
+                CheckAcqOnOff(ProgramSteps, ref bAnyAcqOn, ref bAnyAcqOff, bIsChnAcqOns, bIsChnAcqOffs, ref bIs3DAcqOn, ref bIs3DAcqOff);
 
                 // In a manual run that is already acquiring, any further AcqOn is refused.
                 if (m_bAcqOn)
                 {
-                    if (bAnyAcqOnOff || bIs3DAcqOn)
+                    if (bAnyAcqOn || bIs3DAcqOn)
                     {
                         AuditMessage(AuditLevel.Error, "Acquisition is already running.");
                         return;
@@ -1238,8 +1236,8 @@ namespace Torretia.CmDetBase_Driver
             }
             // True only when the program has at least two steps and runs from a negative retention
             // of its first step to a positive retention of its last step.
-            if (((ProgramSteps[0] as IProgramStep).Retention.Minutes < 0.0) &&
-                ((ProgramSteps[(ProgramSteps.Count - 1)] as IProgramStep).Retention.Minutes > 0.0))
+            if ((ProgramSteps[0].Retention.Minutes < 0.0) &&
+                (ProgramSteps[(ProgramSteps.Count - 1)].Retention.Minutes > 0.0))
             {
                 return true;
             }
@@ -1501,7 +1499,7 @@ namespace Torretia.CmDetBase_Driver
             byte[] btGLPData = null;
             try
             {
-                CmCommandInfoBase CommandInfo = new CmCommandInfoBase(3, 0);
+                CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_GetGLP, 0);
                 if( !SendRequest(ref CommandInfo, ref btGLPData) )
                 {
                     return false;
@@ -1530,7 +1528,7 @@ namespace Torretia.CmDetBase_Driver
         /// </summary>
         protected virtual void SetInitialConditions()
         {
-            CmCommandInfoBase CommandInfo = new CmCommandInfoBase(2, 0);
+            CmCommandInfoBase CommandInfo = new CmCommandInfoBase((int)eCmCommands.eCmCmd_Autozero, 0);
             SendDCCommand(ref CommandInfo);
         }
         /// <summary>
@@ -2125,14 +2123,14 @@ namespace Torretia.CmDetBase_Driver
             for (int i = 0; i < this.GetConfigInfo().m_Events.Length; i++)
             {
                 // Events that the program does not set keep the FilledInByte placeholder.
-                btOutDigEvents[i] = ((byte)DigEvents.FilledInByte);
+                btOutDigEvents[i] = DigEvents.FilledInByte;
             }
 
             bool bEvFound = false;
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 IPropertyAssignmentStep propertyStep = ProgramSteps[i] as IPropertyAssignmentStep;
                 if (propertyStep != null)
                 {
@@ -2183,7 +2181,7 @@ namespace Torretia.CmDetBase_Driver
             }
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 double dRetMin = programStep.Retention.Minutes;
 
                 #region IPropertyAssignmentStep
@@ -2195,11 +2193,11 @@ namespace Torretia.CmDetBase_Driver
                         // rate
                         if (propertyStep.Property.Name == "Sampling_Rate")
                         {
-                            MethodInfo.m_dDataRateHz = (double)(propertyStep.Value as IDoublePropertyValue).Value.Value;
+                            MethodInfo.m_dDataRateHz = (propertyStep.Value as IDoublePropertyValue).Value.Value;
                         }
                         else if (propertyStep.Property.Name == "Time_Constant")
                         {
-                            MethodInfo.m_dTimeConst = (double)(propertyStep.Value as IDoublePropertyValue).Value.Value;
+                            MethodInfo.m_dTimeConst = (propertyStep.Value as IDoublePropertyValue).Value.Value;
                         }
                     }
               
@@ -2257,7 +2255,6 @@ namespace Torretia.CmDetBase_Driver
                     IPropertyAssignmentStep propertyStep = programStep as IPropertyAssignmentStep;
                     if( propertyStep != null )
                     {
-                        IPropertyValue PropValue = propertyStep.Value;
                         IIntPropertyValue intMethodVal = propertyStep.Value as IIntPropertyValue;
                         {
                             // Any assignment that is not the integer Connected property clears the
@@ -2388,7 +2385,7 @@ namespace Torretia.CmDetBase_Driver
                 // time.
                 for( int iAllEv = 0; iAllEv < this.GetConfigInfo().m_Events.Length; iAllEv++ )
                 {
-                    btMethEv[ iAllEv ] = (byte)( DigEvents.FilledInByte );
+                    btMethEv[ iAllEv ] = DigEvents.FilledInByte;
                 }
 
                 btMethEv[ iEv ] = (byte)(Ev.Y);// Add or modify
@@ -2592,7 +2589,7 @@ namespace Torretia.CmDetBase_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 double dRetMin = programStep.Retention.Minutes;
                 if (i == 0)
                 {
@@ -2709,7 +2706,7 @@ namespace Torretia.CmDetBase_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep programStep = ProgramSteps[i];
                 double dRetMin = programStep.Retention.Minutes;
 
                 #region IPropertyAssignmentStep
@@ -2725,7 +2722,7 @@ namespace Torretia.CmDetBase_Driver
                             bIsRate = true;
                             dDataRateMin = dRetMin;
                             // Validate Rate
-                            if (ValidateDataRate((double)(propertyStep.Value as IDoublePropertyValue).Value.Value,
+                            if (ValidateDataRate((propertyStep.Value as IDoublePropertyValue).Value.Value,
                                                                 bSilent) == false)
                             {
                                 bValid = false;
@@ -2737,7 +2734,7 @@ namespace Torretia.CmDetBase_Driver
                                 bIsTConst = true;
                                 dTConstMin = dRetMin;
                                 // Validate Time Constant
-                                if (ValidateTConst((double)(propertyStep.Value as IDoublePropertyValue).Value.Value,
+                                if (ValidateTConst((propertyStep.Value as IDoublePropertyValue).Value.Value,
                                                                        bSilent) == false)
                                 {
                                     bValid = false;
@@ -2871,7 +2868,7 @@ namespace Torretia.CmDetBase_Driver
                     // entries in ChnToHold.
                     if (ChnToHold[i] != null && ChnToHold[i].Count > 0)
                     {
-                        List< PointDI > toHold = ChnToHold[i] as List<PointDI>;
+                        List< PointDI > toHold = ChnToHold[i];
 
                         // Sampling rate must be set before AcqOn timed
                         if (bIsAcqOn[i] && (dDataRateMin > dAcqOnMin[i]))

@@ -71,7 +71,7 @@ namespace Torretia.Decade_Driver
         
         protected override bool NoMoreDataCommandAllowed()
         {
-            // Returning false means this channel never blocks a further data command.
+            // Returning false means this channel gets no NoMoreData command.
             return false;
         }
 
@@ -351,10 +351,10 @@ namespace Torretia.Decade_Driver
             AZCommand.OnCommand += new CommandEventHandler(this.AZCommand_OnCommand);
 
             // Time step factor and divisor are limited to 1–10000.
-            m_CmDevice.TimeStepFactorProperty.DataType.Minimum = (int)1;
-            m_CmDevice.TimeStepFactorProperty.DataType.Maximum = (int)10000;
-            m_CmDevice.TimeStepDivisorProperty.DataType.Minimum = (int)1;
-            m_CmDevice.TimeStepDivisorProperty.DataType.Maximum = (int)10000; 
+            m_CmDevice.TimeStepFactorProperty.DataType.Minimum = 1;
+            m_CmDevice.TimeStepFactorProperty.DataType.Maximum = 10000;
+            m_CmDevice.TimeStepDivisorProperty.DataType.Minimum = 1;
+            m_CmDevice.TimeStepDivisorProperty.DataType.Maximum = 10000; 
 
             ITypeDouble TChannelTime = cmDDK.CreateDouble(0, 1000.0, 3);
             TChannelTime.Unit = "min";
@@ -400,8 +400,7 @@ namespace Torretia.Decade_Driver
         {
             // -1 means no property of this channel maps to a command id through this path. The
             // setters choose their commands directly.
-            int iCmdId = -1;
-            return iCmdId;
+            return -1;
         }
         
         private void OnSetCellMode(Dionex.Chromeleon.Symbols.SetPropertyEventArgs args)
@@ -460,7 +459,6 @@ namespace Torretia.Decade_Driver
             SetStringPropertyEventArgs argsString = args as SetStringPropertyEventArgs;
             if (argsString != null)
             {
-                IProperty prop = args.Property;
                 string newValue = argsString.NewValue;
                 m_CellTTLine.Update(newValue);
                 // Lines that are not exactly "action:value", or that have an unknown action or an
@@ -517,7 +515,6 @@ namespace Torretia.Decade_Driver
             SetStringPropertyEventArgs argsString = args as SetStringPropertyEventArgs;
             if (argsString != null)
             {
-                IProperty prop = args.Property;
                 string newValue = argsString.NewValue;
                 CmLog.LOG(String.Format("OnSetPAD1String: '{0}'", newValue));
                 m_PAD1SettingsString.Update(newValue);
@@ -532,7 +529,6 @@ namespace Torretia.Decade_Driver
             SetStringPropertyEventArgs argsString = args as SetStringPropertyEventArgs;
             if (argsString != null)
             {
-                IProperty prop = args.Property;
                 string newValue = argsString.NewValue;
                 CmLog.LOG(String.Format("OnSetPAD2String: '{0}'", newValue));
                 m_PAD2SettingsString.Update(newValue);
@@ -786,7 +782,7 @@ namespace Torretia.Decade_Driver
             // The signal property is fed from status only while acquisition is off. During
             // acquisition GetChannelData supplies the data.
             if (m_CmDevice.AcquisitionStateProperty.Value == 0)
-                (m_CmDevice.SignalProperty as IDoubleProperty).Update(StatusInfo.m_dSignal * m_dFactor);
+                m_CmDevice.SignalProperty.Update(StatusInfo.m_dSignal * m_dFactor);
 
             TCellStatus cellstatus = CmDecStatus.m_CellStatus[iChannelID];
             m_CellMode.Update(cellstatus.iMode);
@@ -828,13 +824,13 @@ namespace Torretia.Decade_Driver
 
         public void MethodFromProgramSteps(IProgramSteps ProgramSteps, ref CmMethodInfoDetBase MethodInfo, ref List<PointDI>[] ev_steps, ref List<PointDI> hold_steps)
         {
-            CmDecadeMethodInfo m = (CmDecadeMethodInfo)MethodInfo;
+            CmDecadeMethodInfo DecadeMethodInfo = (CmDecadeMethodInfo)MethodInfo;
             if (DecadeConfigInfo() == null || DecadeConfigInfo().m_Channels == null)
                 return;
             int iChannelID = 0;
             // Only the first two configured channel names are searched. If none matches this
             // channel, the settings of channel 0 are filled.
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < CmDecadeConfigInfo.ciMaxOfChannels; i++)
             {
                 if (this.m_CmDevice.Name == DecadeConfigInfo().m_Channels[i])
                 {
@@ -843,10 +839,10 @@ namespace Torretia.Decade_Driver
                 }
             }
 
-            TCellSettings CellSetting = m.m_CellSettings[iChannelID];
-            TOutputSettings OutputSetting = m.m_CellSettings[iChannelID].m_OutputSettings;
-            TPulseSettings PulseSetting = m.m_CellSettings[iChannelID].m_PulseSettings;
-            TPulseSettingsEx PulseSettingEx = m.m_CellSettings[iChannelID].m_PulseSettingsEx;
+            TCellSettings CellSetting = DecadeMethodInfo.m_CellSettings[iChannelID];
+            TOutputSettings OutputSetting = DecadeMethodInfo.m_CellSettings[iChannelID].m_OutputSettings;
+            TPulseSettings PulseSetting = DecadeMethodInfo.m_CellSettings[iChannelID].m_PulseSettings;
+            TPulseSettingsEx PulseSettingEx = DecadeMethodInfo.m_CellSettings[iChannelID].m_PulseSettingsEx;
 
             // The mode must be known before the step loop, because the mode-specific branches
             // below depend on it.
@@ -856,7 +852,7 @@ namespace Torretia.Decade_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -985,7 +981,7 @@ namespace Torretia.Decade_Driver
             ECellMode eCellMode = ECellMode.eNone;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -1013,7 +1009,7 @@ namespace Torretia.Decade_Driver
             bool bCellPulseExModeOn = false; //by default PAD2 is off
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -1061,7 +1057,7 @@ namespace Torretia.Decade_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i] as IProgramStep;
+                IProgramStep prStep = ProgramSteps[i];
                 double dRetentionTime = prStep.Retention.Minutes;
 
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
@@ -1252,8 +1248,7 @@ namespace Torretia.Decade_Driver
         public override int GetCurrentSimulatedData(double dCurrentTimeMin)
         {
             // Simulated data comes from the device's simulator for this channel's coordinate.
-            int val = ((Decade_Device)m_DetDevice).m_Decade_Simulation.GetCurrentData(dCurrentTimeMin, GetCoordinateForSimulation());
-            return val;
+            return ((Decade_Device)m_DetDevice).m_Decade_Simulation.GetCurrentData(dCurrentTimeMin, GetCoordinateForSimulation());
         }
 
         public override void OnSetDataRate(double dNewDataRate)
@@ -1297,7 +1292,7 @@ namespace Torretia.Decade_Driver
                 // This is the number of samples that fall before this channel's acquisition-on
                 // time. Example: 0.5 min * 60 * 10 Hz + 0.5 gives 300, so the first 300 samples
                 // are counted but not reported.
-                int iMinVectorSize = (int)(m_DetDevice.GetChnAcqOnTimeMin(GetChannelId()) * 60 * m_dDataRateHz + 0.5);
+                int iDataToSkipPoints = (int)(m_DetDevice.GetChnAcqOnTimeMin(GetChannelId()) * 60 * m_dDataRateHz + 0.5);
                 var TimeFromAZCommand = DateTime.Now - m_DetDevice.m_LastAZCommandTime;
 
                 // The first batch after acquisition starts is zeroed when an autozero was sent
@@ -1322,7 +1317,7 @@ namespace Torretia.Decade_Driver
                     double dDataTimeMin = m_AcquisitionOnRetention + m_DataIndex0 / m_dDataRateHz / 60.0;
                     m_ChannelTimeProperty.Update(dDataTimeMin);
 
-                    if (m_DataIndex0 >= iMinVectorSize)
+                    if (m_DataIndex0 >= iDataToSkipPoints)
                     {
                         // DataPointEx takes the time in milliseconds (minutes * 60000) and the
                         // value scaled by m_dFactor.
@@ -1344,7 +1339,6 @@ namespace Torretia.Decade_Driver
                 }
 
                 m_LastDataReportTime = DateTime.Now;
-                int iChannelID = GetChannelId();
             }
         }
     }

@@ -95,20 +95,20 @@ namespace Torretia.Decade_Driver
             m_CmConfigInfo = new CmDecadeConfigInfo();
             m_CmStatusInfo = new CmDecadeStatusInfo();
             m_CmMethodInfo = new CmDecadeMethodInfo();
-            m_CurrentSignal = new IDoubleProperty[2];
-            m_AuxICellChannels = new IChannel[2];
-            m_AuxICellAcquisitionOnTime = new DateTime[2];
-            m_AuxICellTime_mSec = new int[2];
-            m_bAuxICellAcqOn = new bool[2];
-            m_AuxICellPoints = new int[2];
-            m_dLastAuxICellValue = new double[2];
-            m_IUnits = new eCurrentUnits[2];
+            m_CurrentSignal = new IDoubleProperty[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellChannels = new IChannel[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellAcquisitionOnTime = new DateTime[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellTime_mSec = new int[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_bAuxICellAcqOn = new bool[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_AuxICellPoints = new int[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_dLastAuxICellValue = new double[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_IUnits = new eCurrentUnits[CmDecadeConfigInfo.ciMaxOfChannels];
             LastUpdateAuxSignalsTime = DateTime.MinValue;
 
-            m_Events = new IIntProperty[6];
-            m_dChnAcqOnTimeMin = new double[2];
-            m_dChnAcqOffTimeMin = new double[2];
-            m_bChnAcqOn = new bool[2];
+            m_Events = new IIntProperty[CmDecadeConfigInfo.ciMaxOfEvents];
+            m_dChnAcqOnTimeMin = new double[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_dChnAcqOffTimeMin = new double[CmDecadeConfigInfo.ciMaxOfChannels];
+            m_bChnAcqOn = new bool[CmDecadeConfigInfo.ciMaxOfChannels];
             for(int iChn=0;iChn<m_bChnAcqOn.Length;iChn++)
             {
                 m_bChnAcqOn[iChn] = false;
@@ -167,7 +167,7 @@ namespace Torretia.Decade_Driver
             m_CmStatusInfo = GetStatusInfoFromByteArray(btArr);
             // Only channels created in OnCreate are converted; the others keep the raw device
             // value and unit.
-            for (int iChn = 0; iChn < 2; iChn++)
+            for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
             {
                 if (m_AuxICellChannels[iChn] != null)
                 {
@@ -236,7 +236,7 @@ namespace Torretia.Decade_Driver
             {
                 if (m_Events[iEvent] != null)
                 {
-                    bool bEventOn = (((int)(iEvStat & Mask[iEvent])) != 0);
+                    bool bEventOn = ((iEvStat & Mask[iEvent]) != 0);
                     m_Events[iEvent].Update(bEventOn ? 1 : 0);
                 }
             }
@@ -276,13 +276,13 @@ namespace Torretia.Decade_Driver
             ITypeDouble dType = cmDDK.CreateDouble(0, 70, 1);
             dType.Unit = "°C";
             m_CurrentTemp = m_TempCtrlStruct.CreateProperty("Temperature", "The current temperature of the Decade detector.", dType);
-            m_CurrentTemp.Update(35);
+            m_CurrentTemp.Update(CmDecadeConfigInfo.cnDefTemperature);
             ITypeInt iType = cmDDK.CreateInt(14, 60);
             iType.Unit = "°C";
             iType.AddNamedValue("Off", 14);
             m_NominalTemp = m_TempCtrlStruct.CreateStandardProperty(StandardPropertyID.DefaultTemperature, iType);
             m_NominalTemp.OnSetProperty += new SetPropertyEventHandler(this.OnSetTemp);
-            m_NominalTemp.Update(35);
+            m_NominalTemp.Update(CmDecadeConfigInfo.cnDefTemperature);
             m_TempControlOn = m_TempCtrlStruct.CreateProperty("Temperature_Control", "The state of the temperature management.", Type);
             m_TempControlOn.OnSetProperty += new SetPropertyEventHandler(this.OnSetTempControlOnOff);
             m_TempControlOn.Update(0);
@@ -331,7 +331,7 @@ namespace Torretia.Decade_Driver
             m_bOvenTempAcqOn = false;
 
             // create auxiliary channels
-            for (int iChn = 0; iChn < 2; iChn++)
+            for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
             {
                 if (m_CmConfigInfo.m_AuxICellChannelUsed[iChn])
                 {
@@ -509,8 +509,8 @@ namespace Torretia.Decade_Driver
                 base.CreateMethodFromCurrentSettings();
                 List<PointDI>[] wl_steps = new List<PointDI>[1];
                 wl_steps[0] = new List<PointDI>();
-                List<PointDI>[] ev_steps = new List<PointDI>[6];
-                for (int i = 0; i < 6; i++)
+                List<PointDI>[] ev_steps = new List<PointDI>[CmDecadeConfigInfo.ciMaxOfEvents];
+                for (int i = 0; i < CmDecadeConfigInfo.ciMaxOfEvents; i++)
                 {
                     ev_steps[i] = new List<PointDI>();
                 }
@@ -563,11 +563,11 @@ namespace Torretia.Decade_Driver
                 // PutToByteArray returns the used length; only that many bytes are copied so the
                 // downloaded buffer has no trailing space.
                 iArrayLen = m_CmMethodInfo.PutToByteArray(ref btArray, ref iIndx);
-                byte[] BtArr5000 = new byte[iArrayLen];
-                Buffer.BlockCopy(btArray, 0, BtArr5000, 0, iArrayLen);
+                byte[] BtArr = new byte[iArrayLen];
+                Buffer.BlockCopy(btArray, 0, BtArr, 0, iArrayLen);
                 string sMethodInfoName = ""; int iNumberOfMethod = 0;
 
-                Object BufferInfoObj = new VariantWrapper(BtArr5000);
+                Object BufferInfoObj = new VariantWrapper(BtArr);
                 // download the method
                 if ((m_Controller != null) && m_CommunicationStatus.CommunicationOn)
                 {
@@ -708,7 +708,7 @@ namespace Torretia.Decade_Driver
                 }
 
                 // update auxiliary channels
-                for (int iChn = 0; iChn < 2; iChn++)
+                for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
                 {
                     if ((m_AuxICellChannels[iChn] != null) && m_bAuxICellAcqOn[iChn])
                     {
@@ -890,7 +890,7 @@ namespace Torretia.Decade_Driver
             {
                 m_OvenTempChannel.AcquisitionStateProperty.Update((int)CmDecadeStatusInfo.AcquisitionStateFlag.No);
             }
-            for(int iChn=0;iChn<2;iChn++)
+            for(int iChn=0;iChn<CmDecadeConfigInfo.ciMaxOfChannels;iChn++)
             {
                 if (m_AuxICellChannels[iChn] != null)
                 {
@@ -1165,16 +1165,16 @@ namespace Torretia.Decade_Driver
             int iLen = CmdIdIntValArr.Length;
             string[] sArr = CmdIdIntValArr[0].Split(' ');
             CmdIdIntValArr[0] = sArr[1];
-            string[] ary = null;
+            string[] sIdValArr = null;
             int iHexInt = 0;
             string sVal = "";
             for (int i = 0; i < iLen-1; i++)
             {
-                ary = CmdIdIntValArr[i].Split('#');
+                sIdValArr = CmdIdIntValArr[i].Split('#');
                 // An id that does not parse as hex is left at 0 by TryParse and stored under id 0;
                 // it is not rejected.
-                int.TryParse(ary[0], System.Globalization.NumberStyles.HexNumber, null, out iHexInt);
-                sVal = ary[1];
+                int.TryParse(sIdValArr[0], System.Globalization.NumberStyles.HexNumber, null, out iHexInt);
+                sVal = sIdValArr[1];
                 int iSensor = 1;
                 // Items from index 105 onward belong to sensor 2, so the list layout must put
                 // exactly 105 sensor 1 items first.
@@ -1283,41 +1283,41 @@ namespace Torretia.Decade_Driver
             CmDecadeMethodInfo DecadeMethodInfo = (CmDecadeMethodInfo)MethodInfo;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IPropertyAssignmentStep step1 = ProgramSteps[i] as IPropertyAssignmentStep;
-                if (step1 != null && "Oven" == step1.Property.Owner.Name)
+                IPropertyAssignmentStep propertyStep = ProgramSteps[i] as IPropertyAssignmentStep;
+                if (propertyStep != null && "Oven" == propertyStep.Property.Owner.Name)
                 {
                     TOvenSettings TS = DecadeMethodInfo.m_OvenSettings;
-                    if (step1.Property.Name == m_NominalTemp.Name)
+                    if (propertyStep.Property.Name == m_NominalTemp.Name)
                     {
                         // Oven steps are matched by property name under the "Oven" struct and
                         // copied into the method's oven settings; the tolerance is truncated to
                         // whole degrees.
-                        TS.m_iTemperatureC = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_iTemperatureC = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_WaitTolerance.Name)
+                    else if (propertyStep.Property.Name == m_WaitTolerance.Name)
                     {
-                        TS.m_iToleranceC = (int)(step1.Value as IDoublePropertyValue).Value.Value;
+                        TS.m_iToleranceC = (int)(propertyStep.Value as IDoublePropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_TempControlOn.Name)
+                    else if (propertyStep.Property.Name == m_TempControlOn.Name)
                     {
-                        TS.m_bUseTemperatureControl = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_bUseTemperatureControl = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }                    
-                    else if (step1.Property.Name == m_WaitDuration.Name)
+                    else if (propertyStep.Property.Name == m_WaitDuration.Name)
                     {
-                        TS.m_dEqDurationMin = (step1.Value as IDoublePropertyValue).Value.Value;
+                        TS.m_dEqDurationMin = (propertyStep.Value as IDoublePropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_LowerLimit.Name)
+                    else if (propertyStep.Property.Name == m_LowerLimit.Name)
                     {
-                        TS.m_iLowerLimitC = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_iLowerLimitC = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }
-                    else if (step1.Property.Name == m_UpperLimit.Name)
+                    else if (propertyStep.Property.Name == m_UpperLimit.Name)
                     {
-                        TS.m_iUpperLimitC = (step1.Value as IIntPropertyValue).Value.Value;
+                        TS.m_iUpperLimitC = (propertyStep.Value as IIntPropertyValue).Value.Value;
                     }
                 }
             }
 
-            for (int iChn = 0; iChn < 2; iChn++)
+            for (int iChn = 0; iChn < CmDecadeConfigInfo.ciMaxOfChannels; iChn++)
             {
                 DecadeDigitalChannel pDigChn = (DecadeDigitalChannel)GetDetDriver().GetChannel(iChn);
                 if (pDigChn != null)
@@ -1334,7 +1334,7 @@ namespace Torretia.Decade_Driver
             double dTimeMin = -1000000.0;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep step = ProgramSteps[i] as IProgramStep;
+                IProgramStep step = ProgramSteps[i];
                 if (null != step)
                 {
                     double dStepRetentionMin = step.Retention.Minutes;
