@@ -89,7 +89,7 @@ namespace Torretia.Tests
         [InlineData(DecadeDetectorTypeId.eUnknown, DecadeDetectorType.eUnknown)]
         public void DetectorTypeId_MapsBothWays(DecadeDetectorTypeId Id, DecadeDetectorType Type)
         {
-            Assert.Equal(Type, CmDecadeConfigInfo.DecadeType3Id(Id));
+            Assert.Equal(Type, CmDecadeConfigInfo.DecadeTypeFromId(Id));
             Assert.Equal(Id, CmDecadeConfigInfo.DecadeTypeId(Type));
             if (Type != DecadeDetectorType.eUnknown)
                 Assert.Equal(Type, CmDecadeConfigInfo.DecadeType(CmDecadeConfigInfo.DecadeTypeString((int)Type)));

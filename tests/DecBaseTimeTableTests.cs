@@ -19,7 +19,7 @@ namespace Torretia.Tests
         {
             int iValue = 0;
             double dValue = 0;
-            int iAction = TimeTableOperations.Index3TTActionsString(sAction);
+            int iAction = TimeTableOperations.IndexFromTTActionsString(sAction);
             Assert.Equal(bOk, TimeTableOperations.GetValues(DecadeDetectorType.eElite, Mode, iAction, sValue, ref iValue, ref dValue));
             Assert.Equal(iIndex, iValue);
         }
@@ -37,7 +37,7 @@ namespace Torretia.Tests
         [InlineData(DecadeDetectorType.eRoxy, ECellMode.eDC, "Sensor E Cell", "-5", false)]
         public void IsValueValid_LimitsByTypeAndMode(DecadeDetectorType Type, ECellMode Mode, string sAction, string sValue, bool bValid)
         {
-            int iAction = TimeTableOperations.Index3TTActionsString(sAction);
+            int iAction = TimeTableOperations.IndexFromTTActionsString(sAction);
             Assert.Equal(bValid, TimeTableOperations.IsValueValid(Type, Mode, iAction, sValue));
         }
 
@@ -81,7 +81,7 @@ namespace Torretia.Tests
         [InlineData(3.3, 1)] // not a filter of the table
         public void DCDataRate_FollowsTheFilter(double dFilter, int iRate)
         {
-            Assert.Equal(iRate, TOutputSettings.DCDataRate3FilterFrq(dFilter));
+            Assert.Equal(iRate, TOutputSettings.DCDataRateFromFilterFrq(dFilter));
         }
     }
 }

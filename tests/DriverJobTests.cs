@@ -89,7 +89,7 @@ namespace Torretia.Tests
                 Assert.Equal(new[] { 0.8, 0.05, 2.0 }, Cmds.Skip(1).Select(c => c.DoubleValue));
                 Assert.Equal(1, Host.Int("Decade_Cell1.Mode").Value);
                 // The filter sets the data rate of the DC mode with it.
-                Assert.Equal(TOutputSettings.DCDataRate3FilterFrq(2.0), Host.Int("Decade_Cell1.DataRate_DC").Value);
+                Assert.Equal(TOutputSettings.DCDataRateFromFilterFrq(2.0), Host.Int("Decade_Cell1.DataRate_DC").Value);
             }
         }
 

@@ -16,23 +16,23 @@ namespace Torretia.Tests
         const string GoodPAD1 = "11!100!100!100!500!200!-300!100!500!100!-300!20!";
 
         [Fact]
-        public void ResponseList3Cmd5F_SplitsHexIdsValuesAndSensors()
+        public void ResponseListFromCmd5F_SplitsHexIdsValuesAndSensors()
         {
             // 106 items: the 106th belongs to sensor board B; the piece after the last '!' is no item.
             string s5F = "5F 30#1!" + string.Concat(Enumerable.Repeat("FF#0!", 104)) + "74#10Hz!x";
             List<CCymetraCommand> List = new List<CCymetraCommand>();
-            Decade_Device.ResponseList3Cmd5F(s5F, ref List);
+            Decade_Device.ResponseListFromCmd5F(s5F, ref List);
             Assert.Equal(106, List.Count);
             Assert.Equal(new object[] { 1, 48, 1 }, new object[] { List[0].Sensor, List[0].CmdId, List[0].intValue });
             Assert.Equal(new object[] { 2, 116, 10, "Hz" }, new object[] { List[105].Sensor, List[105].CmdId, List[105].intValue, List[105].Unit });
         }
 
         [Fact]
-        public void UpdateData3ResponseArray5F_SetsDeviceAndCellProperties()
+        public void UpdateDataFromResponseArray5F_SetsDeviceAndCellProperties()
         {
             using (DriverHost Host = new DriverHost())
             {
-                Host.Dev.UpdateData3ResponseArray5F("5F 30#1!11#42!74#20Hz!3#0.75!1#200 nA!87#5 µA!");
+                Host.Dev.UpdateDataFromResponseArray5F("5F 30#1!11#42!74#20Hz!3#0.75!1#200 nA!87#5 µA!");
                 Assert.Equal(1, Host.Int("Decade.ValvePosition").Value);
                 Assert.Equal(42, Host.Int("Decade.Oven.Nominal").Value);
                 Assert.Equal(20, Host.Int("Decade_Cell1.DataRate_DC").Value);
@@ -54,7 +54,7 @@ namespace Torretia.Tests
             {
                 if (iTypeId >= 0)
                 {
-                    Host.Dev.UpdateData3ResponseArray5F("5F 84#" + iTypeId + "!2E#" + iBoards + "!");
+                    Host.Dev.UpdateDataFromResponseArray5F("5F 84#" + iTypeId + "!2E#" + iBoards + "!");
                 }
                 Assert.Equal(bValid, Host.Dev.IsConfigurationValid());
                 Assert.Equal(bValid || iTypeId < 0 ? 0 : 1, Host.Ddk.AuditTrail.Count(a => a.Level == AuditLevel.Warning));

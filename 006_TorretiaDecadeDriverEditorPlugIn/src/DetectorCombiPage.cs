@@ -4168,7 +4168,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
           string Action = (string)cbCell.Value;
           // An index that matches no case below leaves the Value cell unchanged.
-          int CmdIndex = TimeTableOperations.Index3TTActionsString(Action);
+          int CmdIndex = TimeTableOperations.IndexFromTTActionsString(Action);
 
           switch ((TTActions)CmdIndex)
           {
@@ -4320,7 +4320,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// Returns current time table string [3 ptrs] for the specified row
     /// </summary>
     /// <param name="nRow"></param>
-    private string GetTTLine3Row(int nRow)
+    private string GetTTLineFromRow(int nRow)
     {
       // The stored text is 'action:value'. An action or value that contains ':' would not read
       // back, since FillRow accepts exactly two parts.
@@ -4341,7 +4341,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// Returns current time table string [1 + 3 ptrs] for the specified row
     /// </summary>
     /// <param name="nRow"></param>
-    private string GetFullTTLine3Row(int nRow)
+    private string GetFullTTLineFromRow(int nRow)
     {
       // Puts the time in front, giving 'time:action:value'. Used only for change detection and
       // never stored.
@@ -4367,7 +4367,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// </summary>
     /// <param name="TTLine"></param>
     /// <returns></returns>
-    private string[] GetRowData3TTLine(string TTLine)
+    private string[] GetRowDataFromTTLine(string TTLine)
     {
       string[] lItems = TTLine.Split(':');
 
@@ -4390,7 +4390,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       Cell.Value = s;
 
       // Fill row
-      string[] DataLine = GetRowData3TTLine(TTData[Row].Y);
+      string[] DataLine = GetRowDataFromTTLine(TTData[Row].Y);
       // Lines without exactly one ':' keep only their time and the default action.
       if (2 == DataLine.Length) // Skip unititialized data strings if any
       {
@@ -4496,7 +4496,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
 
       for (int Row = 0; Row < NumRow; Row++)
       {
-        ReferenceRows[Row] = GetFullTTLine3Row(Row);
+        ReferenceRows[Row] = GetFullTTLineFromRow(Row);
       }
     }
 
@@ -4520,7 +4520,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         int NumRow = dataGridViewTT.Rows.Count;
         for (int Row = 0; Row < NumRow; Row++)
         {
-          if (ReferenceRows[Row] != GetFullTTLine3Row(Row))
+          if (ReferenceRows[Row] != GetFullTTLineFromRow(Row))
             return true;
         }
 
@@ -4608,7 +4608,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           double.TryParse(EditedFormattedValue, out ts);
 
           // Store line
-          string TTLine = GetTTLine3Row(Row);
+          string TTLine = GetTTLineFromRow(Row);
 
           MethodTime oMethodTime = MethodTime.FromMinutes(ts);
           // Rows with the same time share one time step, and each adds its own line.
@@ -4650,7 +4650,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         {
           DataGridViewCell Cell = dataGridViewTT.Rows[Row].Cells[(int)TTColumns.Parameter];
           string Action = (string)Cell.Value;
-          int Command = TimeTableOperations.Index3TTActionsString(Action);
+          int Command = TimeTableOperations.IndexFromTTActionsString(Action);
 
           // E is DC-only and Filter is Pulse-only; other actions are allowed in both modes.
           if (Command == (int)TTActions.SensorECell) // 'E'
@@ -4701,7 +4701,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           // Check value
           Cell = dataGridViewTT.Rows[Row].Cells[(int)TTColumns.Parameter];
           Action = (string)Cell.Value;
-          Command = TimeTableOperations.Index3TTActionsString(Action);
+          Command = TimeTableOperations.IndexFromTTActionsString(Action);
 
           if (Command == (int)TTActions.SensorECell) // 'E'
           {

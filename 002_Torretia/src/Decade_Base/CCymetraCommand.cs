@@ -9,7 +9,7 @@ namespace Torretia.Decade_Base {
     /// </summary>
     public class CCymetraCommand {
         /// <summary>
-        /// Sensor numbers as Decade_Device.ResponseList3Cmd5F assigns them: 1 for the first 105
+        /// Sensor numbers as Decade_Device.ResponseListFromCmd5F assigns them: 1 for the first 105
         /// items, 2 after.
         /// </summary>
         public enum SensorBoardType {

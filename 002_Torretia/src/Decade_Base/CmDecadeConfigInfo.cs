@@ -188,7 +188,7 @@ namespace Torretia.Decade_Base {
             return DecadeDetectorType.eElite;
         }
 
-        public static DecadeDetectorType DecadeType3Id(DecadeDetectorTypeId Id)
+        public static DecadeDetectorType DecadeTypeFromId(DecadeDetectorTypeId Id)
         {
             switch (Id)
             {

@@ -49,7 +49,7 @@ namespace Torretia.Decade_Base {
 		/// <summary>
 		/// A frequency not found in the table gives a rate of 1 Hz.
 		/// </summary>
-		public static int DCDataRate3FilterFrq(double DCFilterFrq)
+		public static int DCDataRateFromFilterFrq(double DCFilterFrq)
 		{
 			int i=-1; 
 			for(int j=0; j<DCOutputFilterFrq.Length; j++)

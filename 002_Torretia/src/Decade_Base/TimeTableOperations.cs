@@ -65,7 +65,7 @@ namespace Torretia.Decade_Base
             }
             return false;
         }
-        public static int Index3TTActionsString(string TTAction) {
+        public static int IndexFromTTActionsString(string TTAction) {
             for (int i = 0; i < szTTActions.Length; i++)
             {
                 if (szTTActions[i] == TTAction)

@@ -468,7 +468,7 @@ namespace Torretia.Decade_Driver
                 {
                     if (TimeTableOperations.IsCorrectAction(list[0]))
                     {
-                        int index = TimeTableOperations.Index3TTActionsString(list[0]);
+                        int index = TimeTableOperations.IndexFromTTActionsString(list[0]);
 
                         int iTableRow = 0;
                         double dScaledValue = 0;
@@ -569,7 +569,7 @@ namespace Torretia.Decade_Driver
                 {
                     iCmdId = (int)ECmCommand.eCmCmd_SetDCOutputFilterFrq;
                     //Change also the data rate according Decade Mainfram !!!
-                    int iRate = TOutputSettings.DCDataRate3FilterFrq(argsDouble.NewValue.Value);
+                    int iRate = TOutputSettings.DCDataRateFromFilterFrq(argsDouble.NewValue.Value);
                     m_CellDCDataRate.Update(iRate);
                 }
                 else if (prop.Name == m_CellOutputFilterRatePulse.Name)
@@ -672,15 +672,15 @@ namespace Torretia.Decade_Driver
 
         public void UpdateDataRateFrom5FString(string ResponseStringCmd5F)
         {
-            var Response3Cmd5F = new List<CCymetraCommand>();
-            Decade_Device.ResponseList3Cmd5F(ResponseStringCmd5F, ref Response3Cmd5F);
+            var ResponseFromCmd5F = new List<CCymetraCommand>();
+            Decade_Device.ResponseListFromCmd5F(ResponseStringCmd5F, ref ResponseFromCmd5F);
 
             CCymetraCommand CymetraCommand = null;
             ECellMode eMode = ECellMode.eNone;
             int cmdn = 0; //1. Cell mode
             int channel = GetChannelId() + 1;
             int intValue = 0;
-            if (Decade_Device.FindCommand(channel, cmdn, Response3Cmd5F, ref CymetraCommand))
+            if (Decade_Device.FindCommand(channel, cmdn, ResponseFromCmd5F, ref CymetraCommand))
             {
                 if (int.TryParse(CymetraCommand.stringValue, out intValue))
                     eMode = (Torretia.Decade_Base.ECellMode)(intValue - 1);
@@ -688,7 +688,7 @@ namespace Torretia.Decade_Driver
             if (eMode == ECellMode.eDC)
             {
                 cmdn = 116; //116. Data rate dc(142. Data rate(Pulse))
-                if (Decade_Device.FindCommand(channel, cmdn, Response3Cmd5F, ref CymetraCommand))
+                if (Decade_Device.FindCommand(channel, cmdn, ResponseFromCmd5F, ref CymetraCommand))
                 {
                     // The DC data rate arrives with an "Hz" suffix, which must be removed before
                     // parsing.
@@ -701,7 +701,7 @@ namespace Torretia.Decade_Driver
             {
                 bool bPAD2On = false;
                 cmdn = 140; //140. Extended pulse mode
-                if (Decade_Device.FindCommand(channel, cmdn, Response3Cmd5F, ref CymetraCommand))
+                if (Decade_Device.FindCommand(channel, cmdn, ResponseFromCmd5F, ref CymetraCommand))
                 {
                     var strValue = CymetraCommand.stringValue;
                     if (int.TryParse(strValue, out intValue))
@@ -715,7 +715,7 @@ namespace Torretia.Decade_Driver
                 if (!bPAD2On)
                 {
                     cmdn = 34; //34. Total pulse length [ms]
-                    if (Decade_Device.FindCommand(channel, cmdn, Response3Cmd5F, ref CymetraCommand))
+                    if (Decade_Device.FindCommand(channel, cmdn, ResponseFromCmd5F, ref CymetraCommand))
                     {
                         var strValue = CymetraCommand.stringValue.Replace("ms", "");
                         // Example: a 500 ms pulse gives 1000 / 500 = 2 Hz. Zero or negative
@@ -731,15 +731,15 @@ namespace Torretia.Decade_Driver
         public void UpdateDataRateFromPAD2String(string ResponseStringCmd5F)
         //Used only for method upload from File / Get Method From Instrument
         {
-            var Response3Cmd5F = new List<CCymetraCommand>();
-            Decade_Device.ResponseList3Cmd5F(ResponseStringCmd5F, ref Response3Cmd5F);
+            var ResponseFromCmd5F = new List<CCymetraCommand>();
+            Decade_Device.ResponseListFromCmd5F(ResponseStringCmd5F, ref ResponseFromCmd5F);
 
             CCymetraCommand CymetraCommand = null;
             ECellMode eMode = ECellMode.eNone;
             int cmdn = 0; //1. Cell mode
             int channel = GetChannelId() + 1;
             int intValue = 0;
-            if (Decade_Device.FindCommand(channel, cmdn, Response3Cmd5F, ref CymetraCommand))
+            if (Decade_Device.FindCommand(channel, cmdn, ResponseFromCmd5F, ref CymetraCommand))
             {
                 if (int.TryParse(CymetraCommand.stringValue, out intValue))
                     eMode = (Torretia.Decade_Base.ECellMode)(intValue - 1);
@@ -750,7 +750,7 @@ namespace Torretia.Decade_Driver
             {
                 bool bPAD2On = false;
                 cmdn = 140; //140. Extended pulse mode
-                if (Decade_Device.FindCommand(channel, cmdn, Response3Cmd5F, ref CymetraCommand))
+                if (Decade_Device.FindCommand(channel, cmdn, ResponseFromCmd5F, ref CymetraCommand))
                 {
                     var strValue = CymetraCommand.stringValue;
                     if (int.TryParse(strValue, out intValue))
@@ -1137,7 +1137,7 @@ namespace Torretia.Decade_Driver
                             }
                             else
                             {
-                                int index = TimeTableOperations.Index3TTActionsString(list[0]);
+                                int index = TimeTableOperations.IndexFromTTActionsString(list[0]);
                                 if (!TimeTableOperations.IsValueValid(DecadeConfigInfo().m_DetectorType, eMode, index, list[1]))
                                 {
                                     s = string.Format("Invalid time table value '{0}' at time {1:F2} min.", list[1], dRetentionTime);
@@ -1192,7 +1192,7 @@ namespace Torretia.Decade_Driver
             m_PAD2SettingsString.Update(Settings);
         }
 
-        public void UpdateData3ResponseArray5F(ref List<CCymetraCommand> CommandList)
+        public void UpdateDataFromResponseArray5F(ref List<CCymetraCommand> CommandList)
         {
             int iChannelID = GetChannelId();
             CCymetraCommand CymetraCommand = null;
@@ -1214,7 +1214,7 @@ namespace Torretia.Decade_Driver
             }
 
             //Range for cell 
-            CmLog.LOG(string.Format("UpdateData3ResponseArray5F: Range settings for the Cell {0}", iChannelID));
+            CmLog.LOG(string.Format("UpdateDataFromResponseArray5F: Range settings for the Cell {0}", iChannelID));
             double dRangeuA = 0.0;
             for (int m = 0; m < 2; m++) //0: DC, 1: Pulse
             {

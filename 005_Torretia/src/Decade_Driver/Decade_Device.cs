@@ -1043,7 +1043,7 @@ namespace Torretia.Decade_Driver
                     // unchanged.
                     if (string.Empty != ResponseStringCmd5F)
                     {
-                        UpdateData3ResponseArray5F(ResponseStringCmd5F);
+                        UpdateDataFromResponseArray5F(ResponseStringCmd5F);
                     }
 
                     for (int iChn = 0; iChn < m_DecadeDriver.GetChannelsNumber(); iChn++)
@@ -1156,7 +1156,7 @@ namespace Torretia.Decade_Driver
             }
             return false;
         }
-        public static void ResponseList3Cmd5F(string ResponseStringCmd5F, ref List<CCymetraCommand> CommandList)
+        public static void ResponseListFromCmd5F(string ResponseStringCmd5F, ref List<CCymetraCommand> CommandList)
         {
             // The 5F response is a list of '!'-separated items, each "hexId#value". The first item
             // is prefixed by a token and a space, which is dropped, and the last piece after the
@@ -1200,10 +1200,10 @@ namespace Torretia.Decade_Driver
             }
             return false;
         }
-        public void UpdateData3ResponseArray5F(string ResponseStringCmd5F)
+        public void UpdateDataFromResponseArray5F(string ResponseStringCmd5F)
         {
             List<CCymetraCommand> CommandList = new List<CCymetraCommand>();
-            ResponseList3Cmd5F(ResponseStringCmd5F, ref CommandList);
+            ResponseListFromCmd5F(ResponseStringCmd5F, ref CommandList);
 
             // Valve position, nominal temperature, detector type and sensor board count are read
             // from fixed command ids on sensor board A.
@@ -1239,7 +1239,7 @@ namespace Torretia.Decade_Driver
                 DecadeDigitalChannel pDigChn = (DecadeDigitalChannel)m_DecadeDriver.GetChannel(iChn);
                 if (pDigChn != null)
                 {
-                    pDigChn.UpdateData3ResponseArray5F(ref CommandList);
+                    pDigChn.UpdateDataFromResponseArray5F(ref CommandList);
                 }
             }
         }
@@ -1254,7 +1254,7 @@ namespace Torretia.Decade_Driver
             if (m_DetectorOnline == -1)
                 return false;
             m_bConfigurationChecked = true;
-            if (m_CmConfigInfo.m_DetectorType != CmDecadeConfigInfo.DecadeType3Id((DecadeDetectorTypeId)m_DetectorOnline))
+            if (m_CmConfigInfo.m_DetectorType != CmDecadeConfigInfo.DecadeTypeFromId((DecadeDetectorTypeId)m_DetectorOnline))
             {
                 AuditMessage(AuditLevel.Warning, "The connected instrument type does not correspond to the configured one.\nPlease connect to the proper instrument or change the configuration.");
                 return false;
