@@ -19,5 +19,5 @@ for view in software/wow6432node software; do
     > "$reg/LocalMachine/$view/microsoft/windows/currentversion/uninstall/{5e2cbcc7-302b-436a-89c3-667d71c5a220}/values.xml"
 done
 export MONO_IOMAP=all MONO_REGISTRY_PATH="$reg" SystemRoot="$here/Windows"
-dotnet run --project "$here/../../004_CmCymetraIQ/CmCymetraIQ.csproj" "$@"
+dotnet run --project "$here/../../CmCymetraIQ/CmCymetraIQ.csproj" "$@"
 echo "report: ${XDG_DATA_HOME:-$HOME/.local/share}/Cymetra/Chromeleon/IQ.html"
