@@ -174,13 +174,13 @@ namespace Torretia.Decade_Driver
                     // m_IUnits holds the unit chosen for the trace channel at creation. The device
                     // reports its current in its own unit, so the value is rescaled into the
                     // channel unit and the unit text is replaced with the configured one.
-                    eCurrentUnits IUnitsInStatus = m_IUnits[iChn];
-                    string IUnitsConfigStr = m_CmStatusInfo.m_CellStatus[iChn].ICellUnits;
+                    eCurrentUnits IUnitsConfig = m_IUnits[iChn];
+                    string IUnitsInStatusStr = m_CmStatusInfo.m_CellStatus[iChn].ICellUnits;
                     // The micro sign is mapped to the letter u before the lookup, so a unit
                     // written either way resolves to the same index.
-                    IUnitsConfigStr = IUnitsConfigStr.Replace('µ', 'u');
-                    eCurrentUnits IUnits = (eCurrentUnits)CmDecadeConfigInfo.GetCurrUnitsIndex(IUnitsConfigStr);
-                    double dIConverted = CmDecadeConfigInfo.ConvertCurrent(m_CmStatusInfo.m_CellStatus[iChn].dICell, IUnits, IUnitsInStatus);
+                    IUnitsInStatusStr = IUnitsInStatusStr.Replace('µ', 'u');
+                    eCurrentUnits IUnits = (eCurrentUnits)CmDecadeConfigInfo.GetCurrUnitsIndex(IUnitsInStatusStr);
+                    double dIConverted = CmDecadeConfigInfo.ConvertCurrent(m_CmStatusInfo.m_CellStatus[iChn].dICell, IUnits, IUnitsConfig);
                     m_CmStatusInfo.m_CellStatus[iChn].dICell = dIConverted;
                     m_CmStatusInfo.m_CellStatus[iChn].ICellUnits = m_CmConfigInfo.m_AuxICellChannelUnits[iChn];
                 }
