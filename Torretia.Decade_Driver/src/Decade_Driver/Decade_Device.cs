@@ -1010,34 +1010,34 @@ namespace Torretia.Decade_Driver
 
         public override bool GetOnlineDeviceSettings()
         {
-            byte[] btGLPArray = null;
+            byte[] btResponseArray = null;
             try
             {
                 CmCommandInfoBase CmInf = new CmCommandInfoBase(11055, 0);
-                if (!SendRequest(ref CmInf, ref btGLPArray))
+                if (!SendRequest(ref CmInf, ref btResponseArray))
                     return false;
-                if (null != btGLPArray)
+                if (null != btResponseArray)
                 {
                     int iIndx = 0;
                     int iLen = 0;
                     // The response is five length-prefixed strings in a fixed order: PAD1 for
                     // channels 1 and 2, PAD2 for channels 1 and 2, then the 5F string. Each length
                     // is read just before its string.
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length
                     string PAD1Chn1CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD1Chn1CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length 
+                    BinarySerializationEx.DeSerialize(ref PAD1Chn1CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length 
                     string PAD1Chn2CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD1Chn2CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length 
+                    BinarySerializationEx.DeSerialize(ref PAD1Chn2CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length 
                     string PAD2Chn1CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD2Chn1CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length   
+                    BinarySerializationEx.DeSerialize(ref PAD2Chn1CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length   
                     string PAD2Chn2CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD2Chn2CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length  
+                    BinarySerializationEx.DeSerialize(ref PAD2Chn2CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length  
                     string ResponseStringCmd5F = "";
-                    BinarySerializationEx.DeSerialize(ref ResponseStringCmd5F, iLen, btGLPArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref ResponseStringCmd5F, iLen, btResponseArray, ref iIndx);
                     m_ResponseStringCmd5F = ResponseStringCmd5F;
                     // An empty 5F string leaves valve, temperature, detector type and board count
                     // unchanged.
@@ -1069,30 +1069,30 @@ namespace Torretia.Decade_Driver
 
         public bool GetPADxDeviceSettings()
         {
-            byte[] btGLPArray = null;
+            byte[] btResponseArray = null;
             try
             {
                 CmCommandInfoBase CmInf = new CmCommandInfoBase(11057, 0);
-                if (!SendRequest(ref CmInf, ref btGLPArray))
+                if (!SendRequest(ref CmInf, ref btResponseArray))
                     return false;
-                if (null != btGLPArray)
+                if (null != btResponseArray)
                 {
                     int iIndx = 0;
                     int iLen = 0;
                     // Same layout as the first four strings of GetOnlineDeviceSettings, without
                     // the 5F string.
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length
                     string PAD1Chn1CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD1Chn1CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length 
+                    BinarySerializationEx.DeSerialize(ref PAD1Chn1CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length 
                     string PAD1Chn2CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD1Chn2CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length 
+                    BinarySerializationEx.DeSerialize(ref PAD1Chn2CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length 
                     string PAD2Chn1CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD2Chn1CmdResponseString, iLen, btGLPArray, ref iIndx);
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length   
+                    BinarySerializationEx.DeSerialize(ref PAD2Chn1CmdResponseString, iLen, btResponseArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length   
                     string PAD2Chn2CmdResponseString = "";
-                    BinarySerializationEx.DeSerialize(ref PAD2Chn2CmdResponseString, iLen, btGLPArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref PAD2Chn2CmdResponseString, iLen, btResponseArray, ref iIndx);
                     for (int iChn = 0; iChn < m_DecadeDriver.GetChannelsNumber(); iChn++)
                     {
                         DecadeDigitalChannel pDigChn = (DecadeDigitalChannel)m_DecadeDriver.GetChannel(iChn);
@@ -1124,21 +1124,21 @@ namespace Torretia.Decade_Driver
         }
         public bool Get5FOnlineDeviceSettings(ref string ResponseStringCmd5F)
         {
-            byte[] btGLPArray = null;
+            byte[] btResponseArray = null;
             try
             {
                 // Cleared first, so callers get an empty string on any failure path.
                 ResponseStringCmd5F = "";
                 CmCommandInfoBase CmInf = new CmCommandInfoBase(11056, 0);
-                if (!SendRequest(ref CmInf, ref btGLPArray))
+                if (!SendRequest(ref CmInf, ref btResponseArray))
                     return false;
 
-                if (null != btGLPArray)
+                if (null != btResponseArray)
                 {
                     int iIndx = 0;
                     int iLen = 0;
-                    BinarySerializationEx.DeSerialize(ref iLen, btGLPArray, ref iIndx); // total length  
-                    BinarySerializationEx.DeSerialize(ref ResponseStringCmd5F, iLen, btGLPArray, ref iIndx);
+                    BinarySerializationEx.DeSerialize(ref iLen, btResponseArray, ref iIndx); // total length  
+                    BinarySerializationEx.DeSerialize(ref ResponseStringCmd5F, iLen, btResponseArray, ref iIndx);
                     for (int iChn = 0; iChn < m_DecadeDriver.GetChannelsNumber(); iChn++)
                     {
                         DecadeDigitalChannel pDigChn = (DecadeDigitalChannel)m_DecadeDriver.GetChannel(iChn);
