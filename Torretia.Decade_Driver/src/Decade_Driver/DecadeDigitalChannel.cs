@@ -258,8 +258,8 @@ namespace Torretia.Decade_Driver
 
             //General
             description = "The current PAD1 settings.";
-            ITypeString p1 = m_cmDDK.CreateString(500);
-            m_PAD1SettingsString = m_CmDevice.CreateProperty("PAD1_Settings", description, p1);
+            ITypeString TPAD1Settings = m_cmDDK.CreateString(500);
+            m_PAD1SettingsString = m_CmDevice.CreateProperty("PAD1_Settings", description, TPAD1Settings);
             m_PAD1SettingsString.OnSetProperty += new SetPropertyEventHandler(this.OnSetPAD1String);
             m_PAD1SettingsString.Update("");
             // In demo mode the PAD strings start with preset programs instead of being empty.
@@ -271,8 +271,8 @@ namespace Torretia.Decade_Driver
             m_CellPulseExModeOn.Update(0);
 
             description = "The current PAD2 settings.";
-            ITypeString p2 = m_cmDDK.CreateString(1000);
-            m_PAD2SettingsString = m_CmDevice.CreateProperty("PAD2_Settings", description, p2);
+            ITypeString TPAD2Settings = m_cmDDK.CreateString(1000);
+            m_PAD2SettingsString = m_CmDevice.CreateProperty("PAD2_Settings", description, TPAD2Settings);
             m_PAD2SettingsString.OnSetProperty += new SetPropertyEventHandler(this.OnSetPAD2String);
             m_PAD2SettingsString.Update("");
             if (m_DetDevice.GetConfigInfo().m_bDemoMode)
@@ -342,8 +342,8 @@ namespace Torretia.Decade_Driver
             m_CellPulseOutputPolarity.Update(1);
             
             description = "The time table line.";
-            ITypeString p3 = m_cmDDK.CreateString(100);
-            m_CellTTLine = m_CmDevice.CreateProperty("TimeTable_Line", description, p3);
+            ITypeString TTimeTableLine = m_cmDDK.CreateString(100);
+            m_CellTTLine = m_CmDevice.CreateProperty("TimeTable_Line", description, TTimeTableLine);
             m_CellTTLine.OnSetProperty += new SetPropertyEventHandler(OnSetTTLine);
             m_CellTTLine.Update("");
 
