@@ -852,9 +852,6 @@ namespace Torretia.Decade_Driver
 
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i];
-                double dRetentionTime = prStep.Retention.Minutes;
-
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
                 if (propertyAssignmentStep != null)
                 {
@@ -981,9 +978,6 @@ namespace Torretia.Decade_Driver
             ECellMode eCellMode = ECellMode.eNone;
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i];
-                double dRetentionTime = prStep.Retention.Minutes;
-
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
                 if (propertyAssignmentStep != null)
                 {
@@ -1009,9 +1003,6 @@ namespace Torretia.Decade_Driver
             bool bCellPulseExModeOn = false; //by default PAD2 is off
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep prStep = ProgramSteps[i];
-                double dRetentionTime = prStep.Retention.Minutes;
-
                 IPropertyAssignmentStep propertyAssignmentStep = ProgramSteps[i] as IPropertyAssignmentStep;
                 if (propertyAssignmentStep != null)
                 {
