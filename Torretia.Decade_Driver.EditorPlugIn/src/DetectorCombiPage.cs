@@ -696,13 +696,13 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     {
       // Loads the ten t/E boxes and ts from the PAD1 string. An empty or unparsable string loads
       // fixed defaults instead: all t 0.10 s, ts 20 ms, E 0.10/0.50/-0.30/0.50/-0.30 V.
-      string CommaSepPAD1String = TxtBoxPAD1String.Text;
+      string PAD1String = TxtBoxPAD1String.Text;
 
       TPulseSettings Pad1 = new TPulseSettings();
       
       String s = "";
       String v = "";
-      if (string.Empty == CommaSepPAD1String || false == Pad1.PAD1FromString(CommaSepPAD1String))
+      if (string.Empty == PAD1String || false == Pad1.PAD1FromString(PAD1String))
       {
         s = string.Format("{0:F2}", 0.1);
 
@@ -1370,10 +1370,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     {
       if (PulseTabLocked) return;
 
-      String CommaSepPAD1String = PAD1StringFromTESettings();
-      if (string.Empty != CommaSepPAD1String)
+      String PAD1String = PAD1StringFromTESettings();
+      if (string.Empty != PAD1String)
       {
-        TxtBoxPAD1String.Text = CommaSepPAD1String;
+        TxtBoxPAD1String.Text = PAD1String;
       }
     }
 
@@ -2799,10 +2799,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         // An unparsable PAD2 string returns without touching the grid or the chart.
         List<PointDM> TraceData = new List<PointDM>();
 
-        string CommaSepPAD2String = TxtBoxPAD2String.Text;
+        string PAD2String = TxtBoxPAD2String.Text;
 
         TPulseSettingsEx Pad2 = new TPulseSettingsEx();
-        if (false == TPulseSettingsEx.PAD2FromString(CommaSepPAD2String, ref Pad2))
+        if (false == TPulseSettingsEx.PAD2FromString(PAD2String, ref Pad2))
           return;
 
         for (int i = 0; i < Pad2.m_iSteps; i++)
@@ -2911,17 +2911,17 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     }
 
     /// <summary>
-    /// Convert PotentialTrace grid to CommaSepPAD2String
+    /// Convert PotentialTrace grid to the PAD2 string
     /// </summary>
     private void StoreExtPulseDataFromGrid()
     {
       // An invalid grid leaves the stored PAD2 string unchanged, so the method keeps the last
       // valid profile.
-      string CommaSepPAD2String = PAD2StringFromGrid();
+      string PAD2String = PAD2StringFromGrid();
       
-      if (string.Empty != CommaSepPAD2String)
+      if (string.Empty != PAD2String)
       {
-        TxtBoxPAD2String.Text = CommaSepPAD2String;
+        TxtBoxPAD2String.Text = PAD2String;
       }
     }
 
@@ -3372,10 +3372,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (0 == e.ColumnIndex)
       {
         // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
-        if (string.Empty != CommaSepPAD2String)
+        String PAD2String = PAD2StringFromGrid();
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -3767,10 +3767,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         return;
       }
 
-      String CommaSepPAD2String = TxtBoxPAD2String.Text;
+      String PAD2String = TxtBoxPAD2String.Text;
 
       TPulseSettingsEx Pad2 = new TPulseSettingsEx();
-      TPulseSettingsEx.PAD2FromString(CommaSepPAD2String, ref Pad2);
+      TPulseSettingsEx.PAD2FromString(PAD2String, ref Pad2);
 
       // Clear grid
       ExtPulseGridLocked = true;
@@ -3862,12 +3862,12 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           RefreshPotentialTraceFromGrid();
         
           // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
+        String PAD2String = PAD2StringFromGrid();
         // The PAD2 string is rebuilt on every committed edit; an invalid grid keeps the last valid
         // string.
-        if (string.Empty != CommaSepPAD2String)
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -3892,10 +3892,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (!ExtPulseGridLocked)
       {
         // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
-        if (string.Empty != CommaSepPAD2String)
+        String PAD2String = PAD2StringFromGrid();
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -3910,10 +3910,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (!ExtPulseGridLocked)
       {
         // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
-        if (string.Empty != CommaSepPAD2String)
+        String PAD2String = PAD2StringFromGrid();
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
