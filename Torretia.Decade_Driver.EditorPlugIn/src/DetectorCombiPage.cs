@@ -1139,18 +1139,18 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         // Only in the 'Cell|DC mode' case
         if (0 == cellMode)
         {
-          string DataRateStr = CmbBoxDCFilter.Text;
-          int DataRateInd = CmbBoxDCFilter.SelectedIndex;
+          string FilterStr = CmbBoxDCFilter.Text;
+          int FilterInd = CmbBoxDCFilter.SelectedIndex;
 
-          bool OffOn = ("OFF" != DataRateStr); // OFF, ON
-          if (false == OffOn) // OFF, ON
+          bool FilterOn = ("OFF" != FilterStr); // OFF, ON
+          if (false == FilterOn) // OFF, ON
           {
             CmbBoxDCRate.Text = "10";
             CmbBoxDCRate.Enabled = false;
           }
           else
           {
-            if ("RAW" == DataRateStr)  // RAW
+            if ("RAW" == FilterStr)  // RAW
             {
               // RAW changes within one second after the Output panel became visible are ignored,
               // leaving the rate combo as it was.
@@ -1164,7 +1164,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             {
               // An index past the end of the table throws and is swallowed, leaving the rate
               // unchanged.
-              int Rate = TOutputSettings.DcDataRatesHz[DataRateInd];
+              int Rate = TOutputSettings.DcDataRatesHz[FilterInd];
               RowDCRate = Rate.ToString();
               CmbBoxDCRate.Text = RowDCRate;
               CmbBoxDCRate.Enabled = false;
