@@ -1071,7 +1071,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     }
 
     /// <summary>
-    /// Changing the sourceIndex in the 'Cell|DC mode|Output|Range' combobox
+    /// Changing the selected index in the 'Cell|DC mode|Output|Range' combobox
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
@@ -3351,7 +3351,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         System.Diagnostics.Debugger.Log(0, System.Diagnostics.Debugger.DefaultCategory, ex.Message);
       }
 
-      // Allow Panel to Switch ChBOn between checked - unchecked
+      // Allow Panel to Switch ChBCellOn between checked - unchecked
       ChBCellOn.ThreeState = false;
       ChkBExtPulseMode.ThreeState = false;
     }
@@ -3644,7 +3644,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 m_editMethod.SetModified();
               }
 
-              // Allow Panel to Switch ChBOn between checked - unchecked
+              // Allow Panel to Switch ChBCellOn between checked - unchecked
               ChBCellOn.ThreeState = false;
               ChkBExtPulseMode.ThreeState = false;
             }
@@ -4375,7 +4375,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     }
 
     /// <summary>
-    /// Internal usage (FillTTGridFromData())
+    /// Internal usage (FillTimeTableGridFromData())
     /// </summary>
     /// <param name="Row"></param>
     /// <param name="TTData"></param>
