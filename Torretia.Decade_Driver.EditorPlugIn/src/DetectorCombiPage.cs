@@ -4324,17 +4324,13 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     {
       // The stored text is 'action:value'. An action or value that contains ':' would not read
       // back, since FillRow accepts exactly two parts.
-      string TTLine = "";
-
       DataGridViewCell Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Parameter];
       string Action = (string)Cell.Value;
 
       Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Value];
       string OptionValue = (string)Cell.Value;
 
-      TTLine = string.Format("{0}:{1}", Action, OptionValue);
-
-      return TTLine;
+      return string.Format("{0}:{1}", Action, OptionValue);
     }
 
     /// <summary>
@@ -4346,7 +4342,6 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // Puts the time in front, giving 'time:action:value'. Used only for change detection and
       // never stored.
       string TimeVal;
-      string TTLine = "";
 
       DataGridViewCell Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.TimeMin];
       TimeVal = (string)Cell.Value;
@@ -4357,9 +4352,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Value];
       string OptionValue = (string)Cell.Value;
 
-      TTLine = string.Format("{0}:{1}:{2}", TimeVal, Action, OptionValue);
-
-      return TTLine;
+      return string.Format("{0}:{1}:{2}", TimeVal, Action, OptionValue);
     }
 
     /// <summary>
@@ -4369,9 +4362,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// <returns></returns>
     private string[] GetRowDataFromTTLine(string TTLine)
     {
-      string[] lItems = TTLine.Split(':');
-
-      return lItems;
+      return TTLine.Split(':');
     }
 
     /// <summary>
