@@ -696,13 +696,13 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     {
       // Loads the ten t/E boxes and ts from the PAD1 string. An empty or unparsable string loads
       // fixed defaults instead: all t 0.10 s, ts 20 ms, E 0.10/0.50/-0.30/0.50/-0.30 V.
-      string CommaSepPAD1String = TxtBoxPAD1String.Text;
+      string PAD1String = TxtBoxPAD1String.Text;
 
       TPulseSettings Pad1 = new TPulseSettings();
       
       String s = "";
       String v = "";
-      if (string.Empty == CommaSepPAD1String || false == Pad1.PAD1FromString(CommaSepPAD1String))
+      if (string.Empty == PAD1String || false == Pad1.PAD1FromString(PAD1String))
       {
         s = string.Format("{0:F2}", 0.1);
 
@@ -1071,7 +1071,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     }
 
     /// <summary>
-    /// Changing the sourceIndex in the 'Cell|DC mode|Output|Range' combobox
+    /// Changing the selected index in the 'Cell|DC mode|Output|Range' combobox
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
@@ -1139,18 +1139,18 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         // Only in the 'Cell|DC mode' case
         if (0 == cellMode)
         {
-          string DataRateStr = CmbBoxDCFilter.Text;
-          int DataRateInd = CmbBoxDCFilter.SelectedIndex;
+          string FilterStr = CmbBoxDCFilter.Text;
+          int FilterInd = CmbBoxDCFilter.SelectedIndex;
 
-          bool OffOn = ("OFF" != DataRateStr); // OFF, ON
-          if (false == OffOn) // OFF, ON
+          bool FilterOn = ("OFF" != FilterStr); // OFF, ON
+          if (false == FilterOn) // OFF, ON
           {
             CmbBoxDCRate.Text = "10";
             CmbBoxDCRate.Enabled = false;
           }
           else
           {
-            if ("RAW" == DataRateStr)  // RAW
+            if ("RAW" == FilterStr)  // RAW
             {
               // RAW changes within one second after the Output panel became visible are ignored,
               // leaving the rate combo as it was.
@@ -1164,7 +1164,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
             {
               // An index past the end of the table throws and is swallowed, leaving the rate
               // unchanged.
-              int Rate = TOutputSettings.DcDataRatesHz[DataRateInd];
+              int Rate = TOutputSettings.DcDataRatesHz[FilterInd];
               RowDCRate = Rate.ToString();
               CmbBoxDCRate.Text = RowDCRate;
               CmbBoxDCRate.Enabled = false;
@@ -1370,10 +1370,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     {
       if (PulseTabLocked) return;
 
-      String CommaSepPAD1String = PAD1StringFromTESettings();
-      if (string.Empty != CommaSepPAD1String)
+      String PAD1String = PAD1StringFromTESettings();
+      if (string.Empty != PAD1String)
       {
-        TxtBoxPAD1String.Text = CommaSepPAD1String;
+        TxtBoxPAD1String.Text = PAD1String;
       }
     }
 
@@ -2799,10 +2799,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         // An unparsable PAD2 string returns without touching the grid or the chart.
         List<PointDM> TraceData = new List<PointDM>();
 
-        string CommaSepPAD2String = TxtBoxPAD2String.Text;
+        string PAD2String = TxtBoxPAD2String.Text;
 
         TPulseSettingsEx Pad2 = new TPulseSettingsEx();
-        if (false == TPulseSettingsEx.PAD2FromString(CommaSepPAD2String, ref Pad2))
+        if (false == TPulseSettingsEx.PAD2FromString(PAD2String, ref Pad2))
           return;
 
         for (int i = 0; i < Pad2.m_iSteps; i++)
@@ -2911,17 +2911,17 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     }
 
     /// <summary>
-    /// Convert PotentialTrace grid to CommaSepPAD2String
+    /// Convert PotentialTrace grid to the PAD2 string
     /// </summary>
     private void StoreExtPulseDataFromGrid()
     {
       // An invalid grid leaves the stored PAD2 string unchanged, so the method keeps the last
       // valid profile.
-      string CommaSepPAD2String = PAD2StringFromGrid();
+      string PAD2String = PAD2StringFromGrid();
       
-      if (string.Empty != CommaSepPAD2String)
+      if (string.Empty != PAD2String)
       {
-        TxtBoxPAD2String.Text = CommaSepPAD2String;
+        TxtBoxPAD2String.Text = PAD2String;
       }
     }
 
@@ -3351,7 +3351,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         System.Diagnostics.Debugger.Log(0, System.Diagnostics.Debugger.DefaultCategory, ex.Message);
       }
 
-      // Allow Panel to Switch ChBOn between checked - unchecked
+      // Allow Panel to Switch ChBCellOn between checked - unchecked
       ChBCellOn.ThreeState = false;
       ChkBExtPulseMode.ThreeState = false;
     }
@@ -3372,10 +3372,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (0 == e.ColumnIndex)
       {
         // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
-        if (string.Empty != CommaSepPAD2String)
+        String PAD2String = PAD2StringFromGrid();
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -3644,7 +3644,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
                 m_editMethod.SetModified();
               }
 
-              // Allow Panel to Switch ChBOn between checked - unchecked
+              // Allow Panel to Switch ChBCellOn between checked - unchecked
               ChBCellOn.ThreeState = false;
               ChkBExtPulseMode.ThreeState = false;
             }
@@ -3767,10 +3767,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
         return;
       }
 
-      String CommaSepPAD2String = TxtBoxPAD2String.Text;
+      String PAD2String = TxtBoxPAD2String.Text;
 
       TPulseSettingsEx Pad2 = new TPulseSettingsEx();
-      TPulseSettingsEx.PAD2FromString(CommaSepPAD2String, ref Pad2);
+      TPulseSettingsEx.PAD2FromString(PAD2String, ref Pad2);
 
       // Clear grid
       ExtPulseGridLocked = true;
@@ -3862,12 +3862,12 @@ namespace Torretia.Decade_Driver.EditorPlugIn
           RefreshPotentialTraceFromGrid();
         
           // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
+        String PAD2String = PAD2StringFromGrid();
         // The PAD2 string is rebuilt on every committed edit; an invalid grid keeps the last valid
         // string.
-        if (string.Empty != CommaSepPAD2String)
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -3892,10 +3892,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (!ExtPulseGridLocked)
       {
         // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
-        if (string.Empty != CommaSepPAD2String)
+        String PAD2String = PAD2StringFromGrid();
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -3910,10 +3910,10 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       if (!ExtPulseGridLocked)
       {
         // Refresh the PAD String
-        String CommaSepPAD2String = PAD2StringFromGrid();
-        if (string.Empty != CommaSepPAD2String)
+        String PAD2String = PAD2StringFromGrid();
+        if (string.Empty != PAD2String)
         {
-          TxtBoxPAD2String.Text = CommaSepPAD2String;
+          TxtBoxPAD2String.Text = PAD2String;
         }
       }
     }
@@ -4324,17 +4324,13 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     {
       // The stored text is 'action:value'. An action or value that contains ':' would not read
       // back, since FillRow accepts exactly two parts.
-      string TTLine = "";
-
       DataGridViewCell Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Parameter];
       string Action = (string)Cell.Value;
 
       Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Value];
       string OptionValue = (string)Cell.Value;
 
-      TTLine = string.Format("{0}:{1}", Action, OptionValue);
-
-      return TTLine;
+      return string.Format("{0}:{1}", Action, OptionValue);
     }
 
     /// <summary>
@@ -4346,7 +4342,6 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       // Puts the time in front, giving 'time:action:value'. Used only for change detection and
       // never stored.
       string TimeVal;
-      string TTLine = "";
 
       DataGridViewCell Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.TimeMin];
       TimeVal = (string)Cell.Value;
@@ -4357,9 +4352,7 @@ namespace Torretia.Decade_Driver.EditorPlugIn
       Cell = dataGridViewTT.Rows[nRow].Cells[(int)TTColumns.Value];
       string OptionValue = (string)Cell.Value;
 
-      TTLine = string.Format("{0}:{1}:{2}", TimeVal, Action, OptionValue);
-
-      return TTLine;
+      return string.Format("{0}:{1}:{2}", TimeVal, Action, OptionValue);
     }
 
     /// <summary>
@@ -4369,13 +4362,11 @@ namespace Torretia.Decade_Driver.EditorPlugIn
     /// <returns></returns>
     private string[] GetRowDataFromTTLine(string TTLine)
     {
-      string[] lItems = TTLine.Split(':');
-
-      return lItems;
+      return TTLine.Split(':');
     }
 
     /// <summary>
-    /// Internal usage (FillTTGridFromData())
+    /// Internal usage (FillTimeTableGridFromData())
     /// </summary>
     /// <param name="Row"></param>
     /// <param name="TTData"></param>
