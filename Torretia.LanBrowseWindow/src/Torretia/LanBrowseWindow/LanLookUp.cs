@@ -144,11 +144,11 @@ namespace Torretia.LanBrowseWindow
                 {
                     if (bSpecialityModel)
                     {
-                        string strModel = inDevice.m_strIdentify;
+                        string strIdentify = inDevice.m_strIdentify;
                         // The identify text is split on both ':' and ','. Fields 5 to 10 are read
                         // as the categories of slots 1 to 6, which is why at least 11 fields are
                         // required.
-                        string[] ConfigAnswer = strModel.Split(':', ',');
+                        string[] ConfigAnswer = strIdentify.Split(':', ',');
                         if ("ASM2.2L" == inDevice.m_strModel)
                         {
                             if (ConfigAnswer.Length >= 11)
@@ -1296,33 +1296,33 @@ namespace Torretia.LanBrowseWindow
             {
                 if (string.Empty != strSNO)
                 {
-                    DeviceInfo subDevInfo = new DeviceInfo();
-                    subDevInfo.m_ComInterface = (int)SerialInterface.RS232;
-                    subDevInfo.m_ComPort = inFilter.m_ComPort;
-                    subDevInfo.m_btCategory = (int)InstCategory.UV;
-                    subDevInfo.m_strModel = "DECADE UNKNOWN";
+                    DeviceInfo devInfo = new DeviceInfo();
+                    devInfo.m_ComInterface = (int)SerialInterface.RS232;
+                    devInfo.m_ComPort = inFilter.m_ComPort;
+                    devInfo.m_btCategory = (int)InstCategory.UV;
+                    devInfo.m_strModel = "DECADE UNKNOWN";
                     if (5 == iValue)
                     {
-                        subDevInfo.m_strModel = "DECADE ELITE";
+                        devInfo.m_strModel = "DECADE ELITE";
                     }
                     else if (6 == iValue)
                     {
-                        subDevInfo.m_strModel = "DECADE LITE";
+                        devInfo.m_strModel = "DECADE LITE";
                     }
-                    subDevInfo.m_strVisibleModel = subDevInfo.m_strModel;
-                    subDevInfo.m_strSerial = strSNO;
-                    subDevInfo.m_strManufacturer = "Cymetra";
-                    subDevInfo.m_strAddConfigInfo = strAddConfigInfo;
-                    subDevInfo.m_iVersion = iFirmwareVersion;
-                    subDevInfo.m_strVersionModification = firmwareModification;
+                    devInfo.m_strVisibleModel = devInfo.m_strModel;
+                    devInfo.m_strSerial = strSNO;
+                    devInfo.m_strManufacturer = "Cymetra";
+                    devInfo.m_strAddConfigInfo = strAddConfigInfo;
+                    devInfo.m_iVersion = iFirmwareVersion;
+                    devInfo.m_strVersionModification = firmwareModification;
                     // Built in the same IDENTIFY format as the LAN answers, so later parsing can
                     // handle RS232 and LAN devices the same way.
-                    subDevInfo.m_strIdentify = String.Format("IDENTIFY:{0},{1},{2},{3},{4},{5}", subDevInfo.m_btCategory,
-                        subDevInfo.m_strManufacturer, subDevInfo.m_strModel,
-                        subDevInfo.m_strSerial, subDevInfo.m_iVersion,
-                        subDevInfo.m_strVersionModification);
+                    devInfo.m_strIdentify = String.Format("IDENTIFY:{0},{1},{2},{3},{4},{5}", devInfo.m_btCategory,
+                        devInfo.m_strManufacturer, devInfo.m_strModel,
+                        devInfo.m_strSerial, devInfo.m_iVersion,
+                        devInfo.m_strVersionModification);
 
-                    deviceList.Add(subDevInfo);
+                    deviceList.Add(devInfo);
                 }
             }
         }
