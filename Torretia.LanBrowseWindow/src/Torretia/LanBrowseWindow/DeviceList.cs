@@ -105,14 +105,12 @@ namespace Torretia.LanBrowseWindow
         /// <returns></returns>
         public string ToString()
         {
-            string strScanFilter;
             // Fields are joined in a fixed order that Parse reads back by index, so the order here
             // and in Parse must change together. A comma inside the model or manufacturer shifts
             // every later field and makes Parse read the wrong values or fail.
-            strScanFilter = string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8}",
+            return string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8}",
                 m_instCategory, m_ComInterface, m_IpPort, m_ComPort,
                 m_BaudRate, m_strModel, m_strManufacturer, bCaseSensitive, (int)m_eAddOption);
-            return strScanFilter;
         }
 
         ///----------------------------------------------------------------------------------

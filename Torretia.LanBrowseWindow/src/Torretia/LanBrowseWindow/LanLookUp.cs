@@ -1142,8 +1142,7 @@ namespace Torretia.LanBrowseWindow
         {
             char[] cFirst = { (char)STX };
             char[] cLast = { (char)ETX };
-            string strCmd = new string(cFirst) + CmdId + new string(cLast);
-            return strCmd;
+            return new string(cFirst) + CmdId + new string(cLast);
         }
 
         /// <summary>
