@@ -532,8 +532,7 @@ namespace CmCymetraIQ
         {
             if (sInfo.Contains(IQFileProp.m_sFilePath) == false)
                 return;
-            string[] pair = sInfo.Split(';');
-            int iLenPair = pair.Length;
+            string[] sFields = sInfo.Split(';');
 
             // A missing file fails before any field is read, so its row shows "n/a" instead of
             // stale values.
@@ -546,10 +545,10 @@ namespace CmCymetraIQ
 
             // The assembly flag must match the kind of entry being checked; when it differs, the
             // line is skipped and the result is left unchanged.
-            if (pair[1] != IQFileProp.m_bAssembly.ToString())
+            if (sFields[1] != IQFileProp.m_bAssembly.ToString())
                 return;
 
-            if (pair[6] != IQFileProp.m_sVersion)
+            if (sFields[6] != IQFileProp.m_sVersion)
             {
                 IQFileProp.m_bResult = false;
                 IQFileProp.m_FailureMsg = "bad version";
@@ -561,7 +560,7 @@ namespace CmCymetraIQ
             if (IQFileProp.m_bAssembly == true)
                 return;
 
-            if (IQFileProp.m_wCRC.ToString() != pair[3])
+            if (IQFileProp.m_wCRC.ToString() != sFields[3])
             {
                 IQFileProp.m_bResult = false;
                 IQFileProp.m_FailureMsg = "bad checksum";
@@ -570,9 +569,9 @@ namespace CmCymetraIQ
 
             // The stored value is a FILETIME in 100-nanosecond ticks, written from the UTC
             // last-write time.
-            if (pair[4] != IQFileProp.m_dt.ToFileTime().ToString())
+            if (sFields[4] != IQFileProp.m_dt.ToFileTime().ToString())
             {           
-                long lTime = Convert.ToInt64(pair[4]);
+                long lTime = Convert.ToInt64(sFields[4]);
                 long lNow = IQFileProp.m_dt.ToFileTime();
                 long lDelta = lTime - lNow;
                 // timezone hour takes into account (an hour is 36000000000 ticks of 100 ns)
@@ -583,7 +582,7 @@ namespace CmCymetraIQ
                 return;
             }
 
-            if (pair[5] != IQFileProp.m_ulLength.ToString())
+            if (sFields[5] != IQFileProp.m_ulLength.ToString())
             {
                 IQFileProp.m_bResult = false;
                 IQFileProp.m_FailureMsg = "bad size";
@@ -634,7 +633,7 @@ namespace CmCymetraIQ
             bool bDriverManaged = false;
 
             string sDir = "";
-            string sDDk = "";
+            string sCurDir = "";
             string sDriverApp = "";
             string sDriverEntities = "";
             string sCurFilePath = "";
@@ -660,9 +659,9 @@ namespace CmCymetraIQ
 
                     sIQChkData[i] = sIQChkData[i].Replace(sDDKMacro, sDDkPath);
 
-                    string[] strArray = sIQChkData[i].Split(';');
-                    sCurFilePath = strArray[0];
-                    Boolean bCurIsAssembly = (strArray[1] == true.ToString()) ? true : false;
+                    string[] sFields = sIQChkData[i].Split(';');
+                    sCurFilePath = sFields[0];
+                    Boolean bCurIsAssembly = (sFields[1] == true.ToString()) ? true : false;
 
                     if (bCurIsAssembly == true)
                     {
@@ -769,8 +768,8 @@ namespace CmCymetraIQ
                         }
                         else if (sLine.Contains(sStart) == true)
                         {
-                            sDDk = sLine.Substring(sStart.Length, sLine.Length - sStart.Length);
-                            sDDk = sDriverApp + "\\" + sDDk;
+                            sCurDir = sLine.Substring(sStart.Length, sLine.Length - sStart.Length);
+                            sCurDir = sDriverApp + "\\" + sCurDir;
                         }
                         else if (sLine.Contains("Home Cymetra ECD.panx") == true)
                         {
@@ -798,7 +797,7 @@ namespace CmCymetraIQ
                         }
                         else 
                         {                                              
-                            sCurFilePath = sDDk + "\\" + sLine;
+                            sCurFilePath = sCurDir + "\\" + sLine;
                             IQFileProp = Program.GetFileProperties(sLine, sCurFilePath);
                             if (IQChkWriter != null)
                                 IQChkWriter.WriteLine(IQFileProp.GetFormattedTextDummy());
@@ -813,12 +812,12 @@ namespace CmCymetraIQ
                         }
                         else if (sLine.Contains(sStart) == true)
                         {
-                            sDDk = sLine.Substring(sStart.Length, sLine.Length - sStart.Length);
-                            sDDk = sDriverEntities + "\\" + sDDk;
+                            sCurDir = sLine.Substring(sStart.Length, sLine.Length - sStart.Length);
+                            sCurDir = sDriverEntities + "\\" + sCurDir;
                         }
                         else
                         {
-                            sCurFilePath = sDDk + "\\" + sLine;
+                            sCurFilePath = sCurDir + "\\" + sLine;
                             IQFileProp = Program.GetFileProperties(sLine, sCurFilePath);
                             if (IQChkWriter != null)
                                 IQChkWriter.WriteLine(IQFileProp.GetFormattedTextDummy());
