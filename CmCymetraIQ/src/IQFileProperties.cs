@@ -43,10 +43,9 @@ namespace CmCymetraIQ
             // The timestamp is written as 0 for assemblies and missing files, so those records do
             // not depend on m_dt, which otherwise holds the construction time. Booleans print as
             // True/False.
-            string sOut = string.Format("{0};{1};{2};{3};{4};{5};{6};",
+            return string.Format("{0};{1};{2};{3};{4};{5};{6};",
                 m_sFilePath, m_bAssembly, m_bExists, m_wCRC, 
                 m_bAssembly || !m_bExists ? 0 : m_dt.ToFileTime(), m_ulLength, m_sVersion);
-            return sOut;
         }
 
         public string GetFormattedTextDummy()
@@ -56,10 +55,9 @@ namespace CmCymetraIQ
             // This overwrites m_sFilePath itself, so later calls also see the placeholder. The
             // match is case-sensitive.
             m_sFilePath = m_sFilePath.Replace(sDDKPath, "##");
-            string sOut = string.Format("{0};{1};{2};{3};{4};{5};{6};",
+            return string.Format("{0};{1};{2};{3};{4};{5};{6};",
                 m_sFilePath, m_bAssembly, m_bExists, m_wCRC, 
                 m_bAssembly || !m_bExists ? 0 : m_dt.ToFileTime(), m_ulLength, m_sVersion);
-            return sOut;
         }
 
         public string GetFileName()
