@@ -219,7 +219,7 @@ namespace Torretia.Torrerix.Base
             m_strName = "";
             m_strSerialNum = "";
             m_bDemoMode = true;
-            m_uiInterface = 1;
+            m_uiInterface = (UInt32)eCommunicationType.eCommType_RS232;
             m_uiPort = 0;
             m_uiBaudRate = 9600;
             m_strIpAddr = "";
