@@ -179,7 +179,7 @@ namespace Torretia.LanBrowseWindow
                                             DeviceInfo subDevInfo = new DeviceInfo();
                                             subDevInfo.m_bShowIpPort = true;
                                             subDevInfo.m_EmbeddedDeviceInd = intCounter + 1;
-                                            subDevInfo.m_uiAsmType = 0x0FFF6713u;
+                                            subDevInfo.m_uiAsmType = (uint)Torretia.Torrerix.Base.eModelType.eAsm22L;
                                             subDevInfo.m_strSerialAsm = ConfigAnswer[3];
                                             subDevInfo.m_strIdentify = SubDevIdentfyString;
                                             subDevInfo.m_btCategory = (byte)inFilter.m_instCategory;
@@ -358,7 +358,7 @@ namespace Torretia.LanBrowseWindow
                                             DeviceInfo subDevInfo = new DeviceInfo();
                                             subDevInfo.m_bShowIpPort = true;
                                             subDevInfo.m_EmbeddedDeviceInd = (intCounter + 1); //slot 1 - 3
-                                            subDevInfo.m_uiAsmType = 6713u;
+                                            subDevInfo.m_uiAsmType = (uint)Torretia.Torrerix.Base.eModelType.eAsm21L;
                                             // Manufacturer and the unit serial are taken from
                                             // fields 1 and 3 of the unit's own identify text,
                                             // split the same way as the ASM2.2L answer.

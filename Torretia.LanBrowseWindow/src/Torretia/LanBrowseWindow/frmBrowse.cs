@@ -166,7 +166,7 @@ namespace Torretia.LanBrowseWindow
 					if( String.Empty != info.m_strSerialAsm )
 					{
 						// Any asm type other than this value gets the 2.1L label.
-						strEmb = ( 0x0FFF6713 == info.m_uiAsmType )?"ASM2.2L: ":"ASM2.1L: ";
+						strEmb = ( (uint)eModelType.eAsm22L == info.m_uiAsmType )?"ASM2.2L: ":"ASM2.1L: ";
 						strEmb += info.m_strSerialAsm;
 					}
 					item.SubItems.Add( strEmb );
@@ -333,7 +333,7 @@ namespace Torretia.LanBrowseWindow
                     String strEmb = "n/a";
                     if (String.Empty != info.m_strSerialAsm)
                     {
-                        strEmb = (0x0FFF6713 == info.m_uiAsmType) ? "ASM2.2L: " : "ASM2.1L: ";
+                        strEmb = ((uint)eModelType.eAsm22L == info.m_uiAsmType) ? "ASM2.2L: " : "ASM2.1L: ";
                         strEmb += info.m_strSerialAsm;
                     }
                     item.SubItems.Add(strEmb);
