@@ -252,7 +252,7 @@ namespace Torretia.Decade_Base {
         public CmDecadeConfigInfo()
         {
 
-            m_uiInstrModel = 0x0FFF0245;
+            m_uiInstrModel = (UInt32)eModelType.eDecadeElite;
             m_DetectorType = DecadeDetectorType.eElite;
             m_ValveInstalled = 0;
             m_AnOutputMode = EAnOutputMode.eDAC;
@@ -350,13 +350,13 @@ namespace Torretia.Decade_Base {
                     // model code.
                     switch (m_DetectorType) { 
                         case DecadeDetectorType.eElite: 
-							m_uiInstrModel = 0x0FFF0245;
+							m_uiInstrModel = (UInt32)eModelType.eDecadeElite;
 							break;
                         case DecadeDetectorType.eLite: 
-							m_uiInstrModel = 0x0FFF0246;
+							m_uiInstrModel = (UInt32)eModelType.eDecadeLite;
 							break;
 						case DecadeDetectorType.eRoxy:
-							m_uiInstrModel = 0x0FFF0247;
+							m_uiInstrModel = (UInt32)eModelType.eDecadeRoxy;
 							break;
                     }
                 }
