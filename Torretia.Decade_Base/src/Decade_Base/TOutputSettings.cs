@@ -76,7 +76,7 @@ namespace Torretia.Decade_Base {
 		{
 			string sF ="";
 
-			if(0 == CellMode) //DC mode
+			if((int)ECellMode.eDC == CellMode) //DC mode
 			{
 				if (Ind >= DCOutputFilterFrq.Length) { 
 					Ind = DCOutputFilterFrq.Length-1;
@@ -96,7 +96,7 @@ namespace Torretia.Decade_Base {
 					sF = String.Format("{0:F3} Hz", DCOutputFilterFrq[Ind]);
 				}
 			}
-			else if (1 == CellMode)
+			else if ((int)ECellMode.ePulse == CellMode)
 			{
 				if (Ind >= PulseOutputFilterFrq.Length) { 
 					Ind = PulseOutputFilterFrq.Length-1;
@@ -123,7 +123,7 @@ namespace Torretia.Decade_Base {
 			string s = "";
 			if (DecadeDetectorType.eRoxy != DetType)
 			{
-				if (0 == CellMode)
+				if ((int)ECellMode.eDC == CellMode)
 				{
 					if (Ind >= m_dOutputRanges_uA.Length)
 					{
@@ -146,7 +146,7 @@ namespace Torretia.Decade_Base {
 						s =i.ToString() + " [µA]";
 					}
 				}
-				else if (1 == CellMode)
+				else if ((int)ECellMode.ePulse == CellMode)
 				{
 					if (Ind >= m_dPulseOutputRanges_uA.Length)
 					{
@@ -167,7 +167,7 @@ namespace Torretia.Decade_Base {
 			else 
 			{
 				// The Roxy branches do not clamp Ind, so an index past the end throws.
-				if (0 == CellMode)
+				if ((int)ECellMode.eDC == CellMode)
 				{
 					if (m_dRoxyOutputRanges_uA[Ind] < 0.5)
 					{
@@ -213,7 +213,7 @@ namespace Torretia.Decade_Base {
             {
                 for (int i = 0; i < m_dOutputRanges_uA.Length; i++)
                 {
-                    string sT = TOutputSettings.GetRangeValue(DetType, 0, i);
+                    string sT = TOutputSettings.GetRangeValue(DetType, (int)ECellMode.eDC, i);
                     if (sT == sValue)
                     {
                         return m_dOutputRanges_uA[i];
@@ -224,7 +224,7 @@ namespace Torretia.Decade_Base {
             {
                 for (int i = 0; i < m_dRoxyOutputRanges_uA.Length; i++)
                 {
-                    string sT = TOutputSettings.GetRangeValue(DetType, 0, i);
+                    string sT = TOutputSettings.GetRangeValue(DetType, (int)ECellMode.eDC, i);
                     if (sT == sValue)
                     {
                         return m_dRoxyOutputRanges_uA[i];

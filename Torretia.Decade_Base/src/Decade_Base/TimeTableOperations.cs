@@ -15,11 +15,11 @@ namespace Torretia.Decade_Base
         /// <summary>
         /// These lists are built once for DC mode (CellMode 0). Pulse ranges are not cached here.
         /// </summary>
-        public static string[] szTTOptionsSensorRange = TTOptionsSensorRange(DecadeDetectorType.eElite,0);
+        public static string[] szTTOptionsSensorRange = TTOptionsSensorRange(DecadeDetectorType.eElite,(int)ECellMode.eDC);
 
-        public static string[] szRoxyTTOptionsSensorRange = TTOptionsSensorRange(DecadeDetectorType.eRoxy,0);
+        public static string[] szRoxyTTOptionsSensorRange = TTOptionsSensorRange(DecadeDetectorType.eRoxy,(int)ECellMode.eDC);
 
-        public static string[] szTTOptionsSensorFilter = TTOptionsSensorFilter(1);
+        public static string[] szTTOptionsSensorFilter = TTOptionsSensorFilter((int)ECellMode.ePulse);
 
         public static string[] szTTOptionsSensorAZ = new string[] 
         {   
@@ -83,12 +83,12 @@ namespace Torretia.Decade_Base
 			if (DecadeDetectorType.eRoxy == DetType)
 			{
 
-				iLen = ((0 == CellMode) ? TOutputSettings.m_dRoxyOutputRanges_uA.Length
+				iLen = (((int)ECellMode.eDC == CellMode) ? TOutputSettings.m_dRoxyOutputRanges_uA.Length
 					: TOutputSettings.m_dRoxyPulseOutputRanges_uA.Length) + 1;
 			}
 			else 
 			{
-				iLen = ((0==CellMode)? TOutputSettings.m_dOutputRanges_uA.Length
+				iLen = (((int)ECellMode.eDC==CellMode)? TOutputSettings.m_dOutputRanges_uA.Length
 					:TOutputSettings.m_dPulseOutputRanges_uA.Length ) + 1;
 			}
             string[] sArray = new string[iLen];
@@ -100,7 +100,7 @@ namespace Torretia.Decade_Base
         }
         static string[] TTOptionsSensorFilter(int CellMode)
         {
-            int iLen = ((0 == CellMode) ? TOutputSettings.DCOutputFilterFrq.Length
+            int iLen = (((int)ECellMode.eDC == CellMode) ? TOutputSettings.DCOutputFilterFrq.Length
                 : TOutputSettings.PulseOutputFilterFrq.Length) + 1;
             string[] sArray = new string[iLen];
             sArray[0] = "---";
