@@ -137,7 +137,7 @@ namespace Torretia.CmDetBase_Driver
         protected IStringProperty m_SerialNumber;
         protected IStringProperty m_FirmwareVersion;
 
-        protected IStringProperty m_InstallationDate;
+        protected IStringProperty m_ManufacturingDate;
         protected IStringProperty m_LastServiceDate;
         protected IStringProperty m_LastServiceCode;
         protected IStringProperty m_BoardWorkingTime;
@@ -654,7 +654,7 @@ namespace Torretia.CmDetBase_Driver
 
             m_SerialNumber = m_CmDevice.CreateStandardProperty(StandardPropertyID.SerialNumber, strType);
             m_FirmwareVersion = m_CmDevice.CreateProperty("FirmwareVersion", "The firmware version of the detector.", strType);
-            m_InstallationDate = m_GLPStruct.CreateProperty("ManufacturingDate", "Date of manufacturing of the detector.", strType);
+            m_ManufacturingDate = m_GLPStruct.CreateProperty("ManufacturingDate", "Date of manufacturing of the detector.", strType);
             m_LastServiceDate = m_GLPStruct.CreateProperty("LastServiceDate", "Date of the last service of the detector.", strType);
             m_LastServiceCode = m_GLPStruct.CreateProperty("LastServiceCode", "Maintenance code of the last service of the detector.", strType);
 
@@ -752,7 +752,7 @@ namespace Torretia.CmDetBase_Driver
             m_FirmwareVersion.Update( UE.GetString( btGLPData ) );
 
             System.Buffer.BlockCopy( btGLPDataArray, (iGLPCount++) * iSegmentLength, btGLPData, 0, iSegmentLength );
-            m_InstallationDate.Update( UE.GetString( btGLPData ) );
+            m_ManufacturingDate.Update( UE.GetString( btGLPData ) );
 
             System.Buffer.BlockCopy( btGLPDataArray, (iGLPCount++) * iSegmentLength, btGLPData, 0, iSegmentLength );
             m_LastServiceDate.Update( UE.GetString( btGLPData ) );
