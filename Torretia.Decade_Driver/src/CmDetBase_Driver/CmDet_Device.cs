@@ -1826,11 +1826,11 @@ namespace Torretia.CmDetBase_Driver
         /// <summary>
         /// Reads the chromatogram data points of a channel.
         /// </summary>
-        /// <param name="iChn">Channel index.</param>
+        /// <param name="iTraceNumber">Trace number: the 1-based channel number.</param>
         /// <param name="iDataPoints">Number of data points.</param>
         /// <param name="piDataArray">Data points.</param>
         /// <returns>true if data were read, otherwise false.</returns>
-        public bool GetChromTraceData( int iChn, ref int iDataPoints, ref int[] piDataArray )
+        public bool GetChromTraceData( int iTraceNumber, ref int iDataPoints, ref int[] piDataArray )
         {
             if( GetController() == null )
             {
@@ -1838,7 +1838,7 @@ namespace Torretia.CmDetBase_Driver
             }
             int[] iData = null;
             object varData = new VariantWrapper( iData );
-            int iResult = GetController().GetChromTraceData(iChn, ref iDataPoints, ref varData);
+            int iResult = GetController().GetChromTraceData(iTraceNumber, ref iDataPoints, ref varData);
             if( iResult != 0 )
             {
                 iData = (int[])varData;
@@ -1853,11 +1853,11 @@ namespace Torretia.CmDetBase_Driver
         /// <summary>
         /// Reads the chromatogram data points of a channel as doubles.
         /// </summary>
-        /// <param name="iChn">Channel index.</param>
+        /// <param name="iTraceNumber">Trace number: the 1-based channel number.</param>
         /// <param name="iDataPoints">Number of data points.</param>
         /// <param name="pdDataArray">Data points.</param>
         /// <returns>true if data were read, otherwise false.</returns>
-        public bool GetChromTraceDataDbl( int iChn, ref int iDataPoints, ref double[] pdDataArray )
+        public bool GetChromTraceDataDbl( int iTraceNumber, ref int iDataPoints, ref double[] pdDataArray )
         {
             if( GetController() == null )
             {
@@ -1865,7 +1865,7 @@ namespace Torretia.CmDetBase_Driver
             }
             double[] dData = null;
             object varData = new VariantWrapper( dData );
-            int iResult = GetController().GetChromTraceDataDbl(iChn, ref iDataPoints, ref varData);
+            int iResult = GetController().GetChromTraceDataDbl(iTraceNumber, ref iDataPoints, ref varData);
             if( iResult != 0 )
             {
                 dData = (double[])varData;
