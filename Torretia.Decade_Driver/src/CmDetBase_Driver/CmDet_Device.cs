@@ -2346,7 +2346,7 @@ namespace Torretia.CmDetBase_Driver
 
             PointDI prgEvent = new PointDI();
 
-            int btOutDigEv = 0;
+            int iEventsCode = 0;
             bool bChanged = false;
             int iFoundEv = 0;
 
@@ -2354,8 +2354,8 @@ namespace Torretia.CmDetBase_Driver
             // states are combined into one code, with this event's byte replaced.
             for( int iChangedEv = 0; iChangedEv < m_PrgEvents.Count; iChangedEv++ )
             {
-                PointDI cpg = m_PrgEvents[iChangedEv];
-                if( cpg.IsXEqual( Ev, 0.001) )
+                PointDI existingEvent = m_PrgEvents[iChangedEv];
+                if( existingEvent.IsXEqual( Ev, 0.001) )
                 {
                     iFoundEv = iChangedEv;
                     bChanged = true; // Event is the same as the one was added earlier, so its replacement is needed
@@ -2366,15 +2366,15 @@ namespace Torretia.CmDetBase_Driver
             {
                 PointDI EventStorageOld =  m_PrgEvents[iFoundEv];
 
-                btOutDigEv = EventStorageOld.Y;
+                iEventsCode = EventStorageOld.Y;
 
-                CmMisc.ConvertEventsCode2Bytes( btOutDigEv, ref btMethEv, this.GetConfigInfo().m_Events.Length );
+                CmMisc.ConvertEventsCode2Bytes( iEventsCode, ref btMethEv, this.GetConfigInfo().m_Events.Length );
 
                 btMethEv[ iEv ] = (byte)(Ev.Y);// Add or modify
 
-                CmMisc.ConvertBytes2EventsCode( btMethEv , ref btOutDigEv, this.GetConfigInfo().m_Events.Length );
+                CmMisc.ConvertBytes2EventsCode( btMethEv , ref iEventsCode, this.GetConfigInfo().m_Events.Length );
 
-                prgEvent.Y = btOutDigEv;
+                prgEvent.Y = iEventsCode;
                 prgEvent.X =  m_PrgEvents[iFoundEv].X; // Time of analogue/event is the same
 
                 m_PrgEvents[ iFoundEv ] = prgEvent;
@@ -2390,9 +2390,9 @@ namespace Torretia.CmDetBase_Driver
 
                 btMethEv[ iEv ] = (byte)(Ev.Y);// Add or modify
 
-                CmMisc.ConvertBytes2EventsCode( btMethEv , ref btOutDigEv, this.GetConfigInfo().m_Events.Length );
+                CmMisc.ConvertBytes2EventsCode( btMethEv , ref iEventsCode, this.GetConfigInfo().m_Events.Length );
 
-                prgEvent.Y = btOutDigEv;
+                prgEvent.Y = iEventsCode;
                 prgEvent.X = Ev.X;
 
                 m_PrgEvents.Add( prgEvent );
