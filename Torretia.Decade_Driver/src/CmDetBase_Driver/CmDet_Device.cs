@@ -737,9 +737,7 @@ namespace Torretia.CmDetBase_Driver
             // firmware, manufacturing date, last service date, last service code, operating time.
             // UTF-16 gives at most 50 characters per field. The array must hold at least 600
             // bytes.
-            int nTotalLength = btGLPDataArray.Length;
             int iSegmentLength = 100;
-            int iNofSegments = nTotalLength / iSegmentLength;
 
             byte [] btGLPData = new byte[iSegmentLength];
             UnicodeEncoding UE = new UnicodeEncoding();
@@ -1033,7 +1031,6 @@ namespace Torretia.CmDetBase_Driver
         /// <param name="args">Event arguments.</param>
         private void OnPfBegin(PreflightEventArgs args)
         {
-            double dRunTimeMin = args.RunContext.ProgramTime.Minutes;
             if (m_bDbgTraceOn == true)
             {
                 m_CmDevice.AuditMessage(AuditLevel.Information, "OnPreflightBegin handler OnPfBegin--->");
@@ -2066,7 +2063,6 @@ namespace Torretia.CmDetBase_Driver
         {
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i];
                 ICommandStep commandStep = ProgramSteps[i] as ICommandStep;
                 if (commandStep != null)
                 {
@@ -2439,10 +2435,8 @@ namespace Torretia.CmDetBase_Driver
             string strAudit = "Table of timed events:";
             AuditMessage( AuditLevel.Information, strAudit );
 
-            int ind = -1;
             foreach (IProgramStep programStep in ProgramSteps)
             {
-                ind++;
                 if (programStep != null)
                 {
                     sb.Append("Retention ");
