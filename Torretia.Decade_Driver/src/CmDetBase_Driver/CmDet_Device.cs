@@ -137,7 +137,7 @@ namespace Torretia.CmDetBase_Driver
         protected IStringProperty m_SerialNumber;
         protected IStringProperty m_FirmwareVersion;
 
-        protected IStringProperty m_InstallationDate;
+        protected IStringProperty m_ManufacturingDate;
         protected IStringProperty m_LastServiceDate;
         protected IStringProperty m_LastServiceCode;
         protected IStringProperty m_BoardWorkingTime;
@@ -654,7 +654,7 @@ namespace Torretia.CmDetBase_Driver
 
             m_SerialNumber = m_CmDevice.CreateStandardProperty(StandardPropertyID.SerialNumber, strType);
             m_FirmwareVersion = m_CmDevice.CreateProperty("FirmwareVersion", "The firmware version of the detector.", strType);
-            m_InstallationDate = m_GLPStruct.CreateProperty("ManufacturingDate", "Date of manufacturing of the detector.", strType);
+            m_ManufacturingDate = m_GLPStruct.CreateProperty("ManufacturingDate", "Date of manufacturing of the detector.", strType);
             m_LastServiceDate = m_GLPStruct.CreateProperty("LastServiceDate", "Date of the last service of the detector.", strType);
             m_LastServiceCode = m_GLPStruct.CreateProperty("LastServiceCode", "Maintenance code of the last service of the detector.", strType);
 
@@ -737,9 +737,7 @@ namespace Torretia.CmDetBase_Driver
             // firmware, manufacturing date, last service date, last service code, operating time.
             // UTF-16 gives at most 50 characters per field. The array must hold at least 600
             // bytes.
-            int nTotalLength = btGLPDataArray.Length;
             int iSegmentLength = 100;
-            int iNofSegments = nTotalLength / iSegmentLength;
 
             byte [] btGLPData = new byte[iSegmentLength];
             UnicodeEncoding UE = new UnicodeEncoding();
@@ -752,7 +750,7 @@ namespace Torretia.CmDetBase_Driver
             m_FirmwareVersion.Update( UE.GetString( btGLPData ) );
 
             System.Buffer.BlockCopy( btGLPDataArray, (iGLPCount++) * iSegmentLength, btGLPData, 0, iSegmentLength );
-            m_InstallationDate.Update( UE.GetString( btGLPData ) );
+            m_ManufacturingDate.Update( UE.GetString( btGLPData ) );
 
             System.Buffer.BlockCopy( btGLPDataArray, (iGLPCount++) * iSegmentLength, btGLPData, 0, iSegmentLength );
             m_LastServiceDate.Update( UE.GetString( btGLPData ) );
@@ -1033,7 +1031,6 @@ namespace Torretia.CmDetBase_Driver
         /// <param name="args">Event arguments.</param>
         private void OnPfBegin(PreflightEventArgs args)
         {
-            double dRunTimeMin = args.RunContext.ProgramTime.Minutes;
             if (m_bDbgTraceOn == true)
             {
                 m_CmDevice.AuditMessage(AuditLevel.Information, "OnPreflightBegin handler OnPfBegin--->");
@@ -1826,11 +1823,11 @@ namespace Torretia.CmDetBase_Driver
         /// <summary>
         /// Reads the chromatogram data points of a channel.
         /// </summary>
-        /// <param name="iChn">Channel index.</param>
+        /// <param name="iTraceNumber">Trace number: the 1-based channel number.</param>
         /// <param name="iDataPoints">Number of data points.</param>
         /// <param name="piDataArray">Data points.</param>
         /// <returns>true if data were read, otherwise false.</returns>
-        public bool GetChromTraceData( int iChn, ref int iDataPoints, ref int[] piDataArray )
+        public bool GetChromTraceData( int iTraceNumber, ref int iDataPoints, ref int[] piDataArray )
         {
             if( GetController() == null )
             {
@@ -1838,7 +1835,7 @@ namespace Torretia.CmDetBase_Driver
             }
             int[] iData = null;
             object varData = new VariantWrapper( iData );
-            int iResult = GetController().GetChromTraceData(iChn, ref iDataPoints, ref varData);
+            int iResult = GetController().GetChromTraceData(iTraceNumber, ref iDataPoints, ref varData);
             if( iResult != 0 )
             {
                 iData = (int[])varData;
@@ -1853,11 +1850,11 @@ namespace Torretia.CmDetBase_Driver
         /// <summary>
         /// Reads the chromatogram data points of a channel as doubles.
         /// </summary>
-        /// <param name="iChn">Channel index.</param>
+        /// <param name="iTraceNumber">Trace number: the 1-based channel number.</param>
         /// <param name="iDataPoints">Number of data points.</param>
         /// <param name="pdDataArray">Data points.</param>
         /// <returns>true if data were read, otherwise false.</returns>
-        public bool GetChromTraceDataDbl( int iChn, ref int iDataPoints, ref double[] pdDataArray )
+        public bool GetChromTraceDataDbl( int iTraceNumber, ref int iDataPoints, ref double[] pdDataArray )
         {
             if( GetController() == null )
             {
@@ -1865,7 +1862,7 @@ namespace Torretia.CmDetBase_Driver
             }
             double[] dData = null;
             object varData = new VariantWrapper( dData );
-            int iResult = GetController().GetChromTraceDataDbl(iChn, ref iDataPoints, ref varData);
+            int iResult = GetController().GetChromTraceDataDbl(iTraceNumber, ref iDataPoints, ref varData);
             if( iResult != 0 )
             {
                 dData = (double[])varData;
@@ -2066,7 +2063,6 @@ namespace Torretia.CmDetBase_Driver
         {
             for (int i = 0; i < ProgramSteps.Count; i++)
             {
-                IProgramStep programStep = ProgramSteps[i];
                 ICommandStep commandStep = ProgramSteps[i] as ICommandStep;
                 if (commandStep != null)
                 {
@@ -2346,7 +2342,7 @@ namespace Torretia.CmDetBase_Driver
 
             PointDI prgEvent = new PointDI();
 
-            int btOutDigEv = 0;
+            int iEventsCode = 0;
             bool bChanged = false;
             int iFoundEv = 0;
 
@@ -2354,8 +2350,8 @@ namespace Torretia.CmDetBase_Driver
             // states are combined into one code, with this event's byte replaced.
             for( int iChangedEv = 0; iChangedEv < m_PrgEvents.Count; iChangedEv++ )
             {
-                PointDI cpg = m_PrgEvents[iChangedEv];
-                if( cpg.IsXEqual( Ev, 0.001) )
+                PointDI existingEvent = m_PrgEvents[iChangedEv];
+                if( existingEvent.IsXEqual( Ev, 0.001) )
                 {
                     iFoundEv = iChangedEv;
                     bChanged = true; // Event is the same as the one was added earlier, so its replacement is needed
@@ -2366,15 +2362,15 @@ namespace Torretia.CmDetBase_Driver
             {
                 PointDI EventStorageOld =  m_PrgEvents[iFoundEv];
 
-                btOutDigEv = EventStorageOld.Y;
+                iEventsCode = EventStorageOld.Y;
 
-                CmMisc.ConvertEventsCode2Bytes( btOutDigEv, ref btMethEv, this.GetConfigInfo().m_Events.Length );
+                CmMisc.ConvertEventsCode2Bytes( iEventsCode, ref btMethEv, this.GetConfigInfo().m_Events.Length );
 
                 btMethEv[ iEv ] = (byte)(Ev.Y);// Add or modify
 
-                CmMisc.ConvertBytes2EventsCode( btMethEv , ref btOutDigEv, this.GetConfigInfo().m_Events.Length );
+                CmMisc.ConvertBytes2EventsCode( btMethEv , ref iEventsCode, this.GetConfigInfo().m_Events.Length );
 
-                prgEvent.Y = btOutDigEv;
+                prgEvent.Y = iEventsCode;
                 prgEvent.X =  m_PrgEvents[iFoundEv].X; // Time of analogue/event is the same
 
                 m_PrgEvents[ iFoundEv ] = prgEvent;
@@ -2390,9 +2386,9 @@ namespace Torretia.CmDetBase_Driver
 
                 btMethEv[ iEv ] = (byte)(Ev.Y);// Add or modify
 
-                CmMisc.ConvertBytes2EventsCode( btMethEv , ref btOutDigEv, this.GetConfigInfo().m_Events.Length );
+                CmMisc.ConvertBytes2EventsCode( btMethEv , ref iEventsCode, this.GetConfigInfo().m_Events.Length );
 
-                prgEvent.Y = btOutDigEv;
+                prgEvent.Y = iEventsCode;
                 prgEvent.X = Ev.X;
 
                 m_PrgEvents.Add( prgEvent );
@@ -2439,10 +2435,8 @@ namespace Torretia.CmDetBase_Driver
             string strAudit = "Table of timed events:";
             AuditMessage( AuditLevel.Information, strAudit );
 
-            int ind = -1;
             foreach (IProgramStep programStep in ProgramSteps)
             {
-                ind++;
                 if (programStep != null)
                 {
                     sb.Append("Retention ");
